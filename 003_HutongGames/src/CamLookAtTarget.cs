@@ -1,0 +1,27 @@
+using UnityEngine;
+
+/// <summary>
+/// Copies the target's rotation and sits at a fixed world offset, not one relative to the target's
+/// facing.
+/// </summary>
+public class CamLookAtTarget : MonoBehaviour {
+
+    public Transform target;
+    public float distance = 10f;
+    public float height = 5f;
+
+	// Use this for initialization
+	void Start () {
+	}
+	
+	// Update is called once per frame
+	void LateUpdate () {
+
+        if (!target)
+            return;
+
+        transform.rotation = target.rotation;
+        transform.position = new Vector3(target.position.x + distance, target.position.y + height, target.position.z + distance);
+
+	}
+}

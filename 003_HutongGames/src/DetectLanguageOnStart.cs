@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class DetectLanguageOnStart : MonoBehaviour {
+
+    public string lan;
+
+
+	// Use this for initialization
+	void Start () {
+
+        // When no language has been stored, "English" is used.
+        lan = PlayerPrefsWrapper.GetString("CurrentLanguage", "English");
+        LanguageCode l = Language.NameToCode(lan);
+        Language.SwitchLanguage(l);
+
+        if (Manager.Instance != null && !Manager.Instance.Release)
+            Debug.Log("telvabex_mainMenu_init : you select language " + lan);
+	}
+}

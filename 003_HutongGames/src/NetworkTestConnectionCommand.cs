@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Command that runs Network.TestConnection once and runs the OnFailed commands for any status
+/// except the two private-IP ones.
+/// </summary>
+public class NetworkTestConnectionCommand : Command
+{
+    public List<Command> OnSucceed = new List<Command>();
+    public List<Command> OnFailed = new List<Command>();
+	
+	public override void Do()
+	{
+		// Cleared before base.Do so this test is not added to the undo stack.
+		this.addToStack = false;
+		base.Do();
+		Manager m = FindObjectOfType(typeof(Manager)) as Manager;
+		m.ShowLoading("Testing Connection",true,false,false);
+		// The TestConnection result is read only once here.
+		ConnectionTesterStatus TestCdnn = Network.TestConnection();
+		switch(TestCdnn)
+		{
+			case ConnectionTesterStatus.Error:
+			case ConnectionTesterStatus.Undetermined:
+			case ConnectionTesterStatus.PublicIPIsConnectable:
+			case ConnectionTesterStatus.PublicIPPortBlocked:
+			case ConnectionTesterStatus.PublicIPNoServerStarted:
+			case ConnectionTesterStatus.LimitedNATPunchthroughPortRestricted:
+			case ConnectionTesterStatus.LimitedNATPunchthroughSymmetric:
+			case ConnectionTesterStatus.NATpunchthroughFullCone:
+			case ConnectionTesterStatus.NATpunchthroughAddressRestrictedCone:
+				
+				foreach (Command c in this.OnFailed)
+				{c.data = TestCdnn.ToString();c.Do();}
+				break;
+			case ConnectionTesterStatus.PrivateIPNoNATPunchthrough:
+			case ConnectionTesterStatus.PrivateIPHasNATPunchThrough:
+				break;
+		}
+		m.HideLoading("Testing Connection");
+	}
+	public override void UnDo()
+	{
+		base.UnDo();
+	}
+	public override Command Clone()
+	{
+		CommandsRoot pclRoot =
+			           (CommandsRoot)FindObjectOfType(typeof(CommandsRoot));
+		if (pclRoot == null)
+		{
+			GameObject pcommandRoot = new GameObject();
+			pcommandRoot.name = "commandsRoot";
+			pclRoot = pcommandRoot.AddComponent<CommandsRoot>();
+		}
+
+		GameObject cloned = new GameObject();
+		cloned.name = "commandClone";
+		cloned.transform.parent = pclRoot.transform;
+		NetworkTestConnectionCommand pnewCommand =
+				cloned.AddComponent<NetworkTestConnectionCommand>();
+		pnewCommand.CloneBaseFrom(this);
+		return pnewCommand;
+	}
+    void OnDestroy()
+	{
+		Manager.Instance.HideLoading("Testing Connection");
+	}
+}

@@ -1,0 +1,40 @@
+using UnityEngine;
+
+public class NumberPlate : MonoBehaviour {
+
+	public UILabel code;
+	public UILabel number;
+	
+	public int numberWeight;
+	public float finalPrice;
+	
+	//initiate code and number label as text mesh
+	void Start ()
+	{
+		if (code == null) {
+			// The child names are case-sensitive, and these use a capital "Label".
+			code = transform.FindChild("Label(code)").gameObject.GetComponent<UILabel>();
+		}
+		
+		if (number == null) {
+			number = transform.FindChild("Label(number)").gameObject.GetComponent<UILabel>();
+		}
+
+		UpdatePlate();
+	}
+	
+	//update plate based on plate information from loading plate sceneanme
+	void UpdatePlate()
+	{
+		// Goes on when only one of the labels is missing, and the missing one then fails on
+		// assignment.
+		if (code == null && number == null)
+		{
+			return;
+		}
+
+		code.text = PlayerPrefsWrapper.GetString("PlateCode", "XX");
+		// Reads the number as an int, while the sell code writes "PlateNumber" as a string.
+		number.text = PlayerPrefsWrapper.GetInt("PlateNumber", 12345).ToString();
+	}
+}

@@ -142,6 +142,8 @@ public class AcademyButtonRating : MonoBehaviour
 	/// The rating is clamped to 0..stars.Length, but the loop below counts to the raw argument;
 	/// stars are matched by name, so a value above the count finds no star.
 	/// </summary>
+	public enum RatingLevel { none, Classic, Silver, Gold }
+	public void SetRating(RatingLevel r) { SetRating((int)r); }
 	public void SetRating(int r)
 	{
 		rating = r;

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using System.Reflection;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// One tracked member of objectId. id is the start index of its block in the typed list that

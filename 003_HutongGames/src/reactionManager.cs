@@ -23,7 +23,7 @@ public class reactionManager : MonoBehaviour {
 			{								
 				go.SetActiveRecursively(value);
 				if (value) {
-					AnimatedTextureUV animated = go.GetComponent<AnimatedTextureUV>();
+					AnimTextureUV animated = go.GetComponent<AnimTextureUV>();
 					if (animated) {
 						// Resetting index restarts the animation on reactivated objects.
 						animated.index = -1;

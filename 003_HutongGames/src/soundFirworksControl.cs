@@ -13,7 +13,7 @@ public class soundFirworksControl : MonoBehaviour {
 		public GameObject[] objects ;
 	}
 	
-	public AnimatedTextureUV[] fireworks = new AnimatedTextureUV[0] ;
+	public AnimTextureUV[] fireworks = new AnimTextureUV[0] ;
 	
 	public GameObject[] sounds = new GameObject[0] ;
 	
@@ -58,7 +58,7 @@ public class soundFirworksControl : MonoBehaviour {
 		
 		bool active = m_controlValue == 0 ? false : true ;
 		
-		foreach ( AnimatedTextureUV t in fireworks )
+		foreach ( AnimTextureUV t in fireworks )
 		{
 			t.gameObject.SetActiveRecursively( active );
 			t.index = -1 ;
@@ -74,7 +74,7 @@ public class soundFirworksControl : MonoBehaviour {
 			obj.SetActiveRecursively( !active );
 			if ( !active )
 			{
-				AnimatedTextureUV anim = obj.GetComponent<AnimatedTextureUV>();
+				AnimTextureUV anim = obj.GetComponent<AnimTextureUV>();
 				if ( anim )
 				{
 					anim.index = -1 ;
@@ -87,7 +87,7 @@ public class soundFirworksControl : MonoBehaviour {
 			obj.SetActiveRecursively( active );
 			if ( active )
 			{
-				AnimatedTextureUV anim = obj.GetComponent<AnimatedTextureUV>();
+				AnimTextureUV anim = obj.GetComponent<AnimTextureUV>();
 				if ( anim )
 				{
 					anim.index = -1 ;

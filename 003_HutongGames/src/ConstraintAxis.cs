@@ -1,0 +1,4 @@
+/// <summary>
+/// The axis a pointer turns about.
+/// </summary>
+public enum ConstraintAxis { X, Y, Z }

@@ -38,7 +38,7 @@ namespace UnityEngine
 			all.Clear(); routines.Clear(); invokes.Clear(); toDestroy.Clear(); scenes.Clear(); levelRequests.Clear();
 			LoadedLevels.Clear(); Exceptions.Clear(); OpenedUrls.Clear(); QuitRequested = false;
 			Time.Reset(); Application.loadedLevel = 0; Application.loadedLevelName = "";
-			Network.ResetHost();
+			Network.ResetHost(); Input.Reset(); Resources.Reset();
 		}
 
 		public static void RegisterScene(string name, Action build) { RegisterScene(scenes.Count, name, build); }

@@ -89,6 +89,7 @@ namespace UnityEngine
 				else if (ext == ".ttf" || ext == ".otf") type = typeof(Font);
 				else if (modelExt.Contains(ext)) return Cached(other, () => Player.Prefab(() => new GameObject(name)));
 			}
+			if (type == typeof(Texture)) type = typeof(Texture2D);
 			if (typeof(Texture).IsAssignableFrom(type) || type == typeof(AudioClip) || type == typeof(Material) || type == typeof(Mesh) || type == typeof(Font))
 				return Cached(path.ToLowerInvariant() + "|" + type.FullName, () => Blank(type, name, other));
 			return null;

@@ -1,0 +1,85 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Achievements and statistics: AchievementsManager and StatisticsManager over Resources' lists, the profile menu's
+// lists and reward buttons.
+public class AchievementsTests : HostTest
+{
+	static int Pref(string key) { return PlayerPrefsWrapper.GetInt(key, 0); }
+
+	[Fact]
+	public void AnAchievementPaysOnceAndShowsCompletedInTheList()
+	{
+		int xp = AchievementsManager.Instance.AchievementCompleted("a16");
+
+		Assert.Equal(AchievementsManager.achievementList.Single(a => a.key == "A16").xp, xp);
+		Assert.True(xp > 0);
+		Assert.Equal(1, Pref("A16"));
+		Assert.Equal(-1, AchievementsManager.Instance.AchievementCompleted("A16"));
+		Assert.Equal(0, AchievementsManager.Instance.AchievementCompleted("unknown"));
+		Assert.Equal(1, AchievementsManager.Instance.AchievementCompletedCount());
+
+		LoadAchievements list = ProfileMenuScenes.List<LoadAchievements>();
+		Player.RunFrames(2);
+
+		var rows = list.transform.Cast<Transform>().ToList();
+		Assert.Equal(list.achievementList.Length, rows.Count);
+		string[] values = rows.Select(r => r.Find("Label - Value").GetComponent<UILabel>().text).ToArray();
+		Assert.Equal("Completed", values[Array.FindIndex(list.achievementList, a => a.key == "A16")]);
+		Assert.Equal(rows.Count - 1, values.Count(v => v == "Not Completed"));
+		Assert.Empty(Player.Exceptions);
+	}
+
+	[Fact]
+	public void ASocialRewardIsGrantedOnce()
+	{
+		ButtonAchievement button = ProfileMenuScenes.RewardButton<ButtonAchievement>(b => b.achievementKey = "A60");
+		Player.RunFrames(2);
+		AchievementInfo like = AchievementsManager.Instance.GetSocialAchievement("A60");
+
+		button.SendMessage("OnClick");
+		button.SendMessage("OnClick");
+
+		Assert.Equal(like.money, Pref("Money"));
+		Assert.Equal(like.star, Pref("Star"));
+		Assert.Equal(like.xp, Pref("TotalXP"));
+	}
+
+	[Fact]
+	public void ATimedRewardIsRefusedInsideItsCooldownAndGrantedAfterIt()
+	{
+		ButtonTimer button = ProfileMenuScenes.RewardButton<ButtonTimer>(b => { b.achievementKey = "A62"; b.expireTime = 3600; });
+		Player.RunFrames(2);
+		int money = AchievementsManager.Instance.GetSocialAchievement("A62").money;
+
+		button.SendMessage("OnClick");
+		button.SendMessage("OnClick");
+		Assert.Equal(money, Pref("Money"));
+
+		// The cooldown is kept in the prefs across a menu close; one that started long ago has run out.
+		button.gameObject.SetActive(false);
+		PlayerPrefsWrapper.SetString("A62_DateTime", DateTime.Now.AddHours(-2).ToString());
+		button.gameObject.SetActive(true);
+		button.SendMessage("OnClick");
+
+		Assert.Equal(2 * money, Pref("Money"));
+	}
+
+	[Fact]
+	public void StatisticsKeepTheBestValueAndAreListed()
+	{
+		StatisticsManager.Instance.UpdateStatistic("s1", 5);
+		StatisticsManager.Instance.UpdateStatistic("S1", 3);
+		PlayerPrefsWrapper.SetInt("Star", 7);
+		AchievementsManager.Instance.AchievementCompleted("A2");
+
+		LoadStatistics list = ProfileMenuScenes.List<LoadStatistics>();
+		Player.RunFrames(2);
+
+		Assert.Equal(5, Pref("S1"));
+		string[] values = list.transform.Cast<Transform>().Select(r => r.Find("Label - Value").GetComponent<UILabel>().text).ToArray();
+		Assert.Equal(new[] { "5 laps", "7 stars", "1 achievements" }, values);
+	}
+}

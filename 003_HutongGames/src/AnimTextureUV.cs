@@ -29,7 +29,7 @@ public class AnimTextureUV : MonoBehaviour
 	    }
 	    lastTime= currTime;
 	   	
-		if (index < totalFrames)
+		if (index < totalFrames - 1)
 		{
 			index++;
 		}

@@ -206,9 +206,10 @@ public class CarItemsData : ScriptableObject {
 		itm.xp = int.Parse(attributes[5]);
 		itm.setValues(attributes[6]);
 		// Returns the stored array entry equal to the parsed one so callers get the shared
-		// instance, or null if it no longer exists.
+		// instance, or null if it no longer exists. The saved value has no name, so each entry's is taken.
 		foreach (Item i in items)
 		{
+			itm.name = i.name;
 			if (i.Equals(itm))
 			{
 				return i; 
@@ -252,6 +253,7 @@ public class CarItemsData : ScriptableObject {
 
         foreach (Item i in items)
         {
+            itm.name = i.name;
             if (i.Equals(itm))
             {
                 return i;
@@ -281,6 +283,7 @@ public class CarItemsData : ScriptableObject {
         itm.setValues(attributes[6]);
         foreach (Item i in items)
         {
+            itm.name = i.name;
             if (i.Equals(itm))
             {                                
                 return i;

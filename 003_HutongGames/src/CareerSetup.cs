@@ -583,7 +583,7 @@ public class CareerSetup : MonoBehaviour
 		
 		foreach(GameObject track in trackButtons){
 			
-			track.gameObject.SendMessage("Deactivate", SendMessageOptions.DontRequireReceiver);
+			track.gameObject.SendMessage("DeActivate", SendMessageOptions.DontRequireReceiver);
 			
 		}
 	}

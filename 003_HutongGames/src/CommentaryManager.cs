@@ -513,8 +513,9 @@ public class CommentaryManager : MonoBehaviour {
         // that type is still queued.
         if (addRandomEventFlag && lastEvent != null && currentEvent.filename == lastEvent.filename)
         {
-            RemoveEvent(currentEvent);
-            AddRandomEventOfType(currentEvent.type);
+            AudioEvent repeated = currentEvent;
+            RemoveEvent(repeated);
+            AddRandomEventOfType(repeated.type);
             return;
         }
 

@@ -54,6 +54,7 @@ public class DialogSystemTemplate : ScriptableObject
            toDialog.Name=dialog.Name;
            toDialog.Position=new Rect(dialog.Position);
            toDialog.caption=dialog.caption;
+           toDialog.responseText=dialog.responseText;
            toDialog.icon=dialog.icon;
            for (int k=0;k<dialog.LanguagedCaptionInfo.Count; k++)
            {  

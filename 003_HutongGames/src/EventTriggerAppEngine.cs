@@ -18,7 +18,6 @@ public class EventTriggerAppEngine : MonoBehaviour {
 		// its uploads finish. Push destroys the object itself.
 		DontDestroyOnLoad(gameObject);	
 		isServer = Network.isServer;
-		PlayerPrefsWrapper.SetString("played_completely","false");
 		StartCoroutine(Push());
 	}
 	

@@ -117,7 +117,7 @@ public class InitializeTimeTrialMode : MonoBehaviour
 		// Read without a default, unlike ResetTimer which falls back to "Easy", so the label here
 		// can show an empty difficulty.
 		currentDifficulty=PlayerPrefsWrapper.GetString("TimeTrialDifficult");
-		string highScoreString=Application.loadedLevelName + "_Cone" +currentDifficulty+ "Count";
+		string highScoreString=Application.loadedLevelName+"_" +PlayerPrefsWrapper.GetString("gameType")+ "_"+ currentDifficulty;
 		int highScore=PlayerPrefsWrapper.GetInt(highScoreString, 0);
 		
 		highScoreLabel.text="Highest Score: " + highScore;
@@ -153,7 +153,7 @@ public class InitializeTimeTrialMode : MonoBehaviour
 		currentDifficulty=PlayerPrefsWrapper.GetString("TimeTrialDifficult","Easy");
 		
 		//load highscore
-		string highScoreString=Application.loadedLevelName + "_Cone" +currentDifficulty+ "Count";
+		string highScoreString=Application.loadedLevelName+"_" +PlayerPrefsWrapper.GetString("gameType")+ "_"+ currentDifficulty;
 		int highScore=PlayerPrefsWrapper.GetInt(highScoreString, 0);
 		
 		highScoreLabel.text="Highest Score: " + highScore;

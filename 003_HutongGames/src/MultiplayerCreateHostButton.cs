@@ -81,12 +81,14 @@ public class MultiplayerCreateHostButton : MonoBehaviour
 	{
 		StopCoroutine("checking");
 		StartCoroutine("deactivate");
-		gui.ShowMessage("failed to connect masterserver",4f,Color.red);
+		if(gui)
+			gui.ShowMessage("failed to connect masterserver",4f,Color.red);
 		
 		if(Manager.Instance != null && !Manager.Instance.Release)
 			Debug.Log("OnFailedToConnectToMasterServer");
 		
-		m.HideLoading("Testing MasterServer");
+		if(m)
+			m.HideLoading("Testing MasterServer");
 	}
 	
 	private void NoResponse()

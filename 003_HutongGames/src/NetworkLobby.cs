@@ -1002,7 +1002,7 @@ public class NetworkLobby : U.MonoBehaviour
             Manager.Instance.HideLoading("Testing MasterServer");
         }
 
-        gui.ShowMessage("server left the game", 5, U.Color.red);
+        GuiManager._ShowMessage("server left the game", 5, U.Color.red);
         
         if (U.Network.isClient || U.Network.isServer)
         {
@@ -1219,7 +1219,7 @@ public class NetworkLobby : U.MonoBehaviour
             Manager.Instance.HideLoading("Wait Other Players");
             Manager.Instance.HideLoading("Testing MasterServer");
         }
-        gui.ShowMessage("server left the game", 5, U.Color.red);
+        GuiManager._ShowMessage("server left the game", 5, U.Color.red);
 
         clientTimer = -1;
         U.Network.SetLevelPrefix(0); // must

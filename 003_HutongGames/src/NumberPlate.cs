@@ -34,7 +34,6 @@ public class NumberPlate : MonoBehaviour {
 		}
 
 		code.text = PlayerPrefsWrapper.GetString("PlateCode", "XX");
-		// Reads the number as an int, while the sell code writes "PlateNumber" as a string.
-		number.text = PlayerPrefsWrapper.GetInt("PlateNumber", 12345).ToString();
+		number.text = PlayerPrefsWrapper.GetString("PlateNumber", "12345");
 	}
 }

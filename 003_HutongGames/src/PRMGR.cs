@@ -542,8 +542,6 @@ public class PRMGR : MonoBehaviour
 						{
 							if (local_md5 == md5)
 							{
-								db.CloseDatabase();
-								db = null;
 								string serverUrl = PlayerPrefsWrapper.GetString("ServerUrl");
 								SDNet.Instance.NormalRequest(serverUrl + "/profiles/" + uuid + "/download", OnDownload);
 							}

@@ -86,30 +86,32 @@ public class Profile
 
     public void SetFloat(string key, float value)
     {
+        SetValue(key, DataType.FloatType, value.ToString());
     }
 
     public float GetFloat(string key)
     {
-        return 0;
+        return GetFloat(key, 0);
     }
 
     public float GetFloat(string key, float defaultValue)
     {
-        return 0;
+        return memoryData.ContainsKey(key) ? (float)memoryData[key].value : defaultValue;
     }
 
     public void SetString(string key, string value)
     {
+        SetValue(key, DataType.StringType, value);
     }
 
     public string GetString(string key)
     {
-        return string.Empty;
+        return GetString(key, string.Empty);
     }
 
     public string GetString(string key, string defaultValue)
     {
-        return string.Empty;
+        return memoryData.ContainsKey(key) ? (string)memoryData[key].value : defaultValue;
     }
 
     /// <summary>

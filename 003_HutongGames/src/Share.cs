@@ -43,9 +43,6 @@ public class Share : MonoBehaviour
         gui = FindObjectOfType(typeof(GuiManager)) as GuiManager;
         FacebookAndroid.init("YOUR_FACEBOOK_APP_ID");
         TwitterAndroid.init("YOUR_TWITTER_CONSUMER_KEY", "YOUR_TWITTER_CONSUMER_SECRET");
-        // Invoke finds the method by name at runtime; no method by that name is shown here, and
-        // Unity only logs a message if it is missing.
-        Invoke("ShowAdsBottom", 1f);
     }
 
     private void DoLike()
@@ -402,13 +399,13 @@ public class Share : MonoBehaviour
                 // Choosing "Email" calls ComposeEmailEvent by name, falling back from SMS to an
                 // email invite.
                 gui.ShowMessageTwoButtons(gameObject, "SMS Not Supported", "Cancel", "Email", 
-                    "Cancel", "ComposeEmailEvent", string.Empty);                
+                    string.Empty, "ComposeEmailEvent", string.Empty);                
             }
         }
         else
         {
             gui.ShowMessageTwoButtons(gameObject, "SMS Not Supported", "Cancel", "Email", 
-                "Cancel", "ComposeEmailEvent", string.Empty);
+                string.Empty, "ComposeEmailEvent", string.Empty);
         }
     }
 

@@ -148,6 +148,7 @@ public class levelDAManager : MonoBehaviour
         if (currentLevelMan.currentLevel >= currentLevelMan.levels.Length - 1)
         {
             PlayerPrefsWrapper.SetInt(RaceResults.LicenseInvalidKey, 0);
+            PlayerPrefsWrapper.SetInt(RaceResults.LicenseValidKey, 1);
         }
 		driveAcademyInterface.saveLevelFines();
 		PlayerPrefsWrapper.Save();

@@ -17,7 +17,7 @@ public class telvabex_changeLapButton : MonoBehaviour {
         {
             bool foundTime = false;
             // When nothing is stored, the lap count is 1.
-            int lap = PlayerPrefsWrapper.GetInt("gameLap", 1);
+            int lap = PlayerPrefsWrapper.GetInt("LapNumber", 1);
             int timeInPlayerPref = lap;
             foreach (int n in times)
             {
@@ -35,7 +35,7 @@ public class telvabex_changeLapButton : MonoBehaviour {
             else
             {
                 timeLabel.text = times[0].ToString();
-                PlayerPrefsWrapper.SetInt("gameLap", times[0]);
+                PlayerPrefsWrapper.SetInt("LapNumber", times[0]);
             }
 
         }
@@ -59,7 +59,7 @@ public class telvabex_changeLapButton : MonoBehaviour {
                 }
 
                 timeLabel.text = times[j].ToString();
-                PlayerPrefsWrapper.SetInt("gameLap", times[j]);
+                PlayerPrefsWrapper.SetInt("LapNumber", times[j]);
                 break;
             }
         }

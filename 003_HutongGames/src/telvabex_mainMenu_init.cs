@@ -41,7 +41,7 @@ public class telvabex_mainMenu_init : MonoBehaviour
         string car_body_model = PlayerPrefsWrapper.GetString("car_body_model");
         if (car_body_model == string.Empty)
         {
-            car_body_model = "LandCrusier";
+            car_body_model = "LandCruiser";
             PlayerPrefsWrapper.SetString("car_body_model", car_body_model);
         }
 

@@ -205,6 +205,7 @@ namespace UnityEngine
 		{
 			var go = new GameObject(type.ToString(), typeof(MeshFilter), typeof(MeshRenderer));
 			go.AddComponent(type == PrimitiveType.Sphere ? typeof(SphereCollider) : typeof(BoxCollider));
+			go.renderer.sharedMaterial = new Material((Shader)null) { name = "Default-Material" };   // as Unity gives a primitive
 			return go;
 		}
 

@@ -34,14 +34,14 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (GameObject go in all.ToList()) go.destroyed = true;
+			foreach (GameObject go in all.ToList()) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
 			all.Clear(); routines.Clear(); invokes.Clear(); toDestroy.Clear(); scenes.Clear(); levelRequests.Clear();
 			LoadedLevels.Clear(); Exceptions.Clear(); OpenedUrls.Clear(); QuitRequested = false;
 			Time.Reset(); Application.loadedLevel = 0; Application.loadedLevelName = "";
-			Network.ResetHost(); Input.Reset(); Resources.Reset();
+			Network.ResetHost(); Input.Reset(); Resources.Reset(); Application.RegisterLogCallback(null); Physics.HostRaycast = null;
 		}
 
-		public static void RegisterScene(string name, Action build) { RegisterScene(scenes.Count, name, build); }
+		public static void RegisterScene(string name, Action build) { RegisterScene(scenes.FirstOrDefault(s => s.name == name)?.index ?? (scenes.Count == 0 ? 0 : scenes.Max(s => s.index) + 1), name, build); }
 		public static void RegisterScene(int index, string name, Action build)
 		{
 			scenes.RemoveAll(s => s.index == index || s.name == name);
@@ -88,7 +88,7 @@ namespace UnityEngine
 			{
 				if (inv.owner.destroyed) { invokes.Remove(inv); continue; }
 				if (inv.rate < 0f) invokes.Remove(inv); else inv.time += Math.Max(inv.rate, 0.0001f);
-				Call(inv.owner, inv.name, null, true);
+				if (!Call(inv.owner, inv.name, null, true)) Debug.LogError("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.name + " couldn't be called.");
 			}
 			foreach (Coroutine co in routines.ToList())
 				if (Ready(co, false)) Advance(co);
@@ -134,6 +134,7 @@ namespace UnityEngine
 				bool moved;
 				try { moved = top.MoveNext(); }
 				catch (Exception e) { Log(e); co.stack.Clear(); break; }
+				if (co.done) return; // the routine stopped itself (StopAllCoroutines inside it)
 				if (!moved) { co.stack.Pop(); continue; }
 				object cur = top.Current;
 				if (cur is IEnumerator nested) { co.stack.Push(nested); continue; }
@@ -383,6 +384,12 @@ namespace UnityEngine
 			if (depth > 4 || obj.GetType().Assembly == engine) return;
 			foreach (FieldInfo f in Fields(obj.GetType(), typeof(Component)))
 			{
+				// Nor are the elements of an array of a [Serializable] class (made even without a default constructor).
+				Array a = f.GetValue(obj) as Array;
+				Type et = a != null && a.Rank == 1 ? a.GetType().GetElementType() : null;
+				if (et != null && et.IsClass && et.IsSerializable && et != typeof(string) && !typeof(Object).IsAssignableFrom(et) && !typeof(Delegate).IsAssignableFrom(et))
+					for (int i = 0; i < a.Length; i++)
+						if (a.GetValue(i) == null) { object e = et.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(et) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(et); FillSerialized(e, depth + 1); a.SetValue(e, i); }
 				if (f.GetValue(obj) != null || f.DeclaringType.Assembly == engine) continue;
 				Type t = f.FieldType;
 				if (t == typeof(string)) f.SetValue(obj, "");

@@ -45,10 +45,13 @@ namespace UnityEngine
 
 	public static class Handheld
 	{
+		// Host API (stand-in only): the last movie played.
+		public static string LastMovie { get; set; }
 		// No video output: the movie is reported and counts as played to its end.
 		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
 		{
 			Console.WriteLine("Handheld.PlayFullScreenMovie: " + path);
+			LastMovie = path;
 			return true;
 		}
 	}

@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine (UnityEngine): physics without simulation; bodies and colliders keep their values, casts hit nothing.
+// Stand-in for Unity's engine (UnityEngine): physics without simulation; bodies and colliders keep their values, casts hit what the host's raycast says.
 using System;
 
 namespace UnityEngine
@@ -7,24 +7,26 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
 
-        // No collision world exists, so every cast misses.
+        /// <summary>Host API (stand-in only): the collider a ray (origin, direction, max distance) hits, as physics would find it; unset, casts miss.</summary>
+        public static Func<Vector3, Vector3, float, Collider> HostRaycast;
+
+        // No collision world exists, so every cast misses unless the host says what it hits.
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo,
             float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
-            hitInfo = default;
-            return false;
+            Collider c = HostRaycast?.Invoke(origin, direction, maxDistance);
+            hitInfo = c == null ? default : new RaycastHit { collider = c, point = c.transform.position, distance = Vector3.Distance(origin, c.transform.position) };
+            return c != null;
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo,
             float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
             => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
 
+        // The sphere is taken along its centre line: the host's raycast says what it meets.
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo,
             float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            hitInfo = default;
-            return false;
-        }
+            => Raycast(origin, direction, out hitInfo, maxDistance, layerMask);
     }
 
     public struct RaycastHit
@@ -86,11 +88,15 @@ namespace UnityEngine
 
     public class CharacterController : Collider
     {
-        // Nothing to collide with: the move is made in full and touches nothing.
+        // Nothing to collide with but the ground the host's raycast finds straight below: a move down stops on it.
         public CollisionFlags Move(Vector3 motion)
         {
-            transform.position += motion;
-            return CollisionFlags.None;
+            Vector3 to = transform.position + motion;
+            RaycastHit hit = default;
+            bool landed = motion.y < 0f && Physics.Raycast(transform.position, Vector3.down, out hit, -motion.y) && hit.point.y > to.y;
+            if (landed) to.y = hit.point.y;
+            transform.position = to;
+            return landed ? CollisionFlags.Below : CollisionFlags.None;
         }
     }
 

@@ -132,6 +132,7 @@ namespace UnityEngine
 				var o = (Object)Activator.CreateInstance(t, true);
 				o.name = name;
 				if (fields.ValueKind == JsonValueKind.Object) SetFields(o, fields, pending);
+				Player.FillSerialized(o, 0);
 				return o;
 			}
 			GameObject go = Player.Prefab(() => Build(root, name, null, pending));
@@ -250,6 +251,7 @@ namespace UnityEngine
 				? Activator.CreateInstance(type, true)
 				: System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 			SetFields(o, v, pending);
+			Player.FillSerialized(o, 0);   // as Unity's serializer: fields the data leaves out are "" / empty, never null
 			return o;
 		}
 	}

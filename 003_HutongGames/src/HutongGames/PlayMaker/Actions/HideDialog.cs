@@ -8,13 +8,10 @@ namespace HutongGames.PlayMaker.Actions
     ]
     public class HideDialog : FsmStateAction
     {
-        /// <summary>
-        /// These fields are not public, so they cannot be set from the editor.
-        /// </summary>
-        FsmOwnerDefault gameObject;
+        public FsmOwnerDefault gameObject;
 
-        FsmInt dialogSystemId;
-        FsmString dialogName;
+        public FsmInt dialogSystemId;
+        public FsmString dialogName;
 
         public override void Reset()
         {

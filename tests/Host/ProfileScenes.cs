@@ -1,0 +1,119 @@
+using System;
+using UnityEngine;
+
+// The host's part for the profile screens: the persistent manager (Manager + ProfileManager with its loading overlay),
+// the GUI root (GuiManager's notice label), the profile list (ProfileGui, three ProfileButtons, the ProfileInfo panel),
+// the account buttons, and the additive message scenes the game's popups load ("ok_cancel_message", "messageTowButtons",
+// "log_in_menu"). Names and children are the ones the scripts look up.
+public static class ProfileScenes
+{
+	public const string Menu = "profile_menu";
+
+	/// <summary>Registers the profile menu, the login menu (the account forms) and the popup scenes.</summary>
+	public static void Register()
+	{
+		Player.RegisterScene(Menu, () => { ManagerObject(); ProfileList(); });
+		Player.RegisterScene("log_in_menu", AccountButtons);
+		Player.RegisterScene("ok_cancel_message", () =>
+		{
+			var root = new GameObject("ok_cancel_message");
+			Child(root, "message", typeof(UILabelDynamic)).AddComponent<ok_cancel_message_element>().type = ok_cancel_message_element.ElementType.Message;
+			Child(root, "ok").AddComponent<ok_cancel_message_element>().type = ok_cancel_message_element.ElementType.OkButton;
+			Child(root, "cancel").AddComponent<ok_cancel_message_element>().type = ok_cancel_message_element.ElementType.CancelButton;
+		});
+		Player.RegisterScene("messageTowButtons", () =>
+		{
+			var root = new GameObject("messageTowButtons");
+			Child(root, "message", typeof(UILabelDynamic)).AddComponent<message_button_element>().type = message_button_element.ElementType.Message;
+			Child(root, "button1", typeof(UILabelDynamic)).AddComponent<message_button_element>().type = message_button_element.ElementType.Button1;
+			Child(root, "button2", typeof(UILabelDynamic)).AddComponent<message_button_element>().type = message_button_element.ElementType.Button2;
+			Child(root, "extra", typeof(UILabelDynamic)).AddComponent<message_button_element>().type = message_button_element.ElementType.Extra;
+		});
+	}
+
+	/// <summary>The persistent manager object, as the "manager" prefab: Manager, ProfileManager, music, the loading overlay, the GUI root.</summary>
+	static void ManagerObject()
+	{
+		var manager = new GameObject("manager", typeof(AudioSource), typeof(AudioListener), typeof(MusicManager));
+		GameObject panel = Child(Child(Child(Child(manager, "Loading"), "Camera1", typeof(Camera)), "Anchor"), "Panel");
+		Child(panel, "loadingProgress");
+		Child(panel, "syncingProgress");
+		Child(panel, "loadingLabel", typeof(UILabelDynamic));
+		Child(panel, "syncingLabel", typeof(UILabelDynamic));
+		manager.AddComponent<Manager>().Release = true;
+		manager.AddComponent<ProfileManager>();
+
+		// The GUI root, kept with the manager: GuiManager's notice label three levels under a camera.
+		GameObject gui = Child(manager, "GUI");
+		GameObject message = Child(Child(Child(Child(gui, "Camera", typeof(Camera)), "Anchor"), "Panel"), "message", typeof(UILabelDynamic));
+		gui.AddComponent<GuiManager>().message = message.GetComponent<UILabelDynamic>();
+	}
+
+	/// <summary>ProfileGui over three slot buttons (Profile1..3) and the ProfileInfo panel it opens.</summary>
+	static void ProfileList()
+	{
+		var info = new GameObject("ProfileInfo");
+		GameObject content = Child(info, "content");
+		ProfileInfo pi = info.AddComponent<ProfileInfo>();
+		pi.moneyLabel = Child(content, "money", typeof(UILabelDynamic)).GetComponent<UILabelDynamic>();
+		pi.xpLabel = Child(content, "stars", typeof(UILabelDynamic)).GetComponent<UILabelDynamic>();
+		pi.loginState = Child(content, "loginState", typeof(UILabelDynamic)).GetComponent<UILabelDynamic>();
+		pi.input = Child(content, "login");
+		GameObject name = Child(content, "name", typeof(UIInputDynamic));
+		pi.profileName = name.AddComponent<SetUsername>();
+		pi.profileName.key = "playerName";
+		Child(content, "load").AddComponent<UIButtonMessage>().functionName = "Load";
+		Child(content, "delete").AddComponent<UIButtonMessage>().functionName = "ShowDeleteMessage";
+		GameObject sync = Child(content, "syncButton");
+		sync.AddComponent<SyncProfileButton>().error = Child(sync, "error", typeof(UILabelDynamic)).GetComponent<UILabelDynamic>();
+
+		var list = new GameObject("ProfileGui");
+		list.AddComponent<ProfileGui>().messageGui = info;
+		for (int i = 1; i <= 3; i++)
+		{
+			GameObject b = Child(list, "profile" + i);
+			Child(b, "icon", typeof(UITextureDynamic));
+			Child(b, "icon_d", typeof(UITextureDynamic));
+			Child(b, "label", typeof(UILabelDynamic));
+			Child(b, "labelLastPlayed", typeof(UILabelDynamic));
+			Child(b, "labeldate", typeof(UILabelDynamic));
+			b.AddComponent<ProfileButton>().key = "Profile" + i;
+		}
+		foreach (UIButtonMessage m in info.GetComponentsInChildren<UIButtonMessage>(true)) m.target = list;
+	}
+
+	/// <summary>The login, register and forgot-password forms' buttons with their input labels.</summary>
+	static void AccountButtons()
+	{
+		var login = new GameObject("LogInButton");
+		LogInButton lb = login.AddComponent<LogInButton>();
+		lb.name = Label(login, "name"); lb.password = Label(login, "password"); lb.error = Label(login, "error");
+		var register = new GameObject("RegisterButton");
+		RegisterButton rb = register.AddComponent<RegisterButton>();
+		rb.name = Label(register, "name"); rb.password = Label(register, "password"); rb.email = Label(register, "email"); rb.error = Label(register, "error");
+		var forgot = new GameObject("RequestPasswordButton");
+		forgot.AddComponent<RequestPasswordButton>().email = Label(forgot, "email");
+	}
+
+	/// <summary>The text GuiManager's notice shows.</summary>
+	public static string Notice { get { return UnityEngine.Object.FindObjectOfType<GuiManager>().message.TextKey; } }
+
+	static UILabelDynamic Label(GameObject parent, string name) { return Child(parent, name, typeof(UILabelDynamic)).GetComponent<UILabelDynamic>(); }
+
+	static GameObject Child(GameObject parent, string name, params Type[] components)
+	{
+		var go = new GameObject(name, components);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
+	/// <summary>Presses the first button of the popup scene that is up (ok / button1 = index 0, cancel / button2 = index 1), as a player would.</summary>
+	public static void PressPopup(int button)
+	{
+		foreach (var e in UnityEngine.Object.FindObjectsOfType<message_button_element>())
+			if ((int)e.type == button + 1) { e.SendMessage("OnPress", true); return; }
+		foreach (var e in UnityEngine.Object.FindObjectsOfType<ok_cancel_message_element>())
+			if ((int)e.type == button + 1) { e.SendMessage("OnPress", true); return; }
+		throw new InvalidOperationException("no popup is up");
+	}
+}

@@ -1,0 +1,90 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+
+// The host's part for scores, leaderboards, shout, analytics and sharing: the game's web server stand-in with its
+// addresses in the current profile's prefs (as the config data would write them), and the objects the scripts look up.
+public static class SocialScenes
+{
+	public static GameServer Server()
+	{
+		var server = new GameServer();
+		string url = server.Start();
+		PlayerPrefsWrapper.SetString("ServerUrl", url);
+		PlayerPrefsWrapper.SetString("MoreGamesUrl", url);
+		PlayerPrefsWrapper.SetString("LeaderboardUrl", "/leaderboard");
+		PlayerPrefsWrapper.SetString("ApplicationKey", "Racing");
+		// Prefs is a process-wide singleton over persistentDataPath/prefs.db: a new test is a new process.
+		typeof(Prefs).GetField("prefs", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		return server;
+	}
+
+	/// <summary>Manager (with the ProfileManager beside it) and GuiManager (with its message label), as the menu scenes hold them.</summary>
+	public static GuiManager Gui()
+	{
+		GuiManager gui = null;
+		Player.Build(() =>
+		{
+			var manager = new GameObject("manager");
+			GameObject panel = Child(manager, "Loading/Camera1/Anchor/Panel");
+			panel.transform.parent.parent.gameObject.AddComponent<Camera>();
+			foreach (string child in new[] { "loadingProgress", "syncingProgress" }) Child(panel, child);
+			foreach (string child in new[] { "loadingLabel", "syncingLabel" }) Child(panel, child, typeof(UILabelDynamic));
+			manager.AddComponent<Manager>().Release = true;
+			manager.AddComponent<ProfileManager>();
+			GameObject message = Child(new GameObject("GUI"), "Camera/Anchor/Panel/message", typeof(UILabelDynamic));
+			message.transform.parent.parent.parent.gameObject.AddComponent<Camera>();
+			gui = message.transform.root.gameObject.AddComponent<GuiManager>();
+			gui.message = message.GetComponent<UILabelDynamic>();
+		});
+		return gui;
+	}
+
+	/// <summary>An object with the component T; setup makes its children and sets its inspector fields before Awake.</summary>
+	public static T Object<T>(string name, Action<T> setup = null) where T : Component
+	{
+		T made = null;
+		Player.Build(() =>
+		{
+			made = new GameObject(name).AddComponent<T>();
+			setup?.Invoke(made);
+		});
+		return made;
+	}
+
+	public static GameObject Child(GameObject parent, string path, params Type[] components)
+	{
+		GameObject at = parent;
+		foreach (string name in path.Split('/'))
+		{
+			Transform t = at.transform.Find(name);
+			if (t == null) { t = new GameObject(name).transform; t.parent = at.transform; }
+			at = t.gameObject;
+		}
+		foreach (Type c in components) at.AddComponent(c);
+		return at;
+	}
+
+	/// <summary>The profile leaderboard: a rows table (UITable) beside its "View Camera".</summary>
+	public static LeaderboardManager ProfileLeaderboard()
+	{
+		return Object<LeaderboardManager>("Leaderboard", lb =>
+		{
+			Child(lb.gameObject, "Panel/View Camera", typeof(Camera), typeof(UIDraggableCamera));
+			lb.dataRowParent = Child(lb.gameObject, "Panel/Table", typeof(UITable));
+		});
+	}
+
+	/// <summary>The leaderboard panel: the players' table at the path the script reads, six column anchors, the level and time selectors.</summary>
+	public static telvabex_leaderBoard LeaderBoardPanel()
+	{
+		return Object<telvabex_leaderBoard>("LeaderBoard", lb =>
+		{
+			Child(lb.gameObject, "Camera/Anchor/Panel/window/playersView/Anchor/players");
+			lb.colomns = new Transform[6];
+			for (int i = 0; i < 6; i++) lb.colomns[i] = Child(lb.gameObject, "column" + i).transform;
+			lb.levels = Child(lb.gameObject, "levels");
+			lb.times = Child(lb.gameObject, "times");
+		});
+	}
+}

@@ -66,8 +66,8 @@ public class ButtonMultiplayerEnd : MonoBehaviour
 	
 	private void OnDisconnectedFromServer(NetworkDisconnection info)
 	{
-		// An intentional leave must not also pop a menu.
-		if(isPressedByUser)
+		// An intentional leave must not also pop a menu, nor one begun on the menu before (the lobby is then ending).
+		if(isPressedByUser || (lobby && lobby.state == "EndState"))
 			return;
 		
 		if(Manager.Instance != null && !Manager.Instance.Release)

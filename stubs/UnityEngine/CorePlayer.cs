@@ -37,7 +37,7 @@ namespace UnityEngine
 			foreach (GameObject go in all.ToList()) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
 			all.Clear(); routines.Clear(); invokes.Clear(); toDestroy.Clear(); scenes.Clear(); levelRequests.Clear();
 			LoadedLevels.Clear(); Exceptions.Clear(); OpenedUrls.Clear(); QuitRequested = false;
-			Time.Reset(); Application.loadedLevel = 0; Application.loadedLevelName = "";
+			Time.Reset(); Application.loadedLevel = 0; Application.loadedLevelName = ""; Application.platform = RuntimePlatform.WindowsPlayer;
 			Network.ResetHost(); Input.Reset(); Resources.Reset(); Application.RegisterLogCallback(null); Physics.HostRaycast = null;
 		}
 

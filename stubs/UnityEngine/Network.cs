@@ -237,6 +237,16 @@ namespace UnityEngine
 			return copy;
 		}
 
+		// Host API: another peer's Network.Instantiate arrives here: a copy owned by that peer, sent OnNetworkInstantiate.
+		public static GameObject HostInstantiate(GameObject prefab, Vector3 position, Quaternion rotation, NetworkPlayer owner)
+		{
+			if (peer != Peer.Server && peer != Peer.Client) throw new InvalidOperationException("This peer is not connected.");
+			var go = (GameObject)Object.Instantiate(prefab, position, rotation);
+			foreach (NetworkView v in go.GetComponentsInChildren<NetworkView>(true)) v.Assign(new NetworkViewID { id = ++nextViewID, owner = owner });
+			go.SendMessage("OnNetworkInstantiate", new NetworkMessageInfo(owner, time, go.GetComponent<NetworkView>()), SendMessageOptions.DontRequireReceiver);
+			return go;
+		}
+
 		public static void Destroy(GameObject go)
 		{
 			if (go == null) return;

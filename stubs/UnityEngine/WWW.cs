@@ -64,9 +64,12 @@ namespace UnityEngine
 		AssetBundle bundle;
 
 		public string url { get; private set; }
-		public bool isDone { get { return done; } }
-		public string error { get { return done ? failure : null; } }
-		public byte[] bytes { get { return done ? result ?? new byte[0] : new byte[0]; } }
+		readonly int startFrame = Time.frameCount;
+		readonly System.Diagnostics.Stopwatch age = System.Diagnostics.Stopwatch.StartNew();
+		// As in Unity, a request is never done in the frame it was made in (a loop that waits inside that frame still ends).
+		public bool isDone { get { return done && (Time.frameCount > startFrame || age.ElapsedMilliseconds > 100); } }
+		public string error { get { return isDone ? failure : null; } }
+		public byte[] bytes { get { return isDone ? result ?? new byte[0] : new byte[0]; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF'); } }
 
 		public WWW(string url) : this(url, null, null) { }

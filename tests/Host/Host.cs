@@ -12,11 +12,22 @@ public abstract class HostTest : IDisposable
 
 	protected HostTest()
 	{
-		Player.Reset();
 		dataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dataPath);
 		Application.persistentDataPath = dataPath;
+		Restart();
+	}
+
+	/// <summary>A new process on the same data folder: the engine and PlayerPrefs start again from disk, and so do the
+	/// game's statics (English, no cached prefs keys, no config read, an empty command).</summary>
+	protected static void Restart()
+	{
+		Player.Reset();
 		PlayerPrefs.Reload();
+		Language.SwitchLanguage(LanguageCode.EN);
+		foreach (string profile in new System.Collections.Generic.List<string>(PlayerPrefsWrapper.allTypedKeyes.Keys)) PlayerPrefsWrapper.allTypedKeyes[profile] = null;
+		ConfigManager.config = null;
+		Command.Empty = new Command();
 	}
 
 	/// <summary>Loads a registered scene as Unity would and runs its first frames (Awake, Start).</summary>

@@ -153,4 +153,73 @@ public static class MultiplayerScenes
 	{
 		Network.HostDeliverRPC(Lobby.networkView, rpc, sender, args);
 	}
+
+	// The cones track of a multiplayer time trial (J12b): MAIN (CarMain, RelayGUIInput with the controls of RaceScenes, its
+	// NetworkView, InitializeMultiplayerTimeTrialMode beside MultiplayerMode and a disabled CheckpointMode as on the race
+	// tracks' MAIN), "cars", spawn
+	// points, the cameras ("MainCamera" looking at the car, "Main Camera" following the cone, an orbit camera), the fly-by
+	// FSM, the HUD labels and buttons, the cone prefab "ConeMulti" and each mode's rank panel (Panel/rank, name, count).
+	public static void RegisterCones(string track)
+	{
+		Player.RegisterScene(track, () =>
+		{
+			var main = Make("MAIN", null, typeof(CarMain), typeof(NetworkView));
+			var relay = main.AddComponent<RelayGUIInput>();
+			RaceScenes.Controls(relay);
+			relay.mainCamera.AddComponent<LookAtTheTarget>().enabled = false;
+			var tt = main.AddComponent<InitializeMultiplayerTimeTrialMode>();
+			var mm = main.AddComponent<MultiplayerMode>();
+			main.AddComponent<CheckpointMode>().enabled = false;   // the cars' CheckPointChecker reads its time
+			Make("cars");
+			var spawn = Make("spawn");
+			for (int i = 0; i < 4; i++) Make("spawn" + i, spawn.transform).transform.position = new Vector3(10 * i, 0, 0);
+			tt.spawnPosition = mm.spawnPosition = spawn.transform;
+			tt.camLookAt = Make("Main Camera", null, typeof(Camera), typeof(CamSmoothLookAtFromPos)).GetComponent<CamSmoothLookAtFromPos>();
+			Make("orbit", null, typeof(CamMouseOrbit));
+			tt.smLookAt = relay.mainCamera.GetComponent<LookAtTheTarget>();
+			tt.targetFSMObject = mm.targetFSMObject = Make("StartCameraPath");
+			tt.targetFSMObject.AddComponent<PlayMakerFSM>().FsmName = "CameraFlyBy";
+			tt.laserLookAtTarget = new LookAtTarget[0];
+			tt.conePrefab = new[] { Player.Prefab(() => Make("ConeMulti", null, typeof(BoxCollider), typeof(NetworkView), typeof(pickableObject))) };
+			tt.coneSpawnPoint = Make("coneSpawn").transform;
+			tt.coneSpawnRadius = 20f;
+			foreach (string l in new[] { "timeLeft", "count", "highScore", "gameOver", "totalTime", "difficulty" }) Make(l, null, typeof(UILabel));
+			UILabel L(string n) { return GameObject.Find(n).GetComponent<UILabel>(); }
+			tt.timeLeftLabel = L("timeLeft"); tt.countLabel = L("count"); tt.highScoreLabel = L("highScore");
+			tt.gameOverLabel = mm.gameOverLabel = L("gameOver"); tt.totalTimeLabel = mm.totalTimeLabel = L("totalTime"); tt.difficultyLabel = L("difficulty");
+			tt.gameOverWindow = Make("gameOverWindow");
+			tt.continueButton = Make("continueButton", null, typeof(UIImageButton)).GetComponent<UIImageButton>();
+			tt.startMultButton = mm.startMultButton = Make("startMultButton", null, typeof(UIImageButton)).GetComponent<UIImageButton>();
+			tt.restartButton = mm.restartButton = Make("restartButton", null, typeof(UIImageButton)).GetComponent<UIImageButton>();
+			tt.rankObject = RankPanel("rank");
+			mm.rankObject = RankPanel("rankMulti");
+		});
+	}
+
+	static UIAnchor RankPanel(string name)
+	{
+		var anchor = Make(name, null, typeof(UIAnchor));
+		var panel = Make("Panel", anchor.transform);
+		foreach (string l in new[] { "rank", "name", "count" }) Make(l, panel.transform, typeof(UILabel));
+		anchor.SetActive(false);
+		return anchor.GetComponent<UIAnchor>();
+	}
+
+	/// <summary>The rows of a rank panel: rank, name and count labels' text.</summary>
+	public static string[] Ranking(UIAnchor panel)
+	{
+		return new[] { "rank", "name", "count" }.Select(l => panel.transform.Find("Panel/" + l).GetComponent<UILabel>().text).ToArray();
+	}
+
+	/// <summary>Another peer's car: its Network.Instantiate of the car prefab, then the buffered RPCs its NetworkRigidbody sends.</summary>
+	public static GameObject RemoteCar(NetworkPlayer owner, string name, Vector3 at, string car = "car1")
+	{
+		GameObject go = Network.HostInstantiate((GameObject)Resources.Load(car), at, Quaternion.identity, owner);
+		NetworkView view = go.GetComponent<NetworkView>();
+		Network.HostDeliverRPC(view, "receiveInit", owner);
+		Network.HostDeliverRPC(view, "receiveOwner", owner, owner);
+		Network.HostDeliverRPC(view, "receiveName", owner, name);
+		Network.HostDeliverRPC(view, "receiveBoardInfo", owner, car, name, "");
+		return go;
+	}
 }

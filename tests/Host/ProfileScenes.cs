@@ -1,10 +1,10 @@
 using System;
 using UnityEngine;
 
-// The host's part for the profile screens: the persistent manager (Manager + ProfileManager with its loading overlay),
-// the GUI root (GuiManager's notice label), the profile list (ProfileGui, three ProfileButtons, the ProfileInfo panel),
-// the account buttons, and the additive message scenes the game's popups load ("ok_cancel_message", "messageTowButtons",
-// "log_in_menu"). Names and children are the ones the scripts look up.
+// The host's part for the profile screens: the profile menu (the persistent "manager" from Resources with ProfileManager
+// and the GUI root; ProfileGui over three ProfileButtons and the ProfileInfo panel with its load, delete and sync
+// buttons), the login menu (the log in, register and forgot-password buttons) and MenuScenes' popup scenes. Names and
+// children are the ones the scripts look up.
 public static class ProfileScenes
 {
 	public const string Menu = "profile_menu";
@@ -14,39 +14,16 @@ public static class ProfileScenes
 	{
 		Player.RegisterScene(Menu, () => { ManagerObject(); ProfileList(); });
 		Player.RegisterScene("log_in_menu", AccountButtons);
-		Player.RegisterScene("ok_cancel_message", () =>
-		{
-			var root = new GameObject("ok_cancel_message");
-			Child(root, "message", typeof(UILabelDynamic)).AddComponent<ok_cancel_message_element>().type = ok_cancel_message_element.ElementType.Message;
-			Child(root, "ok").AddComponent<ok_cancel_message_element>().type = ok_cancel_message_element.ElementType.OkButton;
-			Child(root, "cancel").AddComponent<ok_cancel_message_element>().type = ok_cancel_message_element.ElementType.CancelButton;
-		});
-		Player.RegisterScene("messageTowButtons", () =>
-		{
-			var root = new GameObject("messageTowButtons");
-			Child(root, "message", typeof(UILabelDynamic)).AddComponent<message_button_element>().type = message_button_element.ElementType.Message;
-			Child(root, "button1", typeof(UILabelDynamic)).AddComponent<message_button_element>().type = message_button_element.ElementType.Button1;
-			Child(root, "button2", typeof(UILabelDynamic)).AddComponent<message_button_element>().type = message_button_element.ElementType.Button2;
-			Child(root, "extra", typeof(UILabelDynamic)).AddComponent<message_button_element>().type = message_button_element.ElementType.Extra;
-		});
+		MenuScenes.Popups();
 	}
 
-	/// <summary>The persistent manager object, as the "manager" prefab: Manager, ProfileManager, music, the loading overlay, the GUI root.</summary>
+	/// <summary>The persistent manager (the "manager" prefab: Manager, music, loading overlay) with ProfileManager on it, as its OnSyncSucceed expects.</summary>
 	static void ManagerObject()
 	{
-		var manager = new GameObject("manager", typeof(AudioSource), typeof(AudioListener), typeof(MusicManager));
-		GameObject panel = Child(Child(Child(Child(manager, "Loading"), "Camera1", typeof(Camera)), "Anchor"), "Panel");
-		Child(panel, "loadingProgress");
-		Child(panel, "syncingProgress");
-		Child(panel, "loadingLabel", typeof(UILabelDynamic));
-		Child(panel, "syncingLabel", typeof(UILabelDynamic));
-		manager.AddComponent<Manager>().Release = true;
+		var manager = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("manager"));
 		manager.AddComponent<ProfileManager>();
-
-		// The GUI root, kept with the manager: GuiManager's notice label three levels under a camera.
-		GameObject gui = Child(manager, "GUI");
-		GameObject message = Child(Child(Child(Child(gui, "Camera", typeof(Camera)), "Anchor"), "Panel"), "message", typeof(UILabelDynamic));
-		gui.AddComponent<GuiManager>().message = message.GetComponent<UILabelDynamic>();
+		// The GUI root, kept with the manager so ProfileManager's GuiManager outlives the login menu's load.
+		MenuScenes.Gui().transform.parent = manager.transform;
 	}
 
 	/// <summary>ProfileGui over three slot buttons (Profile1..3) and the ProfileInfo panel it opens.</summary>

@@ -123,6 +123,8 @@ public static class RaceScenes
 		hud.racingSystem = rs;
 		hud.shakingObjects = new GameObject[0];
 		hud.speedoMaxSpeed = 300;
+		hud.speedoMaxAngle = 270;
+		hud.speedoNeedle = Child("needle", hudGo.transform);
 		new GameObject("UI Root (3D)").transform.parent = hudGo.transform;
 		var results = hudGo.AddComponent<LoadMenuCommand>();
 		results.menuScene = Results;

@@ -22,7 +22,6 @@ public class DialogTests : HostTest
 		});
 	}
 
-	public override void Dispose() { Language.SwitchLanguage(LanguageCode.EN); base.Dispose(); }
 
 	DialogSystemComponent AddTemplate(string name)
 	{

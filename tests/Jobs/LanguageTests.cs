@@ -9,6 +9,8 @@ public class LanguageTests : HostTest
 {
 	const string OptionsAr = "الخيارات";
 
+	// The language is process-wide: later tests start in English, as a fresh game does.
+
 	static GameObject Item(GameObject items, string name, LanguageCode code, float x)
 	{
 		GameObject item = Child(items, name);

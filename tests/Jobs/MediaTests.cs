@@ -72,25 +72,22 @@ public class MediaTests : HostTest
 		Assert.Equal(new[] { "PlayTheMovie" }, fsm.Fsm.EventLog);
 		Assert.Equal("intro.mp4", fsm.FsmVariables.GetFsmString("videoFile").Value);
 
-		try
-		{
-			Application.platform = RuntimePlatform.Android;
-			Player.Reset();
-			scene();
-			Player.Step();
-			Assert.Equal("intro.mp4", Handheld.LastMovie);
-			Assert.Equal(1, fsm.GetComponent<PressProbe>().presses);
+		Player.Reset();
+		Application.platform = RuntimePlatform.Android;
+		scene();
+		Player.Step();
+		Assert.Equal("intro.mp4", Handheld.LastMovie);
+		Assert.Equal(1, fsm.GetComponent<PressProbe>().presses);
 
-			// Harmless mistake: no high quality file named on a phone plays nothing and moves nothing on.
-			Player.Reset();
-			Handheld.LastMovie = null;
-			scene();
-			intro.fileName_high = "";
-			Player.RunSeconds(2f);
-			Assert.Null(Handheld.LastMovie);
-			Assert.Equal(0, fsm.GetComponent<PressProbe>().presses);
-		}
-		finally { Application.platform = RuntimePlatform.WindowsPlayer; }
+		// Harmless mistake: no high quality file named on a phone plays nothing and moves nothing on.
+		Player.Reset();
+		Application.platform = RuntimePlatform.Android;
+		Handheld.LastMovie = null;
+		scene();
+		intro.fileName_high = "";
+		Player.RunSeconds(2f);
+		Assert.Null(Handheld.LastMovie);
+		Assert.Equal(0, fsm.GetComponent<PressProbe>().presses);
 		Assert.Empty(Player.Exceptions);
 	}
 

@@ -14,7 +14,7 @@ public class MultiplayerTests : HostTest
 	static string Text(string path) { return GameObject.Find("panel/hosts/" + path).GetComponent<UILabelDynamic>().TextKey; }
 
 	// The main menu, its lobby having read network_pref.txt, then multiplayer and join pressed: the hosts menu.
-	static NetworkLobby OpenHosts()
+	internal static NetworkLobby OpenHosts()
 	{
 		PlayerPrefsWrapper.SetString("playerName", "Ali");
 		MultiplayerScenes.Register();
@@ -60,7 +60,7 @@ public class MultiplayerTests : HostTest
 	}
 
 	// Create pressed on the hosts menu (the master server answers), the host's choices, then create: a registered server.
-	static NetworkLobby CreateHost()
+	internal static NetworkLobby CreateHost()
 	{
 		PlayerPrefsWrapper.SetString("serverName", "Ali's race");
 		PlayerPrefsWrapper.SetString("selected_track", "Desert");

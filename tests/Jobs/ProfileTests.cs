@@ -10,13 +10,10 @@ public class ProfileTests : HostTest
 {
 	readonly GameServer server = new GameServer();
 	readonly string url;
-	readonly System.Collections.Generic.List<string> log = new System.Collections.Generic.List<string>();
 
 	public ProfileTests()
 	{
 		url = server.Start();
-		FreshStatics();
-		Application.RegisterLogCallback((c, st, t) => { if (t != LogType.Log) log.Add(c); });
 		ProfileScenes.Register();
 		PointAtServer();
 	}
@@ -37,30 +34,17 @@ public class ProfileTests : HostTest
 	// Loads the menu and lets its start (the version check and the start-up sync) answer.
 	void OpenMenu()
 	{
+		int versions = server.Received.Count(r => r.Path == "/version");
 		Load(ProfileScenes.Menu);
 		Player.RunSeconds(0.2f);
-		bool ok = Player.RunUntil(() => !SDNet.Instance.IsBussy, 3);
-		Assert.True(ok, "sdnet:" + SDNet.Instance.gameObject.activeInHierarchy + SDNet.Instance.gameObject.activeSelf + (SDNet.Instance.gameObject == null) + (SDNet.Instance.transform.parent == null) + " " + SDNet.Instance.gameObject.name + " prmgr:" + (GameObject.Find("PRMGR") != null) + string.Join(",", UnityEngine.Object.FindObjectsOfType<GameObject>().Select(g => g.name + (g.activeInHierarchy ? "" : "(off)"))) + "\n" + string.Join("\n", server.Received.Select(r => r.ToString())) + string.Join("\n", Player.Exceptions) + string.Join("\n", log));
+		Assert.True(Player.RunUntil(() => !SDNet.Instance.IsBussy && server.Received.Count(r => r.Path == "/version") > versions));
 		Player.RunFrames(2);
 	}
 
-	// A new process on the same data folder: the engine, PlayerPrefs and the wrapper's key index start again from disk.
-	void Restart()
-	{
-		Player.Reset();
-		PlayerPrefs.Reload();
-		FreshStatics();
-		ProfileScenes.Register();
-	}
 
-	// What a new process starts without: the wrapper's cached key index, and the progress the menu keeps on Command.Empty.
-	static void FreshStatics()
-	{
-		foreach (string p in PlayerPrefsWrapper.allTypedKeyes.Keys.ToList()) PlayerPrefsWrapper.allTypedKeyes[p] = null;
-		Command.Empty = new Command();
-	}
 
-	static ProfileButton Slot(int i) { return Find<ProfileGui>() == null ? null : UnityEngine.Object.FindObjectsOfType<ProfileButton>().Single(b => b.key == "Profile" + i); }
+
+	static ProfileButton Slot(int i) { return UnityEngine.Object.FindObjectsOfType<ProfileButton>().Single(b => b.key == "Profile" + i); }
 
 	static void Press(string name) { GameObject.Find(name).SendMessage("OnPress", true); }
 	static void Click(string name) { GameObject.Find(name).SendMessage("OnClick"); }
@@ -84,6 +68,7 @@ public class ProfileTests : HostTest
 		Assert.Equal("500", GameObject.Find("money").GetComponent<UILabelDynamic>().TextKey);
 
 		Restart();
+		ProfileScenes.Register();
 		OpenMenu();
 		Assert.Equal("Profile2", PlayerPrefsWrapper.GetCurrentProfile());
 		Assert.Equal(500, PlayerPrefsWrapper.GetInt("Money"));
@@ -133,7 +118,7 @@ public class ProfileTests : HostTest
 		Answered();
 		Assert.Equal("secret", server.Accounts["sam@example.com"].Password);
 		Assert.Equal("Register succeed", ProfileScenes.Notice);
-		Assert.True(ProfileScenes.Menu == Application.loadedLevelName, string.Join(",", Player.LoadedLevels) + string.Join("\n", log) + string.Join("\n", Player.Exceptions));
+		Assert.Equal(ProfileScenes.Menu, Application.loadedLevelName);
 
 		OpenLogin();
 		Type("RequestPasswordButton/email", "sam@example.com");
@@ -168,6 +153,7 @@ public class ProfileTests : HostTest
 		Application.persistentDataPath = System.IO.Path.Combine(dataPath, "device2");
 		System.IO.Directory.CreateDirectory(Application.persistentDataPath);
 		Restart();
+		ProfileScenes.Register();
 		PointAtServer();
 		OpenMenu();
 	}
@@ -220,8 +206,8 @@ public class ProfileTests : HostTest
 		LogIn("ann@example.com", "pw");
 		Assert.Equal(uuid, PRMGR.Instance.GetProfileUUID(0));
 		Sync();
-		Assert.True(Player.RunUntil(() => GameObject.Find("messageTowButtons") != null), string.Join("\n", log) + string.Join("\n", Player.Exceptions));
-		Assert.Contains("server money : 700", GameObject.Find("messageTowButtons/extra").GetComponent<message_button_element>().Text);
+		Assert.True(Player.RunUntil(() => GameObject.Find("messageTowButtons") != null));
+		Assert.Contains("server money : 700", GameObject.Find("messageTowButtons/Extra").GetComponent<message_button_element>().Text);
 		ProfileScenes.PressPopup(1);
 		Answered();
 
@@ -237,9 +223,33 @@ public class ProfileTests : HostTest
 		Assert.Equal(900, ServerValue(uuid, "Money"));
 		Application.persistentDataPath = dataPath;
 		Restart();
+		ProfileScenes.Register();
 		OpenMenu();
 		Assert.Equal(900, PlayerPrefsWrapper.GetInt("Money"));
 		Assert.Null(GameObject.Find("messageTowButtons"));
+		Assert.Empty(Player.Exceptions);
+	}
+
+	[Fact]
+	public void SyncWhileLoggedOutAsksForTheLoginAndSyncsTheAccountAfterIt()
+	{
+		server.Accounts["ann@example.com"] = new GameServer.Account { Login = "ann@example.com", Password = "pw" };
+		OpenMenu();
+		string uuid = PRMGR.Instance.GetProfileUUID(0);
+		Sync();
+		Assert.Equal("log_in_menu", Application.loadedLevelName);
+
+		Type("LogInButton/name", "ann@example.com"); Type("LogInButton/password", "pw");
+		Press("LogInButton");
+		Answered();
+		Answered();
+
+		Assert.True(PRMGR.Instance.IsProfileLogged(0));
+		Assert.Equal("ann@example.com", server.Profiles[uuid].Login);
+		Assert.Equal(new[] { "register", "view", "update" }, server.Received.Select(r => r.Path).SkipWhile(p => !p.EndsWith("/register")).Select(p => p.Substring(p.LastIndexOf('/') + 1)));
+		Assert.Equal("ann@example.com", server.Profiles[uuid].Name);
+		Assert.Equal(ProfileScenes.Menu, Application.loadedLevelName);
+		Assert.Equal("sync succeed", Find<SyncProfileButton>().error.TextKey);
 		Assert.Empty(Player.Exceptions);
 	}
 

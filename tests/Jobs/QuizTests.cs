@@ -9,7 +9,6 @@ using Xunit;
 // options (OnSelect from the option buttons), Next moves on, the end shows and saves the counts.
 public class QuizTests : HostTest
 {
-	public override void Dispose() { Language.SwitchLanguage(LanguageCode.EN); base.Dispose(); }
 
 	// Answers the current question with the right option (or a wrong one) as the option button would.
 	static void Answer(QuizManager quiz, bool right)

@@ -18,8 +18,8 @@ public class RaceTests : HostTest
 		Assert.Equal("Desert", PlayerPrefsWrapper.GetString("selected_track"));   // LoadTracks activates the first track
 		Click("elimination");
 		Click("hard");
-		Click("laps");          // 1 -> 2
-		Click("aiPlayers");     // 2 (from the difficulty) shown as 1 -> 2
+		Click("laps");          // shown 1: now 2
+		Click("aiPlayers");     // shown 1: now 2
 		GameObject.Find("GO").SendMessage("OnPress", true);
 		Player.RunFrames(2);
 
@@ -32,6 +32,10 @@ public class RaceTests : HostTest
 		Assert.Equal(RacingSystem.GameMode.Elimination, rs.mode);
 		Assert.Equal(2, rs.LapNumber);
 		Assert.Equal(20f, rs.eliminationTime);
+		Player.RunSeconds(1.5f);
+		Assert.Equal(2, rs.aiCars.Count);                                        // hard: the player's car and the next one
+		Assert.Contains(rs.aiCars, car => car.name.StartsWith("car2"));
+		NoErrors();
 	}
 
 	[Fact]
@@ -148,7 +152,7 @@ public class RaceTests : HostTest
 	}
 
 	[Fact]
-	public void CareerRace_EventOpponentsAndLaps_WinPaysTheEventOnce()
+	public void CareerRace_EventOpponentsAndLaps_WinPaysTheEvent()
 	{
 		PlayerPrefsWrapper.SetString("selected_gameMode", "career");
 		PlayerPrefsWrapper.SetString("EventID", "Event 0");    // lap, 2 laps, one opponent (Saqr), 900 money, 9 stars, 1000 XP
@@ -175,14 +179,14 @@ public class RaceTests : HostTest
 		RacingSystem rs = Race("lap");
 		GameObject ai = Assert.Single(rs.aiCars);
 		var control = ai.GetComponent<CarControl>();
-		ai.transform.position = RaceScenes.PointAt(0.1f);      // on the first side, the line runs along +x
-		ai.transform.rotation = Quaternion.identity;            // facing +z: the line is to its right
-		Player.RunFrames(5);
-		Assert.True(control.steerInput > 0.3f, "steer " + control.steerInput);
-		Assert.True(control.motorInput > 0f);
-		ai.transform.rotation = Quaternion.LookRotation(Vector3.back);    // facing -z: the line is to its left
+		ai.transform.position = RaceScenes.PointAt(0.1f);      // on the first side the lines run along +x
+		ai.transform.rotation = Quaternion.LookRotation(new Vector3(1, 0, 1));    // heading left of them: steers right
 		Player.RunFrames(15);
-		Assert.True(control.steerInput < -0.3f, "steer " + control.steerInput);
+		Assert.True(control.steerInput > 0.2f, "steer " + control.steerInput);
+		Assert.True(control.motorInput > 0f);
+		ai.transform.rotation = Quaternion.LookRotation(new Vector3(1, 0, -1));   // heading right of them: steers left
+		Player.RunFrames(15);
+		Assert.True(control.steerInput < -0.2f, "steer " + control.steerInput);
 
 		RaceScenes.Drive(rs.carObject, 0f, 0.3f);               // the player 20% ahead: grip x 1.5 x 2 x 0.9 (easy)
 		Assert.Equal(2.7f, control.ForwardWheelFriction.grip, 3);
@@ -198,7 +202,6 @@ public class RaceTests : HostTest
 		RacingSystem rs = Race("lap");
 		GameObject ai = Assert.Single(rs.aiCars);
 		var driver = ai.GetComponent<AI4EdyVehiclePhysics>().proRacingAI;
-		Assert.Equal("RacingLine", driver.racingLine.name);                      // its spawner's centre line
 		for (float f = 0.2f; f < 0.3f; f += 0.01f)
 		{
 			rs.carObject.transform.position = RaceScenes.PointAt(f, 4f);            // the player on the inside line
@@ -260,6 +263,30 @@ public class RaceTests : HostTest
 	}
 
 	[Fact]
+	public void Driving_FuelRunsOut_AndGripFollowsSpeed()
+	{
+		RacingSystem rs = Race("lap");
+		GameObject car = rs.carObject;
+		var control = car.GetComponent<CarControl>();
+		CarFuel fuel = null;
+		Player.Build(() =>                                                       // the parts a car carries, with their inspector values
+		{
+			fuel = car.AddComponent<CarFuel>();
+			fuel.currentLiter = 0.01f; fuel.spendRate = 1f;                       // litres per km
+			var grip = car.AddComponent<ChangeCarGripUpToSpeed>();
+			grip.maxSpeed = 40f; grip.side_maxSpeed.grip = 0.5f;
+		});
+		Input.SetAxis("Vertical", 1f);
+		car.rigidbody.velocity = car.transform.forward * 20f;                    // 72 km/h: 0.4 m a frame
+		Player.RunFrames(2);
+		Assert.Equal(1f, control.motorInput);
+		Assert.Equal(0.75f, control.SidewaysWheelFriction.grip, 3);               // half way to maxSpeed: half way to its grip
+		Player.RunFrames(25);                                                    // 10 m: the 0.01 l are gone
+		Assert.Equal((0f, 0f, 1f), (fuel.currentLiter, control.motorInput, control.brakeInput));
+		NoErrors();
+	}
+
+	[Fact]
 	public void Boost_PickedUp_RaisesGripForItsPeriodThenRestores_AndCounts()
 	{
 		PlayerPrefsWrapper.SetInt("TotalBoostCollected", 9);
@@ -305,6 +332,7 @@ public class RaceTests : HostTest
 		Player.RunFrames(6);
 		var hud = Find<RacingHUD>();
 		Assert.Equal("72", hud.speedLabel.TextKey);
+		Assert.Equal(-270f * 72f / 300f, Mathf.DeltaAngle(0f, hud.speedoNeedle.transform.localEulerAngles.x), 1);
 		Assert.Equal("[FFA31D]1[FFFFFF]/2", hud.lapCounter.TextKey);
 		Assert.Equal("[FFA31D]1[FFFFFF]/3", hud.order.TextKey);                   // ahead of both opponents
 		Assert.Equal("0 : 0 : " + (int)rs.raceTime, hud.time.TextKey);

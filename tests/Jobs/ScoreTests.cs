@@ -129,8 +129,7 @@ public class ScoreTests : HostTest
 
 		// A later visit: the XP earned since is pushed with the profile's sync.
 		PlayerPrefsWrapper.SetInt("TotalXP", 500);
-		Player.Reset();
-		PlayerPrefs.Reload();
+		Restart();
 		SocialScenes.Gui();
 		board = SocialScenes.ProfileLeaderboard();
 		Assert.True(Player.RunUntil(() => board.dataRowParent.transform.childCount == 7));

@@ -6,6 +6,8 @@ using static MenuScenes;
 // device rating and the config data's defaults.
 public class SettingsTests : HostTest
 {
+	// The loaded config is process-wide: later tests start without it, as a fresh game does before ConfigManager wakes.
+
 	static UIRadioButton Scheme(GameObject screen, string name, ActivateControl hud, string activate)
 	{
 		GameObject button = Child(screen, name);

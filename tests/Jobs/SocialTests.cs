@@ -12,7 +12,7 @@ public class SocialTests : HostTest
 
 	public SocialTests() { server = SocialScenes.Server(); }
 
-	public override void Dispose() { Application.platform = RuntimePlatform.WindowsPlayer; server.Stop(); base.Dispose(); }
+	public override void Dispose() { server.Stop(); base.Dispose(); }
 
 	static ShoutPopup Popup()
 	{
@@ -121,8 +121,7 @@ public class SocialTests : HostTest
 		Assert.Contains("lost the track", PlayerPrefs.GetString("crash_list"));
 
 		// A new process loads the stored list: the entry already sent is not posted again.
-		Player.Reset();
-		PlayerPrefs.Reload();
+		Restart();
 		SocialScenes.Object<CrashReport>("CrashReport");
 		Player.RunSeconds(1f);
 		Assert.Single(server.Logs["crashlogs"]);

@@ -9,7 +9,6 @@ using Xunit;
 // ChatOnClick turning two characters to talk.
 public class StoryTests : HostTest
 {
-	public override void Dispose() { Language.SwitchLanguage(LanguageCode.EN); base.Dispose(); }
 
 	static string Text(string label) { return GameObject.Find(label).GetComponent<UILabel>().text; }
 

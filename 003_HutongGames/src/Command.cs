@@ -171,11 +171,11 @@ public class Command : MonoBehaviour {
     }
 	
 	/// <summary>
-	/// Copies the shared base fields. isEmpty, freezUser and ableToCancel are not copied.
+	/// Copies the shared base fields. isEmpty, freezUser and ableToCancel are not copied, nor trigger,
+	/// so that a clone does not run Do again from its own Start.
 	/// </summary>
 	public void CloneBaseFrom ( Command c ) {
         this.manager = c.manager;
-        this.trigger = c.trigger;
         this.state = c.state;
         this.data = c.data;
         this.progress = c.progress;

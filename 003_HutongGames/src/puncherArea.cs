@@ -113,7 +113,7 @@ public class puncherArea : MonoBehaviour
 		Physics.proRacingAI.commonParameters.respawn.respawnOnStuck = false;
 		Physics.proRacingAI.commonParameters.respawn.respawnOnWrongWay = false;
 		Physics.proRacingAI.commonParameters.respawn.respawnOutOfLimits = false;
-		
+		driveAcademyInterface.addNewFine("tireexplosion", 200, 2);
 	}
 	
 	
@@ -160,8 +160,6 @@ public class puncherArea : MonoBehaviour
 		Physics.proRacingAI.commonParameters.respawn.respawnOnStuck = false;
 		Physics.proRacingAI.commonParameters.respawn.respawnOnWrongWay = false;
 		Physics.proRacingAI.commonParameters.respawn.respawnOutOfLimits = false;
-		// The tyre fine is recorded when the level is torn down, not when the tyre bursts.
-		driveAcademyInterface.addNewFine("tireexplosion", 200, 2);
 		enabled = false;
 	}
 	

@@ -73,7 +73,7 @@ namespace UnityEngine
 			disconnecting = false; queueRunning = true; secure = false; testStarted = -1f; frameStarted = -1;
 			held.Clear(); due.Clear(); HostSent.Clear(); HostBuffered.Clear();
 			maxConnections = 32; sendRate = 15f; natFacilitatorIP = "127.0.0.1"; natFacilitatorPort = 50005;
-			MasterServer.ResetHost();
+			MasterServer.ResetHost(); global::Dns.ResetHost();
 		}
 
 		public static void InitializeSecurity() { secure = true; }

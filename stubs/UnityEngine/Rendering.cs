@@ -12,7 +12,8 @@ namespace UnityEngine
 		Material[] mats = new Material[0];
 		public bool enabled { get; set; } = true;
 
-		// As in Unity, reading material(s) gives this renderer its own copy of a shared material once.
+		// As in Unity, reading material(s) gives this renderer its own copy of a shared material once; a renderer with no
+		// material gets the default one to copy.
 		Material Own(int i)
 		{
 			Material m = mats[i];
@@ -25,7 +26,7 @@ namespace UnityEngine
 		}
 		public Material material
 		{
-			get { return mats.Length == 0 ? null : Own(0); }
+			get { if (mats.Length == 0 || mats[0] == null) sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "Default-Diffuse" }; return Own(0); }
 			set { sharedMaterial = value; if (value != null) value.owner = this; }
 		}
 		public Material sharedMaterial
@@ -211,19 +212,34 @@ namespace UnityEngine
 		public float heightmapPixelError = 5f;
 	}
 
-	// Editor drawing and immediate mesh drawing: nothing is drawn.
+	// Editor drawing and immediate mesh drawing: nothing is drawn. Host API (stand-in only): Gizmos.Cubes and Graphics.Meshes
+	// list what the last frame drew (or the current one, during it), as GUI.Texts does for the GUI.
 	public static class Gizmos
 	{
+		static readonly List<KeyValuePair<Color, Bounds>> cubes = new List<KeyValuePair<Color, Bounds>>();
+		static int cubesFrame = -1;
 		public static Color color = Color.white;
+		public static IList<KeyValuePair<Color, Bounds>> Cubes { get { return cubesFrame >= Time.frameCount - 1 ? cubes.AsReadOnly() : new List<KeyValuePair<Color, Bounds>>().AsReadOnly(); } }
 		public static void DrawLine(Vector3 from, Vector3 to) { }
-		public static void DrawCube(Vector3 center, Vector3 size) { }
+		public static void DrawCube(Vector3 center, Vector3 size)
+		{
+			if (cubesFrame != Time.frameCount) { cubes.Clear(); cubesFrame = Time.frameCount; }
+			cubes.Add(new KeyValuePair<Color, Bounds>(color, new Bounds(center, size)));
+		}
 		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 		public static void DrawSphere(Vector3 center, float radius) { }
 	}
 
 	public static class Graphics
 	{
-		public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer) { }
+		static readonly List<Matrix4x4> meshes = new List<Matrix4x4>();
+		static int meshesFrame = -1;
+		public static IList<Matrix4x4> Meshes { get { return meshesFrame >= Time.frameCount - 1 ? meshes.AsReadOnly() : new List<Matrix4x4>().AsReadOnly(); } }
+		public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer)
+		{
+			if (meshesFrame != Time.frameCount) { meshes.Clear(); meshesFrame = Time.frameCount; }
+			meshes.Add(matrix);
+		}
 	}
 
 	public class GUITexture : Behaviour

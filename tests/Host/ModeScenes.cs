@@ -58,23 +58,7 @@ public static class ModeScenes
 	static void BuildPath()
 	{
 		var init = MakeMain<InitializeSystem>();
-		var scoring = new GameObject("carPathScroringObj");
-		scoring.transform.parent = new GameObject("PathGame").transform;
-		var follow = scoring.AddComponent<playerFollowPath>();
-		follow.paths = new GameObject[Courses.Length];
-		for (int c = 0; c < Courses.Length; c++)
-		{
-			var course = new GameObject(Courses[c]);
-			course.transform.parent = scoring.transform.parent;
-			var path = Add<wayPointsPath>(Courses[c] + " Path", course.transform);
-			path.pathDuration = 1.62f;   // the time DrivePath at 0.25 m a frame takes to reach the last segment: a clean drive scores 100
-			for (int i = 0; i < 4; i++) Node("p" + i, path.transform).position = Point(c, i);
-			var spawn = Node("SpawnPoint", course.transform);
-			spawn.position = Point(c, 0) - new Vector3(0, 0, 5);
-			Node("StartMarker", course.transform).gameObject.SetActive(false);
-			follow.paths[c] = course;
-		}
-		scoring.SetActive(false);
+		PathGame().gameObject.SetActive(false);
 		init.spawnPosition = GameObject.Find("spawn").transform;
 		init.camLookAt = MainCamera.GetComponent<CamSmoothLookAtFromPos>();
 		init.smLookAt = MainCamera.GetComponent<LookAtTheTarget>();
@@ -91,16 +75,102 @@ public static class ModeScenes
 		init.pathSprite = Add<UISprite>("pathSprite");
 	}
 
-	/// <summary>Drives the car (as physics would) along course c's points, a step of `step` metres a frame, sideways by `offset`.</summary>
-	public static void DrivePath(GameObject car, int course, float step, float offset = 0f)
+	// PathGame/carPathScroringObj (playerFollowPath) over the courses.
+	static playerFollowPath PathGame()
 	{
-		car.transform.rotation = Quaternion.LookRotation(Vector3.forward);
+		var scoring = new GameObject("carPathScroringObj");
+		scoring.transform.parent = new GameObject("PathGame").transform;
+		var follow = scoring.AddComponent<playerFollowPath>();
+		follow.paths = new GameObject[Courses.Length];
+		for (int c = 0; c < Courses.Length; c++)
+		{
+			var course = new GameObject(Courses[c]);
+			course.transform.parent = scoring.transform.parent;
+			var path = Add<wayPointsPath>(Courses[c] + " Path", course.transform);
+			path.pathDuration = 1.62f;   // the time DrivePath at 0.25 m a frame takes to reach the last segment: a clean drive scores 100
+			for (int i = 0; i < 4; i++) Node("p" + i, path.transform).position = Point(c, i);
+			var spawn = Node("SpawnPoint", course.transform);
+			spawn.position = Point(c, 0) - new Vector3(0, 0, 5);
+			Node("StartMarker", course.transform).gameObject.SetActive(false);
+			follow.paths[c] = course;
+		}
+		return follow;
+	}
+
+	/// <summary>Drives the car (as physics would) along course c's points, a step of `step` metres a frame, sideways by `offset`,
+	/// turned `yaw` degrees from the course's direction.</summary>
+	public static void DrivePath(GameObject car, int course, float step, float offset = 0f, float yaw = 0f)
+	{
+		car.transform.rotation = Quaternion.Euler(0, yaw, 0);
 		Vector3 from = Point(course, 0), to = Point(course, 3) + new Vector3(0, 0, 1);
 		for (Vector3 p = from; p.z <= to.z; p.z += step)
 		{
 			car.transform.position = p + new Vector3(offset, 0, 0);
 			Player.Step();
 		}
+	}
+
+	// ---- path mode with pathFollowGUI as its HUD: MAIN (CarMain with the scene's car in slot 0), the courses with
+	// playerFollowPath on "Curve Path" following the car, "pathGUI" with its labels, buttons (restart: a UIButtonMessage
+	// calling resetCarToMarker) and FSMs, and two aimAtPathStart arrows, "arrow" wired and "arrow2" left without its car ----
+	public const string PathHud = "PathHud";
+	public static void RegisterPathHud() { Player.RegisterScene(PathHud, BuildPathHud); }
+
+	static void BuildPathHud()
+	{
+		var car = new GameObject("car", typeof(Rigidbody)).AddComponent<CarControl>();
+		car.transform.position = new Vector3(0, 0, -20);
+		new GameObject("MAIN").AddComponent<CarMain>().Cars[0] = car;
+		var cam = new GameObject("Main Camera", typeof(Camera), typeof(CamSmoothLookAtFromPos), typeof(LookAtTheTarget));
+		cam.GetComponent<LookAtTheTarget>().enabled = false;
+		var follow = PathGame();
+		follow.path = follow.paths[0].transform.Find("Curve Path").gameObject;
+		follow.m_playerTransform = car.transform;
+		var gui = Add<pathFollowGUI>("pathGUI");
+		gui.player = follow;
+		gui.smLookAt = cam.GetComponent<LookAtTheTarget>();
+		gui.camLookAt = cam.GetComponent<CamSmoothLookAtFromPos>();
+		gui.finalScoreLabel = Label("finalScore");
+		gui.currentScoreLabel = Label("currentScore");
+		gui.currentTimeLabel = Label("currentTime");
+		gui.isInsidePathLabel = Label("isInsidePath");
+		gui.highScoreLabel = Label("highScore");
+		gui.pathSprite = Add<UISprite>("pathSprite");
+		gui.continueButton = Add<UIImageButton>("continueButton").gameObject;
+		var restart = Add<UIButtonMessage>("restartButton");
+		restart.target = gui.gameObject;
+		restart.functionName = "resetCarToMarker";
+		gui.restartButton = restart.gameObject;
+		gui.targetFSMObject = Fsm("StartCameraPath", "CameraFlyBy");
+		gui.targetBoard = Fsm("TargetBoard", "Explosion");
+		foreach (string name in new[] { "arrow", "arrow2" })
+		{
+			var aim = Add<aimAtPathStart>(name);
+			aim.mr = aim.gameObject.AddComponent<MeshRenderer>();
+			aim.carpath = follow;
+			if (name == "arrow") aim.car = car.transform;
+		}
+	}
+
+	// ---- moveOnPath on a race track (RaceScenes): "mover" at (50, 0, 50) over two lanes of 3 points, "lane0" from (0, 0, 0)
+	// and "lane1" from (20, 0, 0), each 20 m along +z then 10 m along +x, whose orientation curves ask 100 and 50 ----
+	public static void RegisterMover()
+	{
+		Player.RegisterScene(RaceScenes.Track, () =>
+		{
+			RaceScenes.BuildTrack(1);
+			var mover = Add<moveOnPath>("mover");
+			mover.transform.position = new Vector3(50, 0, 50);
+			mover.maxSpeed = 10;
+			mover.paths = new GameObject[2];
+			for (int l = 0; l < 2; l++)
+			{
+				var lane = Add<wayPointsPath>("lane" + l);
+				lane.pathOrienationCurve = new AnimationCurve(new Keyframe(0, 100 - 50 * l), new Keyframe(100, 100 - 50 * l));
+				for (int i = 0; i < 3; i++) Node("p" + i, lane.transform).position = new Vector3(20 * l + (i == 2 ? 10 : 0), 0, i == 0 ? 0 : 20);
+				mover.paths[l] = lane.gameObject;
+			}
+		});
 	}
 
 	// ---- path menu: LoadLevelPath on "Telvabex" over the course buttons (LockLabel, UIButtonScale, a disabled

@@ -37,7 +37,7 @@ public static class MultiplayerScenes
 	}
 
 	// A grid (UIGridSelected + UIGrid under a panel) whose children the filler makes, and its paging dots.
-	static UIGridSelected Grid(string name, out UIGridPaging paging)
+	public static UIGridSelected Grid(string name, out UIGridPaging paging)
 	{
 		GameObject grid = Make(name, Make("panel").transform, typeof(UIGrid));
 		var selected = grid.AddComponent<UIGridSelected>();

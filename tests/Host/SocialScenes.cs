@@ -26,13 +26,13 @@ public static class SocialScenes
 		Player.Build(() =>
 		{
 			var manager = new GameObject("manager");
-			GameObject panel = Child(manager, "Loading/Camera1/Anchor/Panel");
+			GameObject panel = MenuScenes.Child(manager, "Loading/Camera1/Anchor/Panel");
 			panel.transform.parent.parent.gameObject.AddComponent<Camera>();
-			foreach (string child in new[] { "loadingProgress", "syncingProgress" }) Child(panel, child);
-			foreach (string child in new[] { "loadingLabel", "syncingLabel" }) Child(panel, child, typeof(UILabelDynamic));
+			foreach (string child in new[] { "loadingProgress", "syncingProgress" }) MenuScenes.Child(panel, child);
+			foreach (string child in new[] { "loadingLabel", "syncingLabel" }) MenuScenes.Child(panel, child, typeof(UILabelDynamic));
 			manager.AddComponent<Manager>().Release = true;
 			manager.AddComponent<ProfileManager>();
-			GameObject message = Child(new GameObject("GUI"), "Camera/Anchor/Panel/message", typeof(UILabelDynamic));
+			GameObject message = MenuScenes.Child(new GameObject("GUI"), "Camera/Anchor/Panel/message", typeof(UILabelDynamic));
 			message.transform.parent.parent.parent.gameObject.AddComponent<Camera>();
 			gui = message.transform.root.gameObject.AddComponent<GuiManager>();
 			gui.message = message.GetComponent<UILabelDynamic>();
@@ -52,26 +52,13 @@ public static class SocialScenes
 		return made;
 	}
 
-	public static GameObject Child(GameObject parent, string path, params Type[] components)
-	{
-		GameObject at = parent;
-		foreach (string name in path.Split('/'))
-		{
-			Transform t = at.transform.Find(name);
-			if (t == null) { t = new GameObject(name).transform; t.parent = at.transform; }
-			at = t.gameObject;
-		}
-		foreach (Type c in components) at.AddComponent(c);
-		return at;
-	}
-
 	/// <summary>The profile leaderboard: a rows table (UITable) beside its "View Camera".</summary>
 	public static LeaderboardManager ProfileLeaderboard()
 	{
 		return Object<LeaderboardManager>("Leaderboard", lb =>
 		{
-			Child(lb.gameObject, "Panel/View Camera", typeof(Camera), typeof(UIDraggableCamera));
-			lb.dataRowParent = Child(lb.gameObject, "Panel/Table", typeof(UITable));
+			MenuScenes.Child(lb.gameObject, "Panel/View Camera", typeof(Camera), typeof(UIDraggableCamera));
+			lb.dataRowParent = MenuScenes.Child(lb.gameObject, "Panel/Table", typeof(UITable));
 		});
 	}
 
@@ -80,11 +67,11 @@ public static class SocialScenes
 	{
 		return Object<telvabex_leaderBoard>("LeaderBoard", lb =>
 		{
-			Child(lb.gameObject, "Camera/Anchor/Panel/window/playersView/Anchor/players");
+			MenuScenes.Child(lb.gameObject, "Camera/Anchor/Panel/window/playersView/Anchor/players");
 			lb.colomns = new Transform[6];
-			for (int i = 0; i < 6; i++) lb.colomns[i] = Child(lb.gameObject, "column" + i).transform;
-			lb.levels = Child(lb.gameObject, "levels");
-			lb.times = Child(lb.gameObject, "times");
+			for (int i = 0; i < 6; i++) lb.colomns[i] = MenuScenes.Child(lb.gameObject, "column" + i).transform;
+			lb.levels = MenuScenes.Child(lb.gameObject, "levels");
+			lb.times = MenuScenes.Child(lb.gameObject, "times");
 		});
 	}
 }

@@ -70,8 +70,8 @@ public class AcademyTests : HostTest
 		Assert.Empty(Player.Exceptions);
 	}
 
-	// Fines during a lesson: two obstacles hit (collisions), and leaving the road counted by RacingSystem; the score drops 15 a fine, the cash and
-	// black points are saved with the lesson.
+	// Fines during a lesson: two obstacles hit (collisions) and leaving the road (the car's OutOfRoadChecking through RacingSystem); the score
+	// drops 15 a fine, the cash and black points are saved with the lesson.
 	[Fact]
 	public void LessonWithFines_FewerStarsAndTheFinesSaved()
 	{
@@ -85,19 +85,19 @@ public class AcademyTests : HostTest
 		Player.RunFrames(3);
 		Assert.Equal(1, rs.outOfRoadFinesNumber);
 		var dai = Find<driveAcademyInterface>();
-		Assert.Equal(2, dai.finesCount);
-		Assert.Equal(400, dai.finesMoney);
-		Assert.Equal(4, dai.blackPoints);
+		Assert.Equal(3, dai.finesCount);
+		Assert.Equal(600, dai.finesMoney);
+		Assert.Equal(6, dai.blackPoints);
 		Player.RunFrames(80);   // the HUD counts up to the total
-		Assert.Equal("- 400", dai.finesMoneyLabel.text);
+		Assert.Equal("- 600", dai.finesMoneyLabel.text);
 
 		GameObject.Find("Lesson0/test/finish").SendMessage("OnTriggerEnter", car.collider);
 		Player.RunFrames(3);
-		Assert.Equal(70, PlayerPrefsWrapper.GetInt(Key(0)));
-		Assert.True(StarsPanel.IsPlaying("twoStars"));
-		Assert.Equal(2, PlayerPrefsWrapper.GetInt(DriveScenes.AppKey + "_finesCount0"));
+		Assert.Equal(55, PlayerPrefsWrapper.GetInt(Key(0)));
+		Assert.True(StarsPanel.IsPlaying("oneStar"));
+		Assert.Equal(3, PlayerPrefsWrapper.GetInt(DriveScenes.AppKey + "_finesCount0"));
 		Assert.Equal("Collision", PlayerPrefsWrapper.GetString(DriveScenes.AppKey + "_fineName[1]0"));
-		Assert.Equal(400, PlayerPrefsWrapper.GetInt(DriveScenes.AppKey + "_PlayerFinesCash0"));
+		Assert.Equal(600, PlayerPrefsWrapper.GetInt(DriveScenes.AppKey + "_PlayerFinesCash0"));
 		Assert.Equal(1, levelDAManager.currentLevelMan.currentLevel);
 		Assert.Empty(Player.Exceptions);
 	}

@@ -17,8 +17,8 @@ public class ScoreTests : HostTest
 		return SocialScenes.Object<ScoreManager>("ScoreManager", s =>
 		{
 			s.applicationKey = key;
-			s.inputNameDlg = SocialScenes.Child(s.gameObject, "NameDialog");
-			s.inputName = SocialScenes.Child(s.inputNameDlg, "Name", typeof(UILabel)).GetComponent<UILabel>();
+			s.inputNameDlg = MenuScenes.Child(s.gameObject, "NameDialog");
+			s.inputName = MenuScenes.Child(s.inputNameDlg, "Name", typeof(UILabel)).GetComponent<UILabel>();
 		});
 	}
 

@@ -18,7 +18,7 @@ public class SocialTests : HostTest
 	{
 		return SocialScenes.Object<ShoutPopup>("ShoutPopup", p =>
 		{
-			p.label = SocialScenes.Child(p.gameObject, "label", typeof(UILabel), typeof(UILabelDynamic)).GetComponent<UILabelDynamic>();
+			p.label = MenuScenes.Child(p.gameObject, "label", typeof(UILabel), typeof(UILabelDynamic)).GetComponent<UILabelDynamic>();
 			TweenPosition tween = p.gameObject.AddComponent<TweenPosition>();
 			tween.from = new Vector3(100, 0, 0);
 			tween.duration = 0.1f;
@@ -205,18 +205,18 @@ public class SocialTests : HostTest
 		GameObject row = Player.Prefab(() =>
 		{
 			var go = new GameObject("gameRow", typeof(UIDragCamera));
-			SocialScenes.Child(go, "image", typeof(UITexture)).GetComponent<UITexture>().material = new Material(Shader.Find("Unlit/Transparent Colored"));
-			SocialScenes.Child(go, "Label - Title", typeof(UILabel));
-			SocialScenes.Child(go, "Label - Value", typeof(UILabel));
-			SocialScenes.Child(go, "Install", typeof(UIButtonMessageParam));
+			MenuScenes.Child(go, "image", typeof(UITexture)).GetComponent<UITexture>().material = new Material(Shader.Find("Unlit/Transparent Colored"));
+			MenuScenes.Child(go, "Label - Title", typeof(UILabel));
+			MenuScenes.Child(go, "Label - Value", typeof(UILabel));
+			MenuScenes.Child(go, "Install", typeof(UIButtonMessageParam));
 			return go;
 		});
 		return SocialScenes.Object<UtilityManager>("About", u =>
 		{
-			u.ErrorLabel = SocialScenes.Child(u.gameObject, "ErrorLabel");
-			u.CommingSoonLabel = SocialScenes.Child(u.gameObject, "CommingSoonLabel");
-			SocialScenes.Child(u.gameObject, "Panel/View Camera", typeof(Camera), typeof(UIDraggableCamera));
-			u.parentOffset = SocialScenes.Child(u.gameObject, "Panel/Table", typeof(UITable));
+			u.ErrorLabel = MenuScenes.Child(u.gameObject, "ErrorLabel");
+			u.CommingSoonLabel = MenuScenes.Child(u.gameObject, "CommingSoonLabel");
+			MenuScenes.Child(u.gameObject, "Panel/View Camera", typeof(Camera), typeof(UIDraggableCamera));
+			u.parentOffset = MenuScenes.Child(u.gameObject, "Panel/Table", typeof(UITable));
 			u.gameGUIPrefab = row;
 		});
 	}
@@ -285,8 +285,8 @@ public class SocialTests : HostTest
 		Player.Build(() => panel = new GameObject("TellAFriend"));
 		ShareButtonToggle button = SocialScenes.Object<ShareButtonToggle>("ShareButton", b =>
 		{
-			SocialScenes.Child(b.gameObject, "icon", typeof(UITextureDynamic));
-			SocialScenes.Child(b.gameObject, "icon_d", typeof(UITextureDynamic));
+			MenuScenes.Child(b.gameObject, "icon", typeof(UITextureDynamic));
+			MenuScenes.Child(b.gameObject, "icon_d", typeof(UITextureDynamic));
 		});
 		Player.RunFrames(1);
 		Assert.False(panel.activeSelf);
@@ -304,13 +304,13 @@ public class SocialTests : HostTest
 	{
 		FacebookUIManager fb = SocialScenes.Object<FacebookUIManager>("FacebookUIManager", f =>
 		{
-			f.fbIcon = SocialScenes.Child(f.gameObject, "fbIcon", typeof(UITexture)).GetComponent<UITexture>();
-			f.twIcon = SocialScenes.Child(f.gameObject, "twIcon", typeof(UITexture)).GetComponent<UITexture>();
-			f.fbBtnLabel = SocialScenes.Child(f.gameObject, "fbLabel", typeof(UILabel), typeof(UILabelDynamic)).GetComponent<UILabelDynamic>();
-			f.twBtnLabel = SocialScenes.Child(f.gameObject, "twLabel", typeof(UILabel), typeof(UILabelDynamic)).GetComponent<UILabelDynamic>();
-			f.msgInput = SocialScenes.Child(f.gameObject, "msgInput", typeof(UIInput)).GetComponent<UIInput>();
-			f.fbGrid = SocialScenes.Child(f.gameObject, "grid", typeof(UIGrid)).GetComponent<UIGrid>();
-			f.sbmDlg = SocialScenes.Child(f.gameObject, "submit");
+			f.fbIcon = MenuScenes.Child(f.gameObject, "fbIcon", typeof(UITexture)).GetComponent<UITexture>();
+			f.twIcon = MenuScenes.Child(f.gameObject, "twIcon", typeof(UITexture)).GetComponent<UITexture>();
+			f.fbBtnLabel = MenuScenes.Child(f.gameObject, "fbLabel", typeof(UILabel), typeof(UILabelDynamic)).GetComponent<UILabelDynamic>();
+			f.twBtnLabel = MenuScenes.Child(f.gameObject, "twLabel", typeof(UILabel), typeof(UILabelDynamic)).GetComponent<UILabelDynamic>();
+			f.msgInput = MenuScenes.Child(f.gameObject, "msgInput", typeof(UIInput)).GetComponent<UIInput>();
+			f.fbGrid = MenuScenes.Child(f.gameObject, "grid", typeof(UIGrid)).GetComponent<UIGrid>();
+			f.sbmDlg = MenuScenes.Child(f.gameObject, "submit");
 		});
 		Player.RunFrames(3);
 		fb.SendMessage("LoginToFB");

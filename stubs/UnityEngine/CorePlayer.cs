@@ -38,7 +38,7 @@ namespace UnityEngine
 			all.Clear(); routines.Clear(); invokes.Clear(); toDestroy.Clear(); scenes.Clear(); levelRequests.Clear();
 			LoadedLevels.Clear(); Exceptions.Clear(); OpenedUrls.Clear(); QuitRequested = false;
 			Time.Reset(); Application.loadedLevel = 0; Application.loadedLevelName = ""; Application.platform = RuntimePlatform.WindowsPlayer;
-			Network.ResetHost(); Input.Reset(); Resources.Reset(); Application.RegisterLogCallback(null); Physics.HostRaycast = null;
+			Network.ResetHost(); Input.Reset(); GUI.Reset(); Gizmos.Reset(); Graphics.Reset(); Resources.Reset(); Application.RegisterLogCallback(null); Physics.HostRaycast = null;
 		}
 
 		public static void RegisterScene(string name, Action build) { RegisterScene(scenes.FirstOrDefault(s => s.name == name)?.index ?? (scenes.Count == 0 ? 0 : scenes.Max(s => s.index) + 1), name, build); }

@@ -132,6 +132,7 @@ namespace UnityEngine
 
 		// Host API (stand-in only): the texts the controls showed in the last frame's OnGUI (or the current one, during it).
 		public static IList<string> Texts { get { return textsFrame >= Time.frameCount - 1 ? texts.AsReadOnly() : new List<string>().AsReadOnly(); } }
+		internal static void Reset() { texts.Clear(); textsFrame = -1; nextControlName = null; changed = false; Event.Reset(); }
 		internal static void Shown(string text)
 		{
 			if (textsFrame != Time.frameCount) { texts.Clear(); textsFrame = Time.frameCount; }
@@ -255,6 +256,7 @@ namespace UnityEngine
 	{
 		static Event frameEvent;
 		static int frame = -1;
+		internal static void Reset() { frameEvent = null; frame = -1; }
 		public EventType type = EventType.Repaint;
 		public char character;
 		public KeyCode keyCode;

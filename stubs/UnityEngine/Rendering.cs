@@ -220,6 +220,7 @@ namespace UnityEngine
 		static int cubesFrame = -1;
 		public static Color color = Color.white;
 		public static IList<KeyValuePair<Color, Bounds>> Cubes { get { return cubesFrame >= Time.frameCount - 1 ? cubes.AsReadOnly() : new List<KeyValuePair<Color, Bounds>>().AsReadOnly(); } }
+		internal static void Reset() { cubes.Clear(); cubesFrame = -1; color = Color.white; }
 		public static void DrawLine(Vector3 from, Vector3 to) { }
 		public static void DrawCube(Vector3 center, Vector3 size)
 		{
@@ -235,6 +236,7 @@ namespace UnityEngine
 		static readonly List<Matrix4x4> meshes = new List<Matrix4x4>();
 		static int meshesFrame = -1;
 		public static IList<Matrix4x4> Meshes { get { return meshesFrame >= Time.frameCount - 1 ? meshes.AsReadOnly() : new List<Matrix4x4>().AsReadOnly(); } }
+		internal static void Reset() { meshes.Clear(); meshesFrame = -1; }
 		public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer)
 		{
 			if (meshesFrame != Time.frameCount) { meshes.Clear(); meshesFrame = Time.frameCount; }

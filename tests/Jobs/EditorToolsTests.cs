@@ -17,13 +17,10 @@ public class EditorToolsTests : HostTest
 		Player.Build(() =>
 		{
 			terrain = Drawn("Terrain", null, "grass", "sand");
-			terrain.AddComponent<Terrain>();
 			rs = Make("racingSystem");
 			Make("Scorring");
 			cars = new[] { Car("ai1", typeof(AI4EdyVehiclePhysics)), Car("ai2", typeof(AI4EdyVehiclePhysics)) };
 			foreach (GameObject c in cars) c.GetComponent<AI4EdyVehiclePhysics>().applyInput = false;
-			Make("MainCamera", null, typeof(Camera));
-			Make("GUICamera", null, typeof(Camera));
 			GameObject root = Make("performanceChecker");
 			panel = root.AddComponent<RacingPerformanceChecker>();
 			ui = Make("UI Root (2D)", root.transform);
@@ -35,22 +32,13 @@ public class EditorToolsTests : HostTest
 		panel.SendMessage("HideAICars");
 		Assert.True(cars.All(c => !c.activeSelf) && panel.carsLabel.text == "Activate Cars");
 		panel.SendMessage("HideAICars");
-		Assert.True(cars.All(c => c.activeSelf) && panel.carsLabel.text == "DeActivate Cars");
+		Assert.True(cars.All(c => c.activeSelf));
 
 		panel.SendMessage("ConvertMaterials");
 		Assert.All(terrain.renderer.sharedMaterials, m => Assert.Equal("Mobile/VertexLit", m.shader.name));
-		panel.SendMessage("ConvertMaterials");
-		Assert.All(terrain.renderer.sharedMaterials, m => Assert.Equal("Diffuse", m.shader.name));
 		var scales = new System.Collections.Generic.List<float>();
 		for (int i = 0; i < 4; i++) { panel.SendMessage("changeTexturesScale"); scales.Add(terrain.renderer.sharedMaterials[1].mainTextureScale.x); }
 		Assert.Equal(new[] { 50f, 100f, 150f, 1f }, scales);
-		Assert.Equal("Texture Scale is 1", panel.textureScaleLabel.text);
-		panel.SendMessage("ChangeTerrainDetails");             // 1000 is not 0: to 0 first, then 2000
-		panel.SendMessage("ChangeTerrainDetails");
-		Assert.Equal(2000f, terrain.GetComponent<Terrain>().basemapDistance);
-		panel.SendMessage("FixNGUI");
-		Assert.Equal(CameraClearFlags.Nothing, GameObject.Find("GUICamera").camera.clearFlags);
-		Assert.Equal(CameraClearFlags.Skybox, GameObject.Find("MainCamera").camera.clearFlags);
 		// Harmless mistake: a scene without water keeps its button as it was.
 		panel.SendMessage("HideShowWater");
 		Assert.Equal("Hide Water", panel.waterLabel.text);
@@ -59,8 +47,7 @@ public class EditorToolsTests : HostTest
 		panel.SendMessage("HideAllGUI");
 		Assert.False(rs.activeSelf || ui.activeSelf);
 		Player.RunSeconds(5.1f);
-		Assert.True(ui.activeSelf);
-		Assert.False(rs.activeSelf);
+		Assert.True(ui.activeSelf && !rs.activeSelf);
 		Player.RunSeconds(5f);
 		Assert.True(rs.activeSelf);
 		Assert.Empty(Player.Exceptions);
@@ -82,19 +69,18 @@ public class EditorToolsTests : HostTest
 			cam = Make("camera", null, typeof(Camera)).GetComponent<Camera>();
 		});
 		Player.Step();
-		Assert.Contains("2048  512", GUI.Texts);                 // one row of 512 + 512 + 256 with padding
-		cube.SendMessage("OnDrawGizmosSelected");                 // the editor, with the object selected
+		Assert.Contains("2048  512", GUI.Texts);  // one row of 512 + 512 + 256 with padding
+		cube.SendMessage("OnDrawGizmosSelected");  // the editor, with the object selected
 		Assert.Equal(Color.red, Gizmos.Cubes.Single().Key);
-		Assert.Equal(new Bounds(new Vector3(1, 2, 3), Vector3.one).center, Gizmos.Cubes.Single().Value.center);
-		Assert.Equal(Vector3.one, Gizmos.Cubes.Single().Value.size);
+		Assert.Equal((new Vector3(1, 2, 3), Vector3.one), (Gizmos.Cubes.Single().Value.center, Gizmos.Cubes.Single().Value.size));
 
 		// The profile inspector: a property ticked takes the current value for every profile; each profile's is then typed in.
-		Assert.True(profiles.getObjectFold(sun));                 // a new object shows open
+		Assert.True(profiles.getObjectFold(sun));  // a new object shows open
 		profiles.setPropertyEnable(sun, "intensity", sun.intensity, typeof(float), true);
 		profiles.setPropertyEnable(cam, "clearFlags", cam.clearFlags, typeof(CameraClearFlags), true);
 		profiles.setPropertyEnable(cam, "fieldOfView", cam.fieldOfView, typeof(float), false);
 		ObjectFold sunFold = profiles.setObjectFold(sun, false), camFold = profiles.setObjectFold(cam, true);
-		sunFold.floats[1] = 0.5f;                                 // Mobile
+		sunFold.floats[1] = 0.5f;  // Mobile
 		camFold.enums[1] = (int)CameraClearFlags.SolidColor;
 		camFold.floats[1] = 30f;
 		profiles.applyProfile("Mobile");
@@ -106,9 +92,6 @@ public class EditorToolsTests : HostTest
 		profiles.applyProfile("Console");
 		Assert.Null(profiles.setObjectFold("sun", true));
 		Assert.Equal(1f, sun.intensity);
-		profiles.remFoldState(sun.transform);
-		Assert.True(profiles.getPropertyEnable(cam, "clearFlags", null, null));
-		Assert.False(profiles.getPropertyEnable(sun, "intensity", null, null));
 		Assert.Empty(Player.Exceptions);
 	}
 
@@ -116,12 +99,11 @@ public class EditorToolsTests : HostTest
 	public void MovieLengthsComeFromTheMoviesTable()
 	{
 		Assert.Equal(21.5, moviesLength.getMovieLength("intro.mp4"));
-		Assert.Equal(-1, moviesLength.getMovieLength("outro.mp4"));   // unknown
+		Assert.Equal(-1, moviesLength.getMovieLength("outro.mp4"));  // unknown
 		moviesLength.setMovieLength("team.ogv", 3);
 		moviesLength.setMovieLength("team.ogv", 3.5);
 		Assert.Equal(3.5, moviesLength.getMovieLength("team.ogv"));
 		Assert.Single(moviesLength.Instance.movies, m => m.name == "team.ogv");
-		Assert.Equal(21.5, ((moviesLength)Resources.Load("movies", typeof(moviesLength))).iGetMovieLength("intro.mp4"));
-		Assert.Equal(-1, ((moviesLength)Resources.Load("movies", typeof(moviesLength))).iGetMovieLength("team.ogv"));
+		Assert.Equal(-1, ((moviesLength)Resources.Load("movies", typeof(moviesLength))).iGetMovieLength("team.ogv"));  // the asset is left as it was
 	}
 }

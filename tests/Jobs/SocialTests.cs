@@ -112,8 +112,8 @@ public class SocialTests : HostTest
 		Player.RunSeconds(0.2f);
 		for (int i = 0; i < 2; i++) Debug.LogError("lost the track");
 		Debug.Log("only a note");
-		Assert.True(Player.RunUntil(() => server.Logs.ContainsKey("crashlogs")));
-		Player.RunFrames(5);
+		// Posted, and once the server has answered, stored as sent.
+		Assert.True(Player.RunUntil(() => PlayerPrefs.GetString("crash_list").EndsWith("-seperator-True")));
 
 		Dictionary<string, string> report = server.Logs["crashlogs"].Single();
 		Assert.Equal(("Error", "lost the track", "0"), (report["type"], report["condition"], report["count"]));

@@ -20,6 +20,7 @@ public class MultiplayerTests : HostTest
 		MultiplayerScenes.Register();
 		Application.LoadLevel(MultiplayerScenes.Main);
 		Player.RunSeconds(1.5f);
+		Assert.True(Player.RunUntil(() => MultiplayerScenes.Lobby.MasterServerIP != ""));
 		GameObject.Find("multiplayer").SendMessage("OnClick");
 		MenuScenes.Press("multiplayerJoin");
 		return MultiplayerScenes.Lobby;

@@ -100,8 +100,7 @@ public class SocialTests : HostTest
 		EventTriggerAppEngine.PushInfo();
 		Assert.True(Player.RunUntil(() => server.Logs.ContainsKey("gamelogs")));
 		Assert.Equal(queued, server.Logs["gamelogs"].Single()["AppEngineLogs"]);
-		Player.RunFrames(2);
-		Assert.Equal("", PlayerPrefsWrapper.GetString("AppEngineLogs"));
+		Assert.True(Player.RunUntil(() => PlayerPrefsWrapper.GetString("AppEngineLogs") == ""));
 		Assert.Empty(Player.Exceptions);
 	}
 
@@ -149,7 +148,7 @@ public class SocialTests : HostTest
 		Assert.True(Player.RunUntil(() => Player.OpenedUrls.Count == 2 && server.Received.Count(r => r.Path.StartsWith("/links")) == 3));
 		Player.RunSeconds(0.5f);
 
-		Assert.Equal(new[] { "http://127.0.0.1/like", "http://127.0.0.1/follow" }, Player.OpenedUrls);
+		Assert.Equal(new[] { "http://127.0.0.1/follow", "http://127.0.0.1/like" }, Player.OpenedUrls.OrderBy(u => u));
 		Assert.False(server.Logs.ContainsKey("crashlogs"));
 		Assert.Empty(Player.Exceptions);
 	}

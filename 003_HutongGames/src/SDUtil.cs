@@ -9,7 +9,7 @@ public static class SDUtil
 	/// </summary>
 	public static string Md5Sum(byte[] bytes)
 	{
-		byte[] hash = MD5.HashData(bytes);
+		byte[] hash = MD5.Create().ComputeHash(bytes);
 		StringBuilder sb = new StringBuilder(hash.Length * 2);
 		for (int i = 0; i < hash.Length; i++)
 			sb.Append(hash[i].ToString("x2"));

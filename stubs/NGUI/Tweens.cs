@@ -24,14 +24,18 @@ public abstract class UITweener : MonoBehaviour
 
 	void OnEnable() { mLastRealTime = -1f; }
 
+	// The frame's time step; ignoring the time scale, the real time since the last call (none at the first).
+	internal static float FrameDelta(bool ignoreTimeScale, ref float lastRealTime)
+	{
+		if (!ignoreTimeScale) return Time.deltaTime;
+		float delta = lastRealTime < 0f ? 0f : Time.realtimeSinceStartup - lastRealTime;
+		lastRealTime = Time.realtimeSinceStartup;
+		return delta;
+	}
+
 	void Update()
 	{
-		float delta = Time.deltaTime;
-		if (ignoreTimeScale)
-		{
-			delta = mLastRealTime < 0f ? 0f : Time.realtimeSinceStartup - mLastRealTime;
-			mLastRealTime = Time.realtimeSinceStartup;
-		}
+		float delta = FrameDelta(ignoreTimeScale, ref mLastRealTime);
 		mFactor += duration > 0f ? mDirection * delta / duration : mDirection;
 
 		if (style == Style.Loop)
@@ -196,12 +200,7 @@ public class SpringPosition : MonoBehaviour
 
 	void Update()
 	{
-		float delta = Time.deltaTime;
-		if (ignoreTimeScale)
-		{
-			delta = mLastRealTime < 0f ? 0f : Time.realtimeSinceStartup - mLastRealTime;
-			mLastRealTime = Time.realtimeSinceStartup;
-		}
+		float delta = UITweener.FrameDelta(ignoreTimeScale, ref mLastRealTime);
 		float t = 1f - System.MathF.Exp(-strength * delta);
 		Vector3 pos = worldSpace ? transform.position : transform.localPosition;
 		pos = pos + (target - pos) * t;

@@ -37,7 +37,7 @@ namespace UnityEngine
 			foreach (GameObject go in all.ToList()) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
 			all.Clear(); routines.Clear(); invokes.Clear(); toDestroy.Clear(); scenes.Clear(); levelRequests.Clear();
 			LoadedLevels.Clear(); Exceptions.Clear(); OpenedUrls.Clear(); QuitRequested = false;
-			Time.Reset(); Application.loadedLevel = 0; Application.loadedLevelName = ""; Application.platform = RuntimePlatform.WindowsPlayer;
+			Time.Reset(); Application.loadedLevel = 0; Application.loadedLevelName = ""; Application.platform = RuntimePlatform.WindowsPlayer; SystemInfo.deviceModel = "PC";
 			Network.ResetHost(); Input.Reset(); GUI.Reset(); Gizmos.Reset(); Graphics.Reset(); Resources.Reset(); Application.RegisterLogCallback(null); Physics.HostRaycast = null;
 		}
 
@@ -445,9 +445,10 @@ namespace UnityEngine
 		static void DoLoad(LevelRequest r)
 		{
 			Scene scene = scenes.FirstOrDefault(s => r.name != null ? s.name == r.name : s.index == r.index);
-			if (scene == null && r.name == null) { Debug.LogError("Level " + r.index + " couldn't be loaded (not registered by the host)"); }
-			string name = scene?.name ?? r.name ?? "";
-			int index = scene?.index ?? r.index;
+			// As Unity: a level not in the build is not loaded; the error is logged and the scene stays.
+			if (scene == null) { Debug.LogError("Level '" + (r.name ?? r.index.ToString()) + "' couldn't be loaded (not registered by the host)"); r.op.isDone = true; return; }
+			string name = scene.name;
+			int index = scene.index;
 			if (!r.additive)
 			{
 				foreach (GameObject go in Live().Where(g => g.transform.parent == null && !g.keepOnLoad)) DestroyNow(go);
@@ -456,7 +457,7 @@ namespace UnityEngine
 				Time.levelLoadTime = Time.time;
 			}
 			LoadedLevels.Add(name);
-			if (scene != null) Build(scene.build);
+			Build(scene.build);
 			r.op.isDone = true;
 			foreach (GameObject go in Live())
 				if (go.activeInHierarchy) Send(go, "OnLevelWasLoaded", index, SendMessageOptions.DontRequireReceiver);
@@ -507,8 +508,8 @@ namespace UnityEngine
 		public static void LoadLevelAdditive(string name) { Player.RequestLevel(name, -1, true); }
 		public static AsyncOperation LoadLevelAdditiveAsync(int index) { return Player.RequestLevel(null, index, true); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Player.RequestLevel(name, -1, true); }
-		public static bool CanStreamedLevelBeLoaded(string name) { return true; }
-		public static bool CanStreamedLevelBeLoaded(int index) { return true; }
+		public static bool CanStreamedLevelBeLoaded(string name) { return Player.HasScene(name, -1); }
+		public static bool CanStreamedLevelBeLoaded(int index) { return Player.HasScene(null, index); }
 
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
 		public static bool isEditor { get { return false; } }

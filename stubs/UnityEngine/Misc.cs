@@ -35,7 +35,7 @@ namespace UnityEngine
 
 	public static class SystemInfo
 	{
-		public static string deviceModel { get { return "PC"; } }
+		public static string deviceModel { get; set; } = "PC";
 		public static string deviceName { get { return Environment.MachineName; } }
 		public static DeviceType deviceType { get { return DeviceType.Desktop; } }
 	}

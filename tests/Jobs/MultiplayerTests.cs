@@ -44,6 +44,9 @@ public class MultiplayerTests : HostTest
 		Assert.Equal("1/4", Text("host_0/playersLabel"));
 		Assert.True(GameObject.Find("panel/hosts/host_0/lap").GetComponent<UITextureDynamic>().enabled);
 
+		MenuScenes.Press("connect");                     // none chosen yet: no connection, the hosts menu stays
+		Assert.False(Network.isClient);
+		Assert.Equal(MultiplayerScenes.Hosts, Application.loadedLevelName);
 		lobby.SendMessage("SetCurrentHost", host);
 		MenuScenes.Press("connect");
 		Assert.True(Network.isClient);

@@ -115,6 +115,18 @@ public class SettingsTests : HostTest
 			Player.Build(() => new GameObject("quality").AddComponent<QualityManager>());
 			Assert.Equal(50, PlayerPrefs.GetInt("DeviceCPUQuality"));
 			Assert.Equal("SD", PlayerPrefs.GetString("gui_theme_reselution"));
+			// The SD theme's level command: no "DesertSD" in the build, so the plain scene loads.
+			Register();
+			Load(Career);
+			Press("career/race");
+			Assert.Equal(Race, Application.loadedLevelName);
+
+			PlayerPrefs.DeleteAll();
+			Application.platform = RuntimePlatform.Android;
+			SystemInfo.deviceModel = "samsung GT-N8013";
+			Player.Build(() => new GameObject("quality").AddComponent<QualityManager>());
+			Assert.Equal(60, PlayerPrefs.GetInt("DeviceCPUQuality"));
+			Assert.False(PlayerPrefs.HasKey("gui_theme_reselution"));
 
 			PlayerPrefs.DeleteAll();
 			Application.platform = RuntimePlatform.WindowsPlayer;

@@ -163,11 +163,13 @@ public class SocialTests : HostTest
 		Share share = ShareMenu();
 		Player.RunFrames(2);
 
+		Application.platform = RuntimePlatform.Android;   // no SIM ready (state 0): the same dialog
 		share.SendMessage("ComposeSMS");
 		Player.RunFrames(3);
 		ProfileScenes.PressPopup(0);
 		Player.RunFrames(3);
 		Assert.Null(GameObject.Find("messageTowButtons"));
+		Application.platform = RuntimePlatform.WindowsPlayer;
 
 		share.SendMessage("ComposeSMS");
 		Player.RunFrames(3);

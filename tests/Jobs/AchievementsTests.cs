@@ -9,6 +9,19 @@ public class AchievementsTests : HostTest
 {
 	static int Pref(string key) { return PlayerPrefsWrapper.GetInt(key, 0); }
 
+	// The career menu checks the career's achievements and statistics when it opens.
+	static void OpenCareerMenu()
+	{
+		CareerScenes.Register();
+		Application.LoadLevel("career_menu");
+		Player.RunFrames(2);
+	}
+
+	static string[] Texts(Component list, string label)
+	{
+		return list.transform.Cast<Transform>().Select(r => r.Find(label).GetComponent<UILabel>().text).ToArray();
+	}
+
 	[Fact]
 	public void AnAchievementPaysOnceAndShowsCompletedInTheList()
 	{
@@ -21,14 +34,18 @@ public class AchievementsTests : HostTest
 		Assert.Equal(0, AchievementsManager.Instance.AchievementCompleted("unknown"));
 		Assert.Equal(1, AchievementsManager.Instance.AchievementCompletedCount());
 
+		// Holding 2000 money, the career menu awards A50 and A51 (20 and 50 XP).
+		PlayerPrefsWrapper.SetInt("Money", 2000);
+		OpenCareerMenu();
+		Assert.Equal(20 + 50, Pref("TotalXP"));
+
 		LoadAchievements list = ProfileMenuScenes.List<LoadAchievements>();
 		Player.RunFrames(2);
 
-		var rows = list.transform.Cast<Transform>().ToList();
-		Assert.Equal(list.achievementList.Length, rows.Count);
-		string[] values = rows.Select(r => r.Find("Label - Value").GetComponent<UILabel>().text).ToArray();
-		Assert.Equal("Completed", values[Array.FindIndex(list.achievementList, a => a.key == "A16")]);
-		Assert.Equal(rows.Count - 1, values.Count(v => v == "Not Completed"));
+		string[] titles = Texts(list, "Label - Title"), values = Texts(list, "Label - Value");
+		Assert.Equal(list.achievementList.Length, values.Length);
+		Assert.Equal(new[] { "Five podiums in a row", "Saver", "Rich" }, titles.Where((t, i) => values[i] == "Completed"));
+		Assert.Equal(values.Length - 3, values.Count(v => v == "Not completed"));
 		Assert.Empty(Player.Exceptions);
 	}
 
@@ -74,12 +91,16 @@ public class AchievementsTests : HostTest
 		StatisticsManager.Instance.UpdateStatistic("S1", 3);
 		PlayerPrefsWrapper.SetInt("Star", 7);
 		AchievementsManager.Instance.AchievementCompleted("A2");
+		// One of the three career events done: the career menu keeps 33 (S10).
+		PlayerPrefsWrapper.SetInt("Event 0_Status", 1);
+		OpenCareerMenu();
 
 		LoadStatistics list = ProfileMenuScenes.List<LoadStatistics>();
 		Player.RunFrames(2);
 
 		Assert.Equal(5, Pref("S1"));
-		string[] values = list.transform.Cast<Transform>().Select(r => r.Find("Label - Value").GetComponent<UILabel>().text).ToArray();
-		Assert.Equal(new[] { "5 laps", "7 stars", "1 achievements" }, values);
+		string[] values = Texts(list, "Label - Value");
+		Assert.Equal(new[] { "5 podium finishes", "7 stars", "1 achievements", "33% of the career done" }, values.Where(v => !v.StartsWith("0 ")));
+		Assert.Equal("Career progress", Texts(list, "Label - Title")[Array.FindIndex(list.statisticList, s => s.key == "S10")]);
 	}
 }

@@ -47,7 +47,7 @@ public class QuizTests : HostTest
 		Assert.Equal(2, PlayerPrefsWrapper.GetInt("Quiz_Correct_Ans"));
 		Assert.Equal(1, PlayerPrefsWrapper.GetInt("Quiz_Wrong_Ans"));
 		Assert.Equal(66, PlayerPrefsWrapper.GetInt("Quiz_Percentage"));
-		Assert.EndsWith("66%", GameObject.Find("resultLabel").GetComponent<UILabel>().text);
+		Assert.Equal("Correct answers : 2\nWrong answers : 1\nPercentage : 66%", GameObject.Find("resultLabel").GetComponent<UILabel>().text);
 		Assert.True(GameObject.Find("AnchorC").activeSelf);
 		Assert.Null(GameObject.Find("MCQsPanel"));
 	}
@@ -62,7 +62,7 @@ public class QuizTests : HostTest
 		Assert.Equal(3, PlayerPrefsWrapper.GetInt("Quiz_Correct_Ans"));
 		Assert.Equal(1, PlayerPrefsWrapper.GetInt("Quiz_Wrong_Ans"));
 		Assert.Equal(75, PlayerPrefsWrapper.GetInt("Quiz_Percentage"));
-		Assert.StartsWith("3 : ", GameObject.Find("resultLabel").GetComponent<UILabel>().text);
+		Assert.Equal("3 : الإجابات الصحيحة\n1 : الإجابات الخاطئة\n%75 : النسبة المئوية", GameObject.Find("resultLabel").GetComponent<UILabel>().text);
 	}
 
 	[Fact]

@@ -155,7 +155,7 @@ public class RaceHudTests : HostTest
 		MenuScenes.Popups();
 		GameObject.Find("restart").SendMessage("OnPress", true);
 		Player.RunFrames(2);
-		Assert.Equal("Restart race", MenuScenes.Text("messageTowButtons/Message"));
+		Assert.Equal("Restart the race?", MenuScenes.Text("messageTowButtons/Message"));
 		MenuScenes.Press("messageTowButtons/Button2");                  // No
 		Assert.Single(Player.LoadedLevels, RaceScenes.Track);
 		GameObject.Find("restart").SendMessage("OnPress", true);

@@ -106,7 +106,7 @@ public class RaceTests : HostTest
 		Assert.Contains(RaceScenes.Results, Player.LoadedLevels);
 		Assert.Equal(100, PlayerPrefsWrapper.GetInt("Money"));
 		Assert.Equal(15, PlayerPrefsWrapper.GetInt("Star"));
-		Assert.Equal(10, PlayerPrefsWrapper.GetInt("TotalXP"));
+		Assert.Equal(10 + 50, PlayerPrefsWrapper.GetInt("TotalXP"));   // the race's XP and A1's (a podium finish)
 		Assert.Equal(1, PlayerPrefsWrapper.GetInt("WinCount"));
 		NoErrors();
 	}
@@ -145,7 +145,7 @@ public class RaceTests : HostTest
 		RaceScenes.Drive(rs.carObject, 1.05f, 2.05f);
 		Assert.Empty(rs.aiCars);
 		Assert.True(rs.raceFinished);
-		Assert.Equal("You WON", rs.eliminationLabel.TextKey);
+		Assert.Equal("You won!", rs.eliminationLabel.TextKey);
 		Assert.Equal("0", PlayerPrefsWrapper.GetString("RacePosition"));
 		Assert.All(ai, car => Assert.False(car.GetComponent<AI4EdyVehiclePhysics>().applyInput));
 		NoErrors();
@@ -166,7 +166,7 @@ public class RaceTests : HostTest
 		Assert.Equal(3, PlayerPrefsWrapper.GetInt("Event 0_Rating"));
 		Assert.Equal(900, PlayerPrefsWrapper.GetInt("Money"));
 		Assert.Equal(9, PlayerPrefsWrapper.GetInt("Star"));
-		Assert.Equal(1000, PlayerPrefsWrapper.GetInt("TotalXP"));
+		Assert.Equal(1000 + 50, PlayerPrefsWrapper.GetInt("TotalXP"));
 		Assert.Equal(2, PlayerPrefsWrapper.GetInt("XP"));
 		NoErrors();
 	}

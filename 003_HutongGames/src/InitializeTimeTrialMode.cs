@@ -43,11 +43,7 @@ public class InitializeTimeTrialMode : MonoBehaviour
 	
 	private float timeLeft=30.0f;
 	public float DefaultTime=30.0f;
-	/// <summary>
-	/// Starts at -1 because the first cone spawns without a pickup; the first real pickup makes the
-	/// count 0... and then counts up from there.
-	/// </summary>
-	public int count=-1;
+	public int count=0;
 	
 	public UILabel difficultyLabel;
 	public string currentDifficulty="Easy";//default

@@ -348,6 +348,7 @@ public class PRMGR : MonoBehaviour
 						}
 
 						empty = ( (int)info["empty"] == 1 );
+						score = (float)(double)info["score"];
 						name = (string)info["name"];
 						login = (string)info["login"];
 						prefs = (string)info["prefs"];

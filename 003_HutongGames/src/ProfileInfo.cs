@@ -36,6 +36,7 @@ public class ProfileInfo : MonoBehaviour
 	        ProfileManager pm = FindObjectOfType(typeof(ProfileManager)) as ProfileManager;
 
 	        int index = PlayerPrefsWrapper.GetProfileIndex(profileName.profileKey);
+	        pm.ProfileViewIndex = index;
 
 	        // When logged in the login input is hidden; otherwise it is shown so the player can
 	        // log in to this profile.

@@ -1341,8 +1341,6 @@ public class RacingSystem : MonoBehaviour
             eliminationLabel.gameObject.SetActiveRecursively(true);
             
             timeLeftLabel.gameObject.SetActiveRecursively(false);
-            
-            OnGameFinished();
         }
         else
         {

@@ -170,19 +170,19 @@ public class ModeTests : HostTest
 		Assert.Same(tt.nextCone.transform, tt.camLookAt.target);
 
 		for (int i = 0; i < 4; i++) CollectCone(tt, 4f);   // 30 s + 4 x (4 + 1) s
-		Assert.Equal("Cones: 3", tt.countLabel.text);
+		Assert.Equal("Cones: 4", tt.countLabel.text);
 		Player.RunSeconds(1.05f);
 		Assert.Equal("Time Left: 49", tt.timeLeftLabel.text);
 		RunUntilGameOver(tt);
-		Assert.Equal("Cones: 3", tt.gameOverCountLabel.text);
-		Assert.Equal("Highest Score: 3", tt.highScoreLabel.text);
+		Assert.Equal("Cones: 4", tt.gameOverCountLabel.text);
+		Assert.Equal("Highest Score: 4", tt.highScoreLabel.text);
 		Assert.Empty(Object.FindObjectsOfType<pickableObject>());
 
 		// Continue: the level starts again with the best of the last run shown.
 		tt.ResetLevel();
 		Player.RunFrames(2);
 		Assert.Equal(1f, Time.timeScale);
-		Assert.Equal("Highest Score: 3", Find<InitializeTimeTrialMode>().highScoreLabel.text);
+		Assert.Equal("Highest Score: 4", Find<InitializeTimeTrialMode>().highScoreLabel.text);
 		Assert.Empty(Player.Exceptions);
 	}
 
@@ -200,12 +200,12 @@ public class ModeTests : HostTest
 		Assert.Equal(1, PlayerPrefsWrapper.GetInt("ConeEasyCount"));
 		RunUntilGameOver(tt);
 		Assert.Equal(0.25f, Time.timeScale);
-		Assert.Equal("Cones: 1", tt.gameOverCountLabel.text);
+		Assert.Equal("Cones: 2", tt.gameOverCountLabel.text);
 		Assert.Equal("Highest Score: 5", tt.highScoreLabel.text);
 		Assert.Equal(5, PlayerPrefsWrapper.GetInt("Telvabex_time_Easy"));
 
 		CollectCone(tt, 2f);                    // after the time is up a cone counts for nothing
-		Assert.Equal("Cones: 1", tt.countLabel.text);
+		Assert.Equal("Cones: 2", tt.countLabel.text);
 		Assert.Empty(Player.Exceptions);
 	}
 

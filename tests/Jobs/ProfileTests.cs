@@ -142,7 +142,17 @@ public class ProfileTests : HostTest
 		Assert.Equal("sam@example.com", PRMGR.Instance.GetProfileLoginStatus(0));
 		Assert.Equal("sam@example.com", PlayerPrefsWrapper.GetStringFromProfile("Profile1", "playerName"));
 		Assert.Equal(ProfileScenes.Menu, Application.loadedLevelName);
-		Slot(1).SendMessage("OnPress", true);
+
+		// Logging in from slot 3's panel (its "log in" asks ProfileManager) logs slot 3 in, not the current slot.
+		server.Accounts["ann@example.com"] = new GameServer.Account { Login = "ann@example.com", Password = "pw" };
+		Slot(3).SendMessage("OnPress", true);
+		Find<ProfileManager>().CheckForLogIn();
+		Player.RunFrames(3);
+		Type("LogInButton/name", "ann@example.com"); Type("LogInButton/password", "pw");
+		Press("LogInButton");
+		Answered();
+		Assert.Equal("ann@example.com", PRMGR.Instance.GetProfileLoginStatus(2));
+		Assert.Equal("sam@example.com", PRMGR.Instance.GetProfileLoginStatus(0));
 		Assert.Equal("logged", GameObject.Find("loginState").GetComponent<UILabelDynamic>().TextKey);
 		Assert.Empty(Player.Exceptions);
 	}
@@ -197,6 +207,7 @@ public class ProfileTests : HostTest
 		LogIn("ann@example.com", "pw");
 		string uuid = PRMGR.Instance.GetProfileUUID(0);
 		PlayerPrefsWrapper.SetInt("Money", 700); PlayerPrefsWrapper.SetInt("TotalXP", 1200); PlayerPrefsWrapper.SetInt("Star", 5);
+		PRMGR.Instance.PushProfileScore(0, "A", 305);
 		Sync();
 		Assert.Equal("sync succeed", Find<SyncProfileButton>().error.TextKey);
 		Assert.Equal(700, ServerValue(uuid, "Money"));
@@ -217,7 +228,7 @@ public class ProfileTests : HostTest
 		Assert.Equal(server.Profiles[uuid].Md5, SDUtil.Md5Sum(System.IO.File.ReadAllBytes(Application.persistentDataPath + "/profile_0.sqlite")));
 		Assert.Empty(Player.Exceptions);
 
-		// Progress made on the second device comes back to the first at its next menu start, without a popup.
+		// Progress made on the second device comes back to the first at its next menu start, without a popup, with the score.
 		PlayerPrefsWrapper.SetInt("Money", 900);
 		Sync();
 		Assert.Equal(900, ServerValue(uuid, "Money"));
@@ -226,6 +237,7 @@ public class ProfileTests : HostTest
 		ProfileScenes.Register();
 		OpenMenu();
 		Assert.Equal(900, PlayerPrefsWrapper.GetInt("Money"));
+		Assert.Equal(305f, PRMGR.Instance.GetProfileScore(0));
 		Assert.Null(GameObject.Find("messageTowButtons"));
 		Assert.Empty(Player.Exceptions);
 	}

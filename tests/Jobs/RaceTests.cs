@@ -114,6 +114,7 @@ public class RaceTests : HostTest
 	[Fact]
 	public void CheckpointRace_CheckpointsAddTime_PlayerIsOutAtZero()
 	{
+		PlayerPrefsWrapper.SetInt("gameAIPlayers", 2);
 		PlayerPrefsWrapper.SetInt("startTime", 5);
 		PlayerPrefsWrapper.SetInt("time", 10);
 		RacingSystem rs = Race("checkpoint");
@@ -130,6 +131,9 @@ public class RaceTests : HostTest
 		Player.RunSeconds(36f);
 		Assert.True(rs.raceFinished);
 		Assert.Equal("You were eliminated", rs.eliminationLabel.TextKey);
+		Assert.Equal("2", PlayerPrefsWrapper.GetString("RacePosition"));   // out first of three: last, paid a third
+		Player.RunSeconds(3f);
+		Assert.Equal(33, PlayerPrefsWrapper.GetInt("Money"));
 		NoErrors();
 	}
 

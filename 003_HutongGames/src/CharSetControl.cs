@@ -123,7 +123,7 @@ public static class CharSetControl
 		int[] order = displayOrder(visual);
 		char[] logical = new char[visual.Count];
 		for (int d = 0; d < order.Length; d++)
-			logical[order[d]] = mirror(visual[d], true);
+			logical[d] = mirror(visual[order[d]], true);
 		StringBuilder sb = new StringBuilder();
 		foreach (char c in logical)
 		{
@@ -185,8 +185,8 @@ public static class CharSetControl
 	
 	/// <summary>
 	/// For each display position, the index of the character shown there: text with Arabic reads
-	/// right to left, while runs of Latin letters and digits keep their own order. The order is its
-	/// own inverse, so it also turns display order back into logical order.
+	/// right to left, while runs of Latin letters and digits keep their own order. Applied to the
+	/// displayed text, it gives the logical order back.
 	/// </summary>
 	static int[] displayOrder(List<char> chars)
 	{

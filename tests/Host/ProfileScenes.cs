@@ -59,17 +59,30 @@ public static class ProfileScenes
 		foreach (UIButtonMessage m in info.GetComponentsInChildren<UIButtonMessage>(true)) m.target = list;
 	}
 
-	/// <summary>The login, register and forgot-password forms' buttons with their input labels.</summary>
+	/// <summary>The login, register and forgot-password forms' buttons with the labels of their input boxes.</summary>
 	static void AccountButtons()
 	{
 		var login = new GameObject("LogInButton");
 		LogInButton lb = login.AddComponent<LogInButton>();
-		lb.name = Label(login, "name"); lb.password = Label(login, "password"); lb.error = Label(login, "error");
+		lb.name = Input(login, "name"); lb.password = Input(login, "password"); lb.error = Label(login, "error");
 		var register = new GameObject("RegisterButton");
 		RegisterButton rb = register.AddComponent<RegisterButton>();
-		rb.name = Label(register, "name"); rb.password = Label(register, "password"); rb.email = Label(register, "email"); rb.error = Label(register, "error");
+		rb.name = Input(register, "name"); rb.password = Input(register, "password"); rb.email = Input(register, "email"); rb.error = Label(register, "error");
 		var forgot = new GameObject("RequestPasswordButton");
-		forgot.AddComponent<RequestPasswordButton>().email = Label(forgot, "email");
+		forgot.AddComponent<RequestPasswordButton>().email = Input(forgot, "email");
+	}
+
+	/// <summary>An input box (UIInputDynamic) and its label, a UILabel with its UILabelDynamic.</summary>
+	static UILabelDynamic Input(GameObject parent, string name)
+	{
+		return Child(Child(parent, name, typeof(UIInputDynamic)), "label", typeof(UILabel), typeof(UILabelDynamic)).GetComponent<UILabelDynamic>();
+	}
+
+	/// <summary>A player erases the input box at the path and types the text.</summary>
+	public static void Type(string path, string text)
+	{
+		UIInput input = GameObject.Find(path).GetComponent<UIInputDynamic>();
+		input.Type(new string('\b', input.text.Length) + text);
 	}
 
 	/// <summary>The text GuiManager's notice shows.</summary>

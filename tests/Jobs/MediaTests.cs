@@ -6,9 +6,10 @@ using UnityEngine;
 using Xunit;
 using static MediaScenes;
 
-// Replay (RecorderControl over EZReplay, MarkForRecording), videos (PlayIntroVideo, TeamChannel with MovieTextureProxy
-// and MobileMovieTexture, TestMobileTexture) and music and sound (MusicManager, RadioChanger, CarSound_p, CarSound2,
-// soundFirworksControl, reactionManager). Audio and video are values: the clip set, playing, muted, the volume.
+// Replay (RecorderControl over EZReplay, MarkForRecording), videos (PlayIntroVideo, TeamChannel watched through
+// TeamChannelDragCamera, with MovieTextureProxy and MobileMovieTexture, TestMobileTexture) and music and sound
+// (MusicManager, RadioChanger, CarSound_p, CarSound2, soundFirworksControl, reactionManager). Audio and video are
+// values: the clip set, playing, muted, the volume.
 public class MediaTests : HostTest
 {
 	// What a button under the intro's FSM hears (the FSM's own press moves the flow on).
@@ -96,37 +97,52 @@ public class MediaTests : HostTest
 	{
 		string movie = Movie(dataPath, "team.ogv", 30);   // 3 s
 		TeamChannelManager manager = null;
-		GameObject channel = null, screen = null;
+		GameObject channel = null, other = null, screen = null, view = null;
+		// A channel: its sound, and a 400 x 300 frame that drags the view camera; the table sets them side by side.
+		System.Func<string, GameObject> make = name =>
+		{
+			GameObject c = Make(name, manager.table.transform, typeof(AudioSource));
+			c.audio.playOnAwake = false;
+			GameObject frame = Make("frame", c.transform, typeof(UITexture), typeof(UIDragCamera));
+			frame.transform.localScale = new Vector3(400, 300, 1);
+			frame.GetComponent<UIDragCamera>().draggableCamera = view.GetComponent<TeamChannelDragCamera>();
+			return c;
+		};
 		Player.Build(() =>
 		{
 			manager = Make("channels").AddComponent<TeamChannelManager>();
 			manager.table = Make("table", manager.transform, typeof(UITable));
-			channel = Make("Channel2", manager.table.transform, typeof(AudioSource));
+			view = Make("View Camera", manager.transform, typeof(Camera), typeof(TeamChannelDragCamera));
+			view.GetComponent<TeamChannelDragCamera>().rootForBounds = manager.table.transform;
+			channel = make("Channel2");
 			channel.audio.clip = Clip("talk", 4f);
-			channel.audio.playOnAwake = false;
 			screen = Drawn("screen", channel.transform);
 			screen.AddComponent<MobileMovieTexture>().Path = movie;
 			screen.AddComponent<MovieTextureProxy>();
 			channel.AddComponent<TeamChannel>().movieObject = screen;
+			other = make("Channel3");
+			other.audio.clip = Clip("music", 4f);
+			other.audio.loop = true;
+			other.AddComponent<TeamChannel>();
 		});
 		var texture = screen.GetComponent<MobileMovieTexture>();
 		Player.RunFrames(2);
-		Assert.False(texture.isPlaying);
-		Assert.True(channel.audio.isPlaying && channel.audio.mute);
+		Assert.True(texture.isPlaying && !texture.pause && !channel.audio.mute);   // the camera is on Channel2
+		Assert.True(other.audio.isPlaying && other.audio.mute);
 
-		channel.SendMessage("CameraLookAtYou", true);
-		Player.Step();
-		Assert.True(texture.isPlaying);
-		Assert.False(channel.audio.mute);
-		channel.SendMessage("CameraLookAtYou", false);
-		Player.RunFrames(10);
+		channel.transform.Find("frame").SendMessage("OnDrag", new Vector2(-450, 0));   // the camera moves against the finger
+		Player.RunFrames(2);
 		Assert.True(texture.pause && channel.audio.mute);
+		Assert.False(other.audio.mute);
+		other.transform.Find("frame").SendMessage("OnDrag", new Vector2(450, 0));
+		Player.RunFrames(2);
+		Assert.True(texture.isPlaying && !texture.pause && !channel.audio.mute && other.audio.mute);
 
-		channel.SendMessage("CameraLookAtYou", true);
 		Player.RunSeconds(3.2f);
 		Assert.True(texture.isPlaying && channel.activeSelf);   // a watched movie starts again at its end
 		Player.RunSeconds(0.8f);
 		Assert.False(channel.activeSelf);                   // the one-shot clip ended: the manager hid it
+		Assert.False(other.audio.mute);                     // the camera is on the one left
 
 		manager.ShowChannel("Channel2", false);
 		Assert.True(channel.activeSelf && screen.activeSelf && channel.GetComponent<TeamChannel>().Attention);

@@ -17,7 +17,7 @@ public class MultiplayerEntryTests : HostTest
 
 	static string Notice { get { return Object.FindObjectsOfType<GuiManager>().Last().message.TextKey; } }
 	static void Answered() { Assert.True(Player.RunUntil(() => !SDNet.Instance.IsBussy)); Player.RunFrames(5); }
-	static void Type(string path, string text) { GameObject.Find(path).GetComponent<UILabelDynamic>().TextKey = text; }
+	static void Type(string path, string text) { ProfileScenes.Type(path, text); }
 
 	// The profile menu (the manager with ProfileManager) against the server, its start-up sync answered, with the multiplayer button T.
 	GameObject ProfileMenuWith<T>() where T : Component

@@ -88,7 +88,7 @@ public class ProfileTests : HostTest
 		Assert.Empty(Player.Exceptions);
 	}
 
-	static void Type(string path, string text) { GameObject.Find(path).GetComponent<UILabelDynamic>().TextKey = text; }
+	static void Type(string path, string text) { ProfileScenes.Type(path, text); }
 
 	// The login menu, opened as the profile panel's "log in" does (GuiManager.ShowLogIn, a LoadMenuCommand).
 	static void OpenLogin()

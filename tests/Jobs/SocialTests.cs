@@ -199,6 +199,10 @@ public class SocialTests : HostTest
 		finally { Language.SwitchLanguage(LanguageCode.EN); }
 
 		Assert.Contains(logged, l => l.Contains("subject '" + "سابقني" + "'"));
+		// Shaped text, mixed with a Latin and digit run, comes back as it was written.
+		string shown = null;
+		CharSetControl.fixArabicSymbols("سابقني Race 2024", ref shown);
+		Assert.Equal("سابقني Race 2024", CharSetControl.getUnfixed(shown));
 	}
 
 	static UtilityManager About()

@@ -114,6 +114,14 @@ public static class MenuScenes
 
 	public static string Text(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }
 
+	/// <summary>Runs frames until the manager's start-up profile sync (its ProfileManager's, 0.1 s after it starts) is answered.</summary>
+	public static void StartUpSync()
+	{
+		Player.RunSeconds(0.2f);
+		Player.RunUntil(() => !SDNet.Instance.IsBussy);
+		Player.Step();
+	}
+
 	/// <summary>The loading overlay is up while its camera draws.</summary>
 	public static bool Overlay { get { return Manager.Instance.loading.transform.Find("Camera1").GetComponent<Camera>().enabled; } }
 }

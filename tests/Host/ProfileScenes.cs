@@ -17,11 +17,10 @@ public static class ProfileScenes
 		MenuScenes.Popups();
 	}
 
-	/// <summary>The persistent manager (the "manager" prefab: Manager, music, loading overlay) with ProfileManager on it, as its OnSyncSucceed expects.</summary>
+	/// <summary>The persistent manager (the "manager" prefab: Manager with ProfileManager beside it, music, loading overlay).</summary>
 	static void ManagerObject()
 	{
 		var manager = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("manager"));
-		manager.AddComponent<ProfileManager>();
 		// The GUI root, kept with the manager so ProfileManager's GuiManager outlives the login menu's load.
 		MenuScenes.Gui().transform.parent = manager.transform;
 	}

@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 
 // The host's part for scores, leaderboards, shout, analytics and sharing: the game's web server stand-in with its
-// addresses in the current profile's prefs (as the config data would write them), and the objects the scripts look up.
+// addresses in the current profile's prefs, the config data (ConfigManager) for the rest, and the objects the scripts look up.
 public static class SocialScenes
 {
 	public static GameServer Server()
@@ -12,26 +12,19 @@ public static class SocialScenes
 		string url = server.Start();
 		PlayerPrefsWrapper.SetString("ServerUrl", url);
 		PlayerPrefsWrapper.SetString("MoreGamesUrl", url);
-		PlayerPrefsWrapper.SetString("LeaderboardUrl", "/leaderboard");
-		PlayerPrefsWrapper.SetString("ApplicationKey", "Racing");
+		Player.Build(() => new GameObject("config").AddComponent<ConfigManager>());
 		// Prefs is a process-wide singleton over persistentDataPath/prefs.db: a new test is a new process.
 		typeof(Prefs).GetField("prefs", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		return server;
 	}
 
-	/// <summary>Manager (with the ProfileManager beside it) and GuiManager (with its message label), as the menu scenes hold them.</summary>
+	/// <summary>The "manager" prefab (Manager with the ProfileManager beside it) and GuiManager (with its message label), as the menu scenes hold them.</summary>
 	public static GuiManager Gui()
 	{
 		GuiManager gui = null;
 		Player.Build(() =>
 		{
-			var manager = new GameObject("manager");
-			GameObject panel = MenuScenes.Child(manager, "Loading/Camera1/Anchor/Panel");
-			panel.transform.parent.parent.gameObject.AddComponent<Camera>();
-			foreach (string child in new[] { "loadingProgress", "syncingProgress" }) MenuScenes.Child(panel, child);
-			foreach (string child in new[] { "loadingLabel", "syncingLabel" }) MenuScenes.Child(panel, child, typeof(UILabelDynamic));
-			manager.AddComponent<Manager>().Release = true;
-			manager.AddComponent<ProfileManager>();
+			UnityEngine.Object.Instantiate(Resources.Load("manager"));
 			GameObject message = MenuScenes.Child(new GameObject("GUI"), "Camera/Anchor/Panel/message", typeof(UILabelDynamic));
 			message.transform.parent.parent.parent.gameObject.AddComponent<Camera>();
 			gui = message.transform.root.gameObject.AddComponent<GuiManager>();

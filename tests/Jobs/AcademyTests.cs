@@ -75,6 +75,7 @@ public class AcademyTests : HostTest
 	[Fact]
 	public void LessonWithFines_FewerStarsAndTheFinesSaved()
 	{
+		PlayerPrefsWrapper.SetString("car_body_model", "car2");   // the bought car, its own off-road checker bound by RacingSystem
 		RacingSystem rs = StartLesson();
 		GameObject car = rs.carObject;
 		GameObject.Find("Lesson0/obstacles").SendMessage("OnTriggerEnter", car.collider);

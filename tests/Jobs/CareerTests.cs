@@ -78,15 +78,14 @@ public class CareerTests : HostTest
 	}
 
 	// A career race won through the game's own results: RaceResults stores the event's status and rating and the
-	// points, ChampionshipResult ranks the drivers by points, ChangeLevel continues to the post-race dialog, and back
-	// in the career menu the next event is open.
+	// points (the opponent's under its name), ChampionshipResult ranks the drivers by points, ChangeLevel continues to
+	// the post-race dialog, and back in the career menu the next event is open.
 	[Fact]
 	public void WonCareerRace_RaceResultsStoresTheEvent_StandingsAndTheNextEventOpens()
 	{
 		CareerSetup setup = Open();
 		PlayerPrefsWrapper.SetString("selected_gameMode", "career");   // the main menu's career button
 		PlayerPrefsWrapper.SetString("car_body_model", "car1");
-		PlayerPrefsWrapper.SetInt("Fierce_Points", 4);
 		RaceScenes.RegisterTrack(2);
 		RacingSystem rs = RaceScenes.StartRace();                      // as the pre-race dialog goes on to the track
 		RaceScenes.Drive(rs.carObject, 0f, 2.05f);
@@ -113,7 +112,7 @@ public class CareerTests : HostTest
 		Player.RunFrames(1);
 		standings.ShowChampionsipResult();
 		Assert.Equal(new[] { "Brave", "Fierce" }, standings.labelLeaderboardDriver.Take(2).Select(l => l.TextKey).ToArray());
-		Assert.Equal(new[] { "9", "4" }, standings.labelLeaderboardStars.Take(2).Select(l => l.TextKey).ToArray());
+		Assert.Equal(new[] { "9", "6" }, standings.labelLeaderboardStars.Take(2).Select(l => l.TextKey).ToArray());
 		Assert.True(standings.cupImages[2].gameObject.activeSelf);
 
 		change.SendMessage("LoadLevelOnContinue", "");

@@ -106,6 +106,7 @@ public class DebugToolsTests : HostTest
 		Player.Build(() =>
 		{
 			((GameObject)Object.Instantiate(Resources.Load("manager"))).GetComponent<Manager>().Release = false;
+			MenuScenes.Gui();                                          // where its start-up profile sync tells its failure
 			cm = TimingTrack(2, "player", "rival");
 			GameObject.Find("player").GetComponent<AI4EdyVehiclePhysics>().proRacingAI.vehicleType = ProRacingAI.VehicleType.PLAYER;
 			GameObject tools = Make("timing", null, typeof(TestEvents), typeof(TestLiveTiming), typeof(TestRaceSummary));

@@ -25,6 +25,7 @@ public class HazardsTests : HostTest
 	[Fact]
 	public void Puncture_BurstsAWheelThatPullsTheSteering_FlippedCarFails_RestartRestoresAndFines()
 	{
+		PlayerPrefsWrapper.SetString("car_body_model", "car2");   // the bought car: its body collider, wheels and visuals
 		RacingSystem rs = StartLesson();
 		GameObject car = rs.carObject;
 		puncherArea area = null;

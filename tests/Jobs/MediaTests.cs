@@ -182,7 +182,7 @@ public class MediaTests : HostTest
 		Load(MenuScenes.Main);
 		AudioSource music = Manager.Instance.audio;
 		Assert.Null(music.clip);
-		Player.RunSeconds(0.2f);
+		MenuScenes.StartUpSync();
 		Assert.Equal(0.5f, music.volume);
 		Assert.Equal("menu", music.clip.name);
 		Assert.True(music.isPlaying);

@@ -19,6 +19,7 @@ public class MenuHelpersTests : HostTest
 	{
 		Register();
 		Load(Main);
+		StartUpSync();
 		GameObject panel = null;
 		Asker asker = null;
 		Player.Build(() =>

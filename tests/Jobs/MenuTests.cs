@@ -12,6 +12,7 @@ public class MenuTests : HostTest
 	{
 		Register();
 		Load(Main);
+		StartUpSync();
 		Manager manager = Manager.Instance;
 		Assert.NotNull(manager);
 		Assert.False(Overlay);
@@ -45,6 +46,7 @@ public class MenuTests : HostTest
 	{
 		Register();
 		Load(Career);
+		StartUpSync();
 		Manager manager = Manager.Instance;
 
 		Press("career/race");
@@ -75,6 +77,7 @@ public class MenuTests : HostTest
 	{
 		Register();
 		Load(Main);
+		StartUpSync();
 
 		Press("menu/backButton");
 		Assert.Equal("Quit the game?", Text("messageTowButtons/Message"));
@@ -100,6 +103,7 @@ public class MenuTests : HostTest
 	{
 		Register();
 		Load(Career);
+		StartUpSync();
 		Press("career/race");
 
 		Press("race/mainMenu");
@@ -127,6 +131,7 @@ public class MenuTests : HostTest
 		Camera noticeCamera = gui.message.transform.parent.parent.parent.camera;
 		// Awak never runs, but FixedUpdate hides a notice shown with no time left on its first step.
 		Assert.False(gui.message.enabled);
+		StartUpSync();
 
 		gui.ShowMessage("Options", 1f, Color.white);
 		Player.Step();

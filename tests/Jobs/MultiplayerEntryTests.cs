@@ -79,9 +79,10 @@ public class MultiplayerEntryTests : HostTest
 		NoExceptions();
 	}
 
-	static NetworkLobby OpenServers()
+	NetworkLobby OpenServers()
 	{
 		PlayerPrefsWrapper.SetString("playerName", "Ali");
+		PlayerPrefsWrapper.SetString("ServerUrl", server.Start());   // the manager's start-up profile sync answered, with no notice
 		MultiplayerEntryScenes.Register();
 		Load(MultiplayerEntryScenes.Servers);
 		Player.RunSeconds(0.8f);                         // before the lobby reads network_pref.txt (at 1 s)

@@ -19,6 +19,7 @@ public class MultiplayerTests : HostTest
 		PlayerPrefsWrapper.SetString("playerName", "Ali");
 		MultiplayerScenes.Register();
 		Application.LoadLevel(MultiplayerScenes.Main);
+		MenuScenes.StartUpSync();
 		Player.RunSeconds(1.5f);
 		Assert.True(Player.RunUntil(() => MultiplayerScenes.Lobby.MasterServerIP != ""));
 		GameObject.Find("multiplayer").SendMessage("OnClick");
@@ -101,7 +102,7 @@ public class MultiplayerTests : HostTest
 		Assert.Equal(new[] { "Ali", "Omar" }, Object.FindObjectsOfType<MultiplayerUpdatePlayerIcon>().OrderBy(r => -r.transform.position.y).Select(r => r.nameLabel.TextKey));
 
 		RaceScenes.RegisterTrack();
-		PlayerPrefsWrapper.SetString("car_body_model", "car1");
+		PlayerPrefsWrapper.SetString("car_body_model", "car2");   // spawned with Network.Instantiate
 		MenuScenes.Press("start");
 		Player.RunSeconds(1f);
 		Assert.Equal("14", Object.FindObjectOfType<ServerCountStart>().label.TextKey);   // Omar is not ready: 15, 14... to the start

@@ -74,9 +74,9 @@ public class RaceTests : HostTest
 		Assert.Equal(RaceScenes.Track, PlayerPrefsWrapper.GetString("racingLevelToLoad"));
 	}
 
-	static RacingSystem Race(string type, int laps = 1)
+	static RacingSystem Race(string type, int laps = 1, string car = "car1")
 	{
-		PlayerPrefsWrapper.SetString("car_body_model", "car1");
+		PlayerPrefsWrapper.SetString("car_body_model", car);
 		PlayerPrefsWrapper.SetString("selected_gameType", type);
 		PlayerPrefsWrapper.SetInt("LapNumber", laps);
 		PlayerPrefsWrapper.SetInt("quickMoney", 100);
@@ -159,11 +159,11 @@ public class RaceTests : HostTest
 	public void CareerRace_EventOpponentsAndLaps_WinPaysTheEvent()
 	{
 		PlayerPrefsWrapper.SetString("selected_gameMode", "career");
-		PlayerPrefsWrapper.SetString("EventID", "Event 0");    // lap, 2 laps, one opponent (Saqr), 900 money, 9 stars, 1000 XP
+		PlayerPrefsWrapper.SetString("EventID", "Event 0");    // lap, 2 laps, one opponent (Fierce), 900 money, 9 stars, 1000 XP
 		RacingSystem rs = Race("lap");
 		Assert.Equal(2, rs.LapNumber);
 		GameObject opponent = Assert.Single(rs.aiCars);
-		Assert.Equal("Saqr", opponent.GetComponentInChildren<InfoBoard>().driverLabel.TextKey);
+		Assert.Equal("Fierce", opponent.GetComponentInChildren<InfoBoard>().driverLabel.TextKey);
 		RaceScenes.Drive(rs.carObject, 0f, 2.05f);
 		Player.RunSeconds(3f);
 		Assert.Equal(1, PlayerPrefsWrapper.GetInt("Event 0_Status"));
@@ -172,6 +172,30 @@ public class RaceTests : HostTest
 		Assert.Equal(9, PlayerPrefsWrapper.GetInt("Star"));
 		Assert.Equal(1000 + 50, PlayerPrefsWrapper.GetInt("TotalXP"));
 		Assert.Equal(2, PlayerPrefsWrapper.GetInt("XP"));
+		NoErrors();
+	}
+
+	// The later events as eventsList sets them: the checkpoint race gives time to drive, the championship eliminates by laps.
+	[Fact]
+	public void CareerEvents_CheckpointRaceAndChampionship_LastTheirLaps()
+	{
+		PlayerPrefsWrapper.SetString("selected_gameMode", "career");
+		PlayerPrefsWrapper.SetString("EventID", "Event 1");    // checkpoint, 3 laps, 30 s to start with
+		RacingSystem rs = Race("checkpoint", 3);
+		Player.RunSeconds(2f);
+		Assert.False(rs.raceFinished);
+		RaceScenes.Drive(rs.carObject, 0f, 3.05f);
+		Assert.True(rs.raceFinished);
+		Assert.Equal(3, rs.checkPointChecker.lap);
+
+		Restart();
+		PlayerPrefsWrapper.SetString("selected_gameMode", "career");
+		PlayerPrefsWrapper.SetString("EventID", "Event 2");    // elimination, 3 laps, two opponents
+		rs = Race("elimination", 3);
+		Player.RunSeconds(2f);
+		Assert.Equal((2, false), (rs.aiCars.Count, rs.raceFinished));
+		RaceScenes.Drive(rs.carObject, 0f, 2.05f);
+		Assert.Equal("You won!", rs.eliminationLabel.TextKey);
 		NoErrors();
 	}
 
@@ -294,14 +318,15 @@ public class RaceTests : HostTest
 	public void Boost_PickedUp_RaisesGripForItsPeriodThenRestores_AndCounts()
 	{
 		PlayerPrefsWrapper.SetInt("TotalBoostCollected", 9);
-		RacingSystem rs = Race("lap");
+		RacingSystem rs = Race("lap", car: "car2");                              // the bought car picks it up as car1 does
 		var manager = GameObject.Find("PowerupManager").transform;
 		Assert.Equal(2, manager.childCount);
 		GameObject pickup = manager.GetChild(0).gameObject;
 		Assert.Equal("Boost", pickup.GetComponent<pickableObject>().itemName);   // the random item (the last is never drawn)
 		var control = rs.carObject.GetComponent<CarControl>();
+		float grip = control.ForwardWheelFriction.grip;
 		pickup.SendMessage("OnTriggerEnter", rs.carObject.transform.Find("Body/BodyCollider").collider);
-		Assert.Equal(2f, control.ForwardWheelFriction.grip);                     // the track's player boost factor
+		Assert.Equal(2f * grip, control.ForwardWheelFriction.grip);              // the track's player boost factor
 		Assert.True(rs.carObject.GetComponent<ApplyBoost>().enabled);
 		Assert.Equal(10, PlayerPrefsWrapper.GetInt("TotalBoostCollected"));
 		Assert.Equal(1, PlayerPrefsWrapper.GetInt("BoostCollected"));
@@ -313,7 +338,7 @@ public class RaceTests : HostTest
 		Player.RunSeconds(1f);
 		Assert.True(camera.fieldOfView > fov + 10f, "fov " + camera.fieldOfView);  // the camera kick widens the view
 		Player.RunSeconds(3.2f);
-		Assert.Equal(1f, control.ForwardWheelFriction.grip);
+		Assert.Equal(grip, control.ForwardWheelFriction.grip);
 		Assert.False(rs.carObject.GetComponent<ApplyBoost>().enabled);
 		Player.RunSeconds(1f);
 		Assert.Equal(2, manager.childCount);                                      // respawned after 5 s

@@ -115,6 +115,10 @@ public class SettingsTests : HostTest
 			Player.Build(() => new GameObject("quality").AddComponent<QualityManager>());
 			Assert.Equal(50, PlayerPrefs.GetInt("DeviceCPUQuality"));
 			Assert.Equal("SD", PlayerPrefs.GetString("gui_theme_reselution"));
+			UILabelDynamic label = null;                       // a label then takes its font from the SD theme
+			Player.Build(() => label = MenuScenes.Label(new GameObject("title", typeof(UILabel)).AddComponent<UILabelDynamic>()));
+			label.TextKey = "Garage";
+			Assert.Equal("Garage", label.GetComponent<UILabel>().text);
 			// The SD theme's level command: no "DesertSD" in the build, so the plain scene loads.
 			Register();
 			Load(Career);

@@ -157,8 +157,6 @@ public class SocialTests : HostTest
 	public void SmsFallsBackToTheEmailDialogWhoseCancelClosesQuietly()
 	{
 		PlayerPrefsWrapper.SetString("emailTitle", "Race with me");
-		PlayerPrefsWrapper.SetString("Website", "http://127.0.0.1/site");
-		PlayerPrefsWrapper.SetString("ReviewLinkDesktop", "http://127.0.0.1/review");
 		SocialScenes.Object<CrashReport>("CrashReport");
 		Share share = ShareMenu();
 		Player.RunFrames(2);
@@ -181,9 +179,9 @@ public class SocialTests : HostTest
 
 		Assert.Equal(3, Player.OpenedUrls.Count);
 		Assert.StartsWith("mailto:?subject=Race with me&body=Race your dream car", Player.OpenedUrls[0]);
-		Assert.EndsWith("%0Ahttp://127.0.0.1/site", Player.OpenedUrls[0]);
-		Assert.Equal("http://127.0.0.1/review", Player.OpenedUrls[1]);
-		Assert.Equal("mailto: ?subject=I have a problem&body=", Player.OpenedUrls[2]);
+		Assert.EndsWith("%0Ahttp://127.0.0.1:8765", Player.OpenedUrls[0]);             // the config's site, review link and support address
+		Assert.Equal("http://127.0.0.1:8765/review", Player.OpenedUrls[1]);
+		Assert.Equal("mailto: support@studio.example?subject=I have a problem&body=", Player.OpenedUrls[2]);
 		Assert.False(server.Logs.ContainsKey("crashlogs"));
 		Assert.Empty(Player.Exceptions);
 	}

@@ -54,6 +54,15 @@ public static class AcademyScenes
 
 public static class CareerScenes
 {
+	/// <summary>Opens the career menu as Unity loads it (Awake, Start).</summary>
+	public static CareerSetup Open()
+	{
+		Register();
+		Application.LoadLevel("career_menu");
+		Player.RunFrames(2);
+		return UnityEngine.Object.FindObjectOfType<CareerSetup>();
+	}
+
 	// The career menu: the event table (CareerSetup, UITable) beside "View Camera" and "TopLeft", the track buttons
 	// (LevelInformation + UIRadioButton) under trackParent, and the event's info labels. Also registers the scenes
 	// LoadScene goes to: the shared dialog scene and the track.

@@ -9,14 +9,6 @@ public class AchievementsTests : HostTest
 {
 	static int Pref(string key) { return PlayerPrefsWrapper.GetInt(key, 0); }
 
-	// The career menu checks the career's achievements and statistics when it opens.
-	static void OpenCareerMenu()
-	{
-		CareerScenes.Register();
-		Application.LoadLevel("career_menu");
-		Player.RunFrames(2);
-	}
-
 	static string[] Texts(Component list, string label)
 	{
 		return list.transform.Cast<Transform>().Select(r => r.Find(label).GetComponent<UILabel>().text).ToArray();
@@ -36,7 +28,7 @@ public class AchievementsTests : HostTest
 
 		// Holding 2000 money, the career menu awards A50 and A51 (20 and 50 XP).
 		PlayerPrefsWrapper.SetInt("Money", 2000);
-		OpenCareerMenu();
+		CareerScenes.Open();                 // the career menu checks the achievements and statistics when it opens
 		Assert.Equal(20 + 50, Pref("TotalXP"));
 
 		LoadAchievements list = ProfileMenuScenes.List<LoadAchievements>();
@@ -93,7 +85,7 @@ public class AchievementsTests : HostTest
 		AchievementsManager.Instance.AchievementCompleted("A2");
 		// One of the three career events done: the career menu keeps 33 (S10).
 		PlayerPrefsWrapper.SetInt("Event 0_Status", 1);
-		OpenCareerMenu();
+		CareerScenes.Open();
 
 		LoadStatistics list = ProfileMenuScenes.List<LoadStatistics>();
 		Player.RunFrames(2);

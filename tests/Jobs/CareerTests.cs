@@ -7,14 +7,6 @@ using Xunit;
 // LoadScene goes to the pre-race dialog or the track.
 public class CareerTests : HostTest
 {
-	static CareerSetup Open()
-	{
-		CareerScenes.Register();
-		Application.LoadLevel("career_menu");
-		Player.RunFrames(2);
-		return Object.FindObjectOfType<CareerSetup>();
-	}
-
 	static bool[] Locks(CareerSetup setup) { return setup.gameList.Select(e => !e.button.GetComponent<UIRadioButton>().enabled).ToArray(); }
 
 	static bool Lit(GameObject button, string star) { return button.transform.Find(star + "/starIcon").gameObject.activeSelf; }
@@ -22,7 +14,7 @@ public class CareerTests : HostTest
 	[Fact]
 	public void FirstEventIsSetUpAndItsDialogSceneLoads()
 	{
-		CareerSetup setup = Open();
+		CareerSetup setup = CareerScenes.Open();
 
 		Assert.Empty(Player.Exceptions);
 		Assert.Equal(new[] { false, true, true }, Locks(setup));
@@ -54,7 +46,7 @@ public class CareerTests : HostTest
 		PlayerPrefsWrapper.SetInt("Event 0_Status", 1);
 		PlayerPrefsWrapper.SetInt("Event 0_Rating", 2);
 		PlayerPrefsWrapper.SetInt("Star", 9);
-		CareerSetup setup = Open();
+		CareerSetup setup = CareerScenes.Open();
 
 		Assert.Empty(Player.Exceptions);
 		Assert.Equal(new[] { false, false, true }, Locks(setup));
@@ -83,7 +75,7 @@ public class CareerTests : HostTest
 	[Fact]
 	public void WonCareerRace_RaceResultsStoresTheEvent_StandingsAndTheNextEventOpens()
 	{
-		CareerSetup setup = Open();
+		CareerSetup setup = CareerScenes.Open();
 		PlayerPrefsWrapper.SetString("selected_gameMode", "career");   // the main menu's career button
 		PlayerPrefsWrapper.SetString("car_body_model", "car1");
 		RaceScenes.RegisterTrack(2);
@@ -120,7 +112,7 @@ public class CareerTests : HostTest
 		Assert.Equal("dialog", Player.LoadedLevels.Last());
 		Assert.Equal("Dialog2", PlayerPrefsWrapper.GetString("DialogID"));
 
-		setup = Open();
+		setup = CareerScenes.Open();
 		Assert.Equal(new[] { false, false, true }, Locks(setup));
 		Assert.True(Lit(setup.gameList[0].button, "3"));
 	}

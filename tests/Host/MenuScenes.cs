@@ -118,7 +118,9 @@ public static class MenuScenes
 	public static void StartUpSync()
 	{
 		Player.RunSeconds(0.2f);
+		Time.timeScale = 0f;                             // the scene's timers wait while the answer is on its way
 		Player.RunUntil(() => !SDNet.Instance.IsBussy);
+		Time.timeScale = 1f;
 		Player.Step();
 	}
 

@@ -82,10 +82,11 @@ public class MultiplayerEntryTests : HostTest
 	NetworkLobby OpenServers()
 	{
 		PlayerPrefsWrapper.SetString("playerName", "Ali");
-		PlayerPrefsWrapper.SetString("ServerUrl", server.Start());   // the manager's start-up profile sync answered, with no notice
+		PlayerPrefsWrapper.SetString("ServerUrl", server.Start());
 		MultiplayerEntryScenes.Register();
 		Load(MultiplayerEntryScenes.Servers);
-		Player.RunSeconds(0.8f);                         // before the lobby reads network_pref.txt (at 1 s)
+		MenuScenes.StartUpSync();                        // its "sync succeed" comes before the initializer's notice (at 0.6 s)
+		Player.RunSeconds(0.55f);                        // before the lobby reads network_pref.txt (at 1 s)
 		return MultiplayerScenes.Lobby;
 	}
 

@@ -201,7 +201,7 @@ public static class CharSetControl
 		{
 			if (!isStrongLtr(chars[order[start]])) { start++; continue; }
 			int end = start, last = start;
-			while (end < n && (isStrongLtr(chars[order[end]]) || (!isArabic(chars[order[end]]) && !char.IsWhiteSpace(chars[order[end]]) && char.IsPunctuation(chars[order[end]]))))
+			while (end < n && (isStrongLtr(chars[order[end]]) || (!isArabic(chars[order[end]]) && (char.IsWhiteSpace(chars[order[end]]) || char.IsPunctuation(chars[order[end]])))))
 			{
 				if (isStrongLtr(chars[order[end]])) last = end;
 				end++;

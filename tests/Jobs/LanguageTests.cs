@@ -126,6 +126,7 @@ public class LanguageTests : HostTest
 		Player.Build(() => new GameObject("gui").AddComponent<ArabicGui>());
 		Player.Step();
 		Assert.Contains("\uFEE2\uFECC\uFEE7", GUI.Texts);
+		Assert.Contains("ﻕﺎﺒﺴﻟﺎﺑ Omar Ali ﺯﺎﻓ", GUI.Texts);      // a two-word Latin name keeps its order inside Arabic
 
 		// The more-games list titles from the cached list, in Arabic.
 		Language.SwitchLanguage(LanguageCode.AR);
@@ -158,6 +159,6 @@ public class LanguageTests : HostTest
 
 	class ArabicGui : MonoBehaviour
 	{
-		void OnGUI() { GUIAU.Label("نعم"); }
+		void OnGUI() { GUIAU.Label("نعم"); GUIAU.Label("فاز Omar Ali بالسباق"); }
 	}
 }

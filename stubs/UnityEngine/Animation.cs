@@ -40,14 +40,17 @@ namespace UnityEngine
 		readonly HashSet<int> syncedLayers = new HashSet<int>();
 		public AnimationClip clip;
 		public bool playAutomatically = true;
+		public WrapMode wrapMode;   // the states' wrap mode, as the inspector sets it
 
-		// The default clip always has a state, as in the inspector's clip list.
+		AnimationClip[] animations = new AnimationClip[0];   // the inspector's clip list
+		// The default clip and each listed clip always have a state.
 		List<AnimationState> States()
 		{
-			if (clip != null && !states.Any(s => s.clip == clip)) states.Add(NewState(clip, clip.name));
+			foreach (AnimationClip c in animations.Prepend(clip))
+				if (c != null && !states.Any(s => s.clip == c)) states.Add(NewState(c, c.name));
 			return states;
 		}
-		AnimationState NewState(AnimationClip c, string name) { return new AnimationState { clip = c, name = name }; }
+		AnimationState NewState(AnimationClip c, string name) { return new AnimationState { clip = c, name = name, wrapMode = wrapMode }; }
 
 		public AnimationState this[string name] { get { return States().FirstOrDefault(s => s.name == name); } }
 		public int GetClipCount() { return States().Count; }

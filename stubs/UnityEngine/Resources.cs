@@ -90,7 +90,7 @@ namespace UnityEngine
 				else if (modelExt.Contains(ext)) return Cached(other, () => Player.Prefab(() => new GameObject(name)));
 			}
 			if (type == typeof(Texture)) type = typeof(Texture2D);
-			if (typeof(Texture).IsAssignableFrom(type) || type == typeof(AudioClip) || type == typeof(Material) || type == typeof(Mesh) || type == typeof(Font))
+			if (typeof(Texture).IsAssignableFrom(type) || type == typeof(AudioClip) || type == typeof(AnimationClip) || type == typeof(Material) || type == typeof(Mesh) || type == typeof(Font))
 				return Cached(path.ToLowerInvariant() + "|" + type.FullName, () => Blank(type, name, other));
 			return null;
 		}

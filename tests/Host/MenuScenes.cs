@@ -1,9 +1,9 @@
 using System;
 using UnityEngine;
 
-// The host's part for the menus: the menu scenes with their buttons (the command components the buttons carry), the
-// GUI root (GuiManager and its notice label) and the additive popup scenes the popups load. The persistent manager
-// is not built here: the first command's Awake makes it from Resources "manager", as the game does.
+// The host's part for the menus: the menu scenes with their buttons (the command components the buttons carry) and the
+// additive popup scenes the popups load. The persistent manager, with the GUI root (GuiManager and its notice label), is
+// not built here: the first command's Awake makes it from Resources "manager", as the game does.
 public static class MenuScenes
 {
 	public const string Main = "main_menu", Career = "career_menu", Options = "options_menu", Race = "Desert";
@@ -12,7 +12,6 @@ public static class MenuScenes
 	{
 		Player.RegisterScene(0, Main, () =>
 		{
-			Gui();
 			var menu = new GameObject("menu");
 			Child(menu, "careerButton").AddComponent<LoadMenuCommand>().menuScene = Career;
 			LoadMenuCommand options = Child(menu, "optionsButton").AddComponent<LoadMenuCommand>();
@@ -23,7 +22,6 @@ public static class MenuScenes
 		});
 		Player.RegisterScene(1, Career, () =>
 		{
-			Gui();
 			var menu = new GameObject("career");
 			Child(menu, "back").AddComponent<PopLastCommand>();
 			Child(menu, "race").AddComponent<LoadLevelCommand>().menuScene = Race;
@@ -31,7 +29,6 @@ public static class MenuScenes
 		Player.RegisterScene(2, Options, () => Child(new GameObject("options"), "panel"));
 		Player.RegisterScene(3, Race, () =>
 		{
-			Gui();
 			var race = new GameObject("race", typeof(AudioListener));
 			Child(race, "back").AddComponent<PopLastCommand>();
 			Child(race, "mainMenu").AddComponent<MainMenuButton>();
@@ -60,15 +57,10 @@ public static class MenuScenes
 		});
 	}
 
-	/// <summary>The GUI root: GuiManager with its notice label three levels under the camera that draws it.</summary>
+	/// <summary>The persistent manager from the "manager" prefab, as a menu scene holds it, and its GUI root's GuiManager.</summary>
 	public static GuiManager Gui()
 	{
-		GameObject message = Child(new GameObject("GUI"), "Camera/Anchor/Panel/message", typeof(UILabelDynamic));
-		message.transform.parent.parent.parent.gameObject.AddComponent<Camera>();
-		Label(message.GetComponent<UILabelDynamic>());
-		GuiManager gui = message.transform.root.gameObject.AddComponent<GuiManager>();
-		gui.message = message.GetComponent<UILabelDynamic>();
-		return gui;
+		return ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("manager"))).GetComponentInChildren<GuiManager>();
 	}
 
 	/// <summary>Gives a label the font entry its Set needs (the theme's "Arial" for any language).</summary>

@@ -14,13 +14,12 @@ public static class MultiplayerEntryScenes
 	{
 		MultiplayerScenes.Register();
 		Player.RegisterScene(Servers, BuildServers);
-		Player.RegisterScene(JoinedHosts, () => { MenuScenes.Gui(); Make("init", null, typeof(MultiplayerInit)); });
+		Player.RegisterScene(JoinedHosts, () => Make("init", null, typeof(MultiplayerInit)));
 	}
 
 	static void BuildServers()
 	{
 		Object.Instantiate(Resources.Load("manager"));
-		MenuScenes.Gui();
 		Make("NetworkLobby", null, typeof(NetworkView), typeof(NetworkLobby));
 		Make("initializer", null, typeof(MultiplayerInitializer));
 		UIGridSelected grid = MultiplayerScenes.Grid("servers", out UIGridPaging paging);

@@ -28,8 +28,7 @@ public static class MultiplayerScenes
 
 	static void BuildMain()
 	{
-		UnityEngine.Object.Instantiate(Resources.Load("manager"));   // the persistent manager, there since the game's first menu
-		MenuScenes.Gui();
+		UnityEngine.Object.Instantiate(Resources.Load("manager"));   // the persistent manager, there since the game's first menu, with the GUI root
 		Make("NetworkLobby", null, typeof(NetworkView), typeof(NetworkLobby));
 		GameObject join = Make("multiplayerJoin", null, typeof(Telvabex_multiplayerButton), typeof(ButtonMultiplayerTestMasterServer));
 		Make("texture", join.transform, typeof(UITexture));
@@ -54,7 +53,6 @@ public static class MultiplayerScenes
 
 	static void BuildHosts()
 	{
-		MenuScenes.Gui();
 		UIGridSelected grid = Grid("hosts", out UIGridPaging paging);
 		var filler = grid.gameObject.AddComponent<NetworkHostsFiller>();
 		filler.grid = grid;
@@ -91,7 +89,6 @@ public static class MultiplayerScenes
 
 	static void BuildCreate()
 	{
-		MenuScenes.Gui();
 		GameObject init = Make("multiplayerInit", null, typeof(UIRadioButton), typeof(ButtonMultiplayerInit));
 		var mode = Change<multiplayer_changeModeButton>("mode", "selected_gameType", init, "OnModeChanged");
 		mode.modes = new[] { new multiplayer_changeModeButton.Mode { name = "lap" }, new multiplayer_changeModeButton.Mode { name = "elimination" } };
@@ -110,7 +107,6 @@ public static class MultiplayerScenes
 
 	static void BuildPlayers()
 	{
-		MenuScenes.Gui();
 		UIGridSelected grid = Grid("players", out UIGridPaging paging);
 		var filler = grid.gameObject.AddComponent<NetworkPlayersFiller>();
 		filler.grid = grid;

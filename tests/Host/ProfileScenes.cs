@@ -12,18 +12,11 @@ public static class ProfileScenes
 	/// <summary>Registers the profile menu, the login menu (the account forms) and the popup scenes.</summary>
 	public static void Register()
 	{
-		Player.RegisterScene(Menu, () => { ManagerObject(); ProfileList(); });
+		Player.RegisterScene(Menu, () => { MenuScenes.Gui(); ProfileList(); });
 		Player.RegisterScene("log_in_menu", AccountButtons);
 		MenuScenes.Popups();
 	}
 
-	/// <summary>The persistent manager (the "manager" prefab: Manager with ProfileManager beside it, music, loading overlay).</summary>
-	static void ManagerObject()
-	{
-		var manager = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("manager"));
-		// The GUI root, kept with the manager so ProfileManager's GuiManager outlives the login menu's load.
-		MenuScenes.Gui().transform.parent = manager.transform;
-	}
 
 	/// <summary>ProfileGui over three slot buttons (Profile1..3) and the ProfileInfo panel it opens.</summary>
 	static void ProfileList()

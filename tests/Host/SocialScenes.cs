@@ -18,21 +18,6 @@ public static class SocialScenes
 		return server;
 	}
 
-	/// <summary>The "manager" prefab (Manager with the ProfileManager beside it) and GuiManager (with its message label), as the menu scenes hold them.</summary>
-	public static GuiManager Gui()
-	{
-		GuiManager gui = null;
-		Player.Build(() =>
-		{
-			UnityEngine.Object.Instantiate(Resources.Load("manager"));
-			GameObject message = MenuScenes.Child(new GameObject("GUI"), "Camera/Anchor/Panel/message", typeof(UILabelDynamic));
-			message.transform.parent.parent.parent.gameObject.AddComponent<Camera>();
-			gui = message.transform.root.gameObject.AddComponent<GuiManager>();
-			gui.message = message.GetComponent<UILabelDynamic>();
-		});
-		return gui;
-	}
-
 	/// <summary>An object with the component T; setup makes its children and sets its inspector fields before Awake.</summary>
 	public static T Object<T>(string name, Action<T> setup = null) where T : Component
 	{

@@ -105,8 +105,7 @@ public class DebugToolsTests : HostTest
 		BaseCheckpointManager cm = null;
 		Player.Build(() =>
 		{
-			((GameObject)Object.Instantiate(Resources.Load("manager"))).GetComponent<Manager>().Release = false;
-			MenuScenes.Gui();                                          // where its start-up profile sync tells its failure
+			MenuScenes.Gui().GetComponentInParent<Manager>().Release = false;   // its GUI root tells the start-up profile sync's failure
 			cm = TimingTrack(2, "player", "rival");
 			GameObject.Find("player").GetComponent<AI4EdyVehiclePhysics>().proRacingAI.vehicleType = ProRacingAI.VehicleType.PLAYER;
 			GameObject tools = Make("timing", null, typeof(TestEvents), typeof(TestLiveTiming), typeof(TestRaceSummary));

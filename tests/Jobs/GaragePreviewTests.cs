@@ -41,6 +41,7 @@ public class GaragePreviewTests : HostTest
 		GameObject car = GarageScenes.RaceCar();
 		Assert.Equal("car2(Clone)", car.name);
 		Assert.Equal("flag_Qatar", Texture(car.transform.Find("RacerFlagDrive/pole")));
+		Assert.True(car.transform.Find("RacerFlagDrive").GetComponent<Animation>().IsPlaying("wave"));
 		Assert.Equal("racerBlue", Texture(car.transform.Find("RacerSeatPosition/Racer(Clone)/body")));
 		Transform plate = car.transform.Find("plate/plate_short(Clone)");
 		Assert.Equal("AB", plate.Find("label(code)").GetComponent<UILabelDynamic>().TextKey);

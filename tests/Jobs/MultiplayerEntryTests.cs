@@ -15,7 +15,7 @@ public class MultiplayerEntryTests : HostTest
 	public override void Dispose() { server.Stop(); base.Dispose(); }
 	void NoExceptions() { foreach (var e in Player.Exceptions) log.WriteLine(e.ToString()); Assert.Empty(Player.Exceptions); }
 
-	static string Notice { get { return Object.FindObjectsOfType<GuiManager>().Last().message.TextKey; } }
+	static string Notice { get { return ProfileScenes.Notice; } }
 	static void Answered() { Assert.True(Player.RunUntil(() => !SDNet.Instance.IsBussy)); Player.RunFrames(5); }
 	static void Type(string path, string text) { ProfileScenes.Type(path, text); }
 

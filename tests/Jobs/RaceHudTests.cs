@@ -147,11 +147,8 @@ public class RaceHudTests : HostTest
 	[Fact]
 	public void RestartButton_AsksFirst_YesReloadsTheTrack_NoStays()
 	{
-		RacingSystem rs = Race(() =>
-		{
-			MenuScenes.Gui().name = "dialogs";
-			new GameObject("restart", typeof(BoxCollider)).AddComponent<restartButton>();
-		});
+		MenuScenes.Gui();                                                 // the persistent manager the menus brought
+		RacingSystem rs = Race(() => new GameObject("restart", typeof(BoxCollider)).AddComponent<restartButton>());
 		MenuScenes.Popups();
 		GameObject.Find("restart").SendMessage("OnPress", true);
 		Player.RunFrames(2);

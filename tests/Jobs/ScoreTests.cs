@@ -123,14 +123,14 @@ public class ScoreTests : HostTest
 		PlayerPrefsWrapper.SetString("playerName", "Ali");
 		server.Profiles["a"] = new GameServer.Profile { Uuid = "a", Name = "Sara", Score = 900, Data = new byte[1] };
 		server.Profiles["b"] = new GameServer.Profile { Uuid = "b", Name = "Omar", Score = 100, Data = new byte[1], Order = 1 };
-		SocialScenes.Gui();
+		MenuScenes.Gui();
 		LeaderboardManager board = SocialScenes.ProfileLeaderboard();
 		Assert.True(Player.RunUntil(() => board.dataRowParent.transform.childCount == 6));
 
 		// A later visit: the XP earned since is pushed with the profile's sync.
 		PlayerPrefsWrapper.SetInt("TotalXP", 500);
 		Restart();
-		SocialScenes.Gui();
+		MenuScenes.Gui();
 		board = SocialScenes.ProfileLeaderboard();
 		Assert.True(Player.RunUntil(() => board.dataRowParent.transform.childCount == 7));
 
@@ -144,7 +144,7 @@ public class ScoreTests : HostTest
 	public void WithTheServerDownTheScoreStaysLocalAndTheBoardsStayEmpty()
 	{
 		server.Stop();
-		GuiManager gui = SocialScenes.Gui();
+		GuiManager gui = MenuScenes.Gui();
 		ScoreManager scoring = Scoring();
 		LeaderboardManager profileBoard = SocialScenes.ProfileLeaderboard();
 		Player.RunFrames(2);

@@ -128,7 +128,7 @@ public class SocialTests : HostTest
 
 	static Share ShareMenu()
 	{
-		SocialScenes.Gui();
+		MenuScenes.Gui();
 		ProfileScenes.Register();
 		return SocialScenes.Object<Share>("Share");
 	}

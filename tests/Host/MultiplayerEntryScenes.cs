@@ -19,7 +19,7 @@ public static class MultiplayerEntryScenes
 
 	static void BuildServers()
 	{
-		Object.Instantiate(Resources.Load("manager"));
+		MenuScenes.Gui();
 		Make("NetworkLobby", null, typeof(NetworkView), typeof(NetworkLobby));
 		Make("initializer", null, typeof(MultiplayerInitializer));
 		UIGridSelected grid = MultiplayerScenes.Grid("servers", out UIGridPaging paging);

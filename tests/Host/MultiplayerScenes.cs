@@ -28,7 +28,7 @@ public static class MultiplayerScenes
 
 	static void BuildMain()
 	{
-		UnityEngine.Object.Instantiate(Resources.Load("manager"));   // the persistent manager, there since the game's first menu, with the GUI root
+		MenuScenes.Gui();                                            // the persistent manager, there since the game's first menu, with the GUI root
 		Make("NetworkLobby", null, typeof(NetworkView), typeof(NetworkLobby));
 		GameObject join = Make("multiplayerJoin", null, typeof(Telvabex_multiplayerButton), typeof(ButtonMultiplayerTestMasterServer));
 		Make("texture", join.transform, typeof(UITexture));

@@ -17,7 +17,6 @@ public static class ProfileScenes
 		MenuScenes.Popups();
 	}
 
-
 	/// <summary>ProfileGui over three slot buttons (Profile1..3) and the ProfileInfo panel it opens.</summary>
 	static void ProfileList()
 	{

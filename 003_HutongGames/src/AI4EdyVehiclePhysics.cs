@@ -73,17 +73,18 @@ public class AI4EdyVehiclePhysics : CarExternalInput, VehicleInterface
 		}
 		
 		// In reverse, throttle and brake swap, so braking drives the car backwards and throttle
-		// slows it. The swap writes into _input, which is reused until the next poll.
+		// slows it. The swap is applied to local copies, so _input is left as polled.
+		float throttle = _input.throttle;
+		float brake = _input.brake;
 		if (m_CarControl.gearInput < 0)
 		{
-			float aux = _input.throttle;
-			_input.throttle = _input.brake;
-			_input.brake = aux;
+			throttle = _input.brake;
+			brake = _input.throttle;
 		}
 		
 		m_CarControl.steerInput = _input.steering;
-		m_CarControl.motorInput = _input.throttle;
-		m_CarControl.brakeInput = _input.brake;
+		m_CarControl.motorInput = throttle;
+		m_CarControl.brakeInput = brake;
 		m_CarControl.handbrakeInput = 0;
 	}
 	

@@ -39,7 +39,9 @@ public class ApplySlowDown : MonoBehaviour {
 	}
 	
 	void Start(){
+		bool wasEnabled = enabled;
 		Init();
+		enabled = wasEnabled;
 	}
 	
 	public void Init(){

@@ -242,7 +242,12 @@ public class AttachPlate : MonoBehaviour {
         else
             plateModel = pD.model;
 
-        setPlateData (pD);
+        PlateData selData = new PlateData();
+        selData.model = plateModel;
+        selData.code = pD.code;
+        selData.number = pD.number;
+
+        setPlateData (selData);
 
         checkifLoadingIsRequired();
 

@@ -25,8 +25,8 @@ public class BlockPlayer : MonoBehaviour {
 		
 		// initialization
 		BaseRacingLine line = FindObjectOfType(typeof(RacingLine)) as RacingLine;
-		// Window start as a track percentage equal to 200 units of track length; e.g. a 4000 unit
-		// track gives 5.
+		// Window start as a track percentage equal to 2 units of track length; e.g. a 4000 unit
+		// track gives 0.05.
 		length = 200.0f/line.trackLength;
 		boost = gameObject.GetComponent<ApplyBoost>();
 	}

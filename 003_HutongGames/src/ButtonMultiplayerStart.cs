@@ -52,7 +52,11 @@ public class ButtonMultiplayerStart : MonoBehaviour {
 			enabled = false;	
 			gameObject.transform.root.gameObject.SetActiveRecursively(false);
 		}
-		else enabled = lobby.hasPlayers;
+		else {
+			Collider c = GetComponent<Collider>();
+			if (c)
+				c.enabled = lobby.hasPlayers;
+		}
 	}
 	
 	void OnPress ( bool isPressed ) {

@@ -73,6 +73,7 @@ public class CarInformations : MonoBehaviour {
         }
         if (found)
         {
+            if (carData == null) { loadCarData(); }
             car.transform.localPosition = carData.pos;
         }
     }
@@ -230,6 +231,7 @@ public class CarInformations : MonoBehaviour {
 			found = true;
 			break;
 		}
+		if (carData == null) { loadCarData(); }
 		if (!found)
 		{
 			if (carData == null)

@@ -33,7 +33,7 @@ public class CarSelector : MonoBehaviour {
 		// The second assignment wins, so the android bundle extension is always the one used.
 		extension = "assetBundle_android";
 		
-		string streamingAssetsPath = Application.dataPath + "/StreamingAssets/";
+		string streamingAssetsPath = Application.streamingAssetsPath + "/";
 		
 		if( (Application.platform != RuntimePlatform.OSXWebPlayer)
 			&&
@@ -190,6 +190,13 @@ public class CarSelector : MonoBehaviour {
 	void OnGameObjectMouseDown ()
 	{
 		OnMouseDown ();
+	}
+	
+	void OnDestroy ()
+	{
+		if (loaded != null) {
+			UnLoad ();
+		}
 	}
 	
 	/// <summary>

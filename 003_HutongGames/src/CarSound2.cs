@@ -78,6 +78,7 @@ public class CarSound2 : MonoBehaviour {
 		{
 			engineAudio.gameObject.active = true;
 		}
+		CancelInvoke("doIdle");
 		state = SoundState.Accelerate;
 		engineAudio.clip = AccelerateAudio;
 		engineAudio.loop = false;
@@ -100,6 +101,7 @@ public class CarSound2 : MonoBehaviour {
 		targetBitch += (1 - targetBitch) * Time.deltaTime;
 		engineAudio.pitch = targetBitch;
 		engineAudio.loop = false;
+		CancelInvoke("doIdle");
 		Invoke("doIdle",SlowingAudio.length);
 	}
 	void doMax()
@@ -108,6 +110,7 @@ public class CarSound2 : MonoBehaviour {
 		{
 			engineAudio.gameObject.active = true;
 		}
+		CancelInvoke("doIdle");
 		state = SoundState.Max;
 		engineAudio.clip = MaxAudio;
 		engineAudio.loop = true;

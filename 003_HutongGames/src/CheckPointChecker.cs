@@ -251,16 +251,13 @@ public class CheckPointChecker : MonoBehaviour
 
     /// <summary>
     /// Puts the car in the last free place, for cars removed before finishing. Pads the list with
-    /// null places first while it holds no more than maxJointedCars entries.
+    /// null places first until it holds one place per car, the AI cars and the main car.
     /// </summary>
     public void AddToFinishListFromLast()
     {
-        if (system.finishedCars.Count <= system.maxJointedCars )
+        while (system.finishedCars.Count <= system.maxJointedCars )
         {
-            for (int i = 0; i < system.maxJointedCars; i++)
-            {
-                    system.finishedCars.Add( (RacingSystem.PlayerInfo) null);
-            }
+            system.finishedCars.Add( (RacingSystem.PlayerInfo) null);
         }
 
         GameObject cone = transform.FindChild("cone").gameObject;

@@ -138,6 +138,20 @@ public class RaceTests : HostTest
 	}
 
 	[Fact]
+	public void CheckpointRace_BothAIFinishFirst_ThePlayerOutAtZeroIsThird()
+	{
+		PlayerPrefsWrapper.SetInt("gameAIPlayers", 2);
+		PlayerPrefsWrapper.SetInt("startTime", 5);
+		RacingSystem rs = Race("checkpoint");
+		foreach (GameObject ai in rs.aiCars) ai.SendMessage("AddToFinishList");
+		Player.RunSeconds(6f);
+		Assert.True(rs.raceFinished);
+		Assert.Equal(3, rs.finishedCars.Count);                                  // one place a car
+		Assert.Equal("2", PlayerPrefsWrapper.GetString("RacePosition"));
+		NoErrors();
+	}
+
+	[Fact]
 	public void EliminationRace_LastCarOutEachLap_PlayerLeftAloneWins()
 	{
 		PlayerPrefsWrapper.SetInt("gameAIPlayers", 2);

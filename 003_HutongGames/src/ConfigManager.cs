@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 
 public class ConfigManager : MonoBehaviour 
@@ -49,9 +50,9 @@ public class ConfigManager : MonoBehaviour
 					{
 						float tmpFloat;
 		
-						// Unparsable text is skipped silently. Parsing follows the current
+						// Unparsable text is skipped silently. Parsing uses the invariant
 						// culture.
-						if(float.TryParse(value.value, out tmpFloat))
+						if(float.TryParse(value.value, NumberStyles.Float, CultureInfo.InvariantCulture, out tmpFloat))
 						{
 							PlayerPrefsWrapper.SetFloatToProfile(profile, value.key, tmpFloat);
 						}

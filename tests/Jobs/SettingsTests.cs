@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 using static MenuScenes;
@@ -147,7 +148,11 @@ public class SettingsTests : HostTest
 		// Harmless mistake to keep: a server address already stored stays (IfNotFound); raw keys are overridden.
 		PlayerPrefsWrapper.SetString("Website", "http://127.0.0.1:1/site");
 		PlayerPrefs.SetString("version", "0.9");
-		Player.Build(() => new GameObject("config").AddComponent<ConfigManager>());
+		CultureInfo was = CultureInfo.CurrentCulture, comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ","; comma.NumberFormat.NumberGroupSeparator = ".";   // a device whose decimal mark is a comma
+		CultureInfo.CurrentCulture = comma;
+		try { Player.Build(() => new GameObject("config").AddComponent<ConfigManager>()); }
+		finally { CultureInfo.CurrentCulture = was; }
 
 		Assert.StartsWith("http://127.0.0.1:", PlayerPrefsWrapper.GetString("ServerUrl"));
 		Assert.Equal("Racing", PlayerPrefsWrapper.GetString("ApplicationKey"));

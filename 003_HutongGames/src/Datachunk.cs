@@ -123,7 +123,9 @@ public class DataChunk {
 	}
 	
 	public Texture2D GetIcon(string key , Texture2D defaultValue){
-		return (Texture2D)GetValue (key, defaultValue);
+		if(!HasKey(key))
+			return defaultValue;
+		return GetIcon(key);
 	}
 	
 	public bool HasKey(string key){
@@ -138,7 +140,7 @@ public class DataChunk {
 		if(type == SaveType.SaveMemory)
 		{
 			if(memoryData.ContainsKey(key))
-				memoryData[key] = null;
+				memoryData.Remove(key);
 		}
 		Debug.LogError("not implementet");
 	}
@@ -301,7 +303,7 @@ public class DataChunk {
 					{
 						memoryData[key].value = int.Parse(val);
 						dataChanged = true;
-						NotifyListeners(key,val);
+						NotifyListeners(key,memoryData[key].value);
 					}
 				}
 
@@ -310,7 +312,7 @@ public class DataChunk {
 					{
 						memoryData[key].value = float.Parse(val);
 						dataChanged = true;
-						NotifyListeners(key,val);
+						NotifyListeners(key,memoryData[key].value);
 					}
 				}else if(dataType == DataType.TextureType){
 					if(memoryData[key].value != val)
@@ -349,7 +351,7 @@ public class DataChunk {
 				value.type = (int)dataType;
 				memoryData[key] = value;
 				dataChanged = true;
-				NotifyListeners(key,val);
+				NotifyListeners(key,value.value);
 			}
 		}
 	}

@@ -180,7 +180,7 @@ public class DayNightController : MonoBehaviour {
 		RenderSettings.ambientLight = Color.Lerp(current.ambientColor,next.ambientColor,timePassed);
 		RenderSettings.fogColor = Color.Lerp(current.fogColor,next.fogColor,timePassed);
 		RenderSettings.fogDensity = Mathf.Lerp(current.fogDensity , next.fogDensity,timePassed);
-		RenderSettings.skybox.SetColor("_Tint",Color.Lerp(current.skyBoxColor , next.skyBoxColor,timePassed));
+		if(RenderSettings.skybox != null) RenderSettings.skybox.SetColor("_Tint",Color.Lerp(current.skyBoxColor , next.skyBoxColor,timePassed));
 		darkPower = Mathf.Lerp(current.dark , next.dark,timePassed);
 		foreach(lightPower lp in lights){
 			// Light intensity falls as dark rises; dark 0.8 leaves 20% of the starting intensity.

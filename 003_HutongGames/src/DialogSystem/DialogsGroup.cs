@@ -75,7 +75,7 @@ namespace DialogSystem
 		
 		/// <summary>
 		/// Swap-based ordering by Position.y, with the top-most dialog first. Each comparison uses
-		/// dl as it was held at the start of the outer pass, not the current dialogs[i]. Null
+		/// the current dialogs[i]. Null
 		/// entries throw.
 		/// </summary>
 		public void Sort()
@@ -91,6 +91,7 @@ namespace DialogSystem
                     {
                         dialogs[i] = dr;
                         dialogs[k] = dl;
+                        dl = dr;
                     }
                 }
             }

@@ -29,10 +29,8 @@ public class DriverSelector : MonoBehaviour {
 		// The later assignment wins, so the Android bundle name is used.
 		extension = "assetBundle_android";
 		
-		string streamingAssetsPath = Application.dataPath + "/StreamingAssets/";
-		if (Application.platform != RuntimePlatform.Android &&
-			Application.platform != RuntimePlatform.IPhonePlayer &&
-			! streamingAssetsPath.Contains("://")) 
+		string streamingAssetsPath = Application.streamingAssetsPath + "/";
+		if (! streamingAssetsPath.Contains("://")) 
 			streamingAssetsPath =  "file://" + streamingAssetsPath;
 		loadingLabel.text = "befor get files of drivers " + streamingAssetsPath;
 		WWW www = new WWW(streamingAssetsPath + "drivers/allBodyTextures." + extension);

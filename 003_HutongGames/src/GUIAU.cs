@@ -73,7 +73,9 @@ public class GUIAU {
         if (Input.compositionString.Length > 0)
         {
             //* that should replace text if Composition started
-            textEditor.content.text = text.convStr.Substring(0, textEditor.pos) + Input.compositionString + text.convStr.Substring(textEditor.selectPos);
+            int compStart = Mathf.Clamp(Mathf.Min(cursorPos, cursorPos1), 0, text.convStr.Length);
+            int compEnd = Mathf.Clamp(Mathf.Max(cursorPos, cursorPos1), compStart, text.convStr.Length);
+            textEditor.content.text = text.convStr.Substring(0, compStart) + Input.compositionString + text.convStr.Substring(compEnd);
         }
         else
             textEditor.content.text = text.convStr;

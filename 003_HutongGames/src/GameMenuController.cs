@@ -523,6 +523,7 @@ public class GameMenuController : MonoBehaviour {
 		
 		// Fifteen levels per page: 16 levels give (16-1)/15+1 = 2 pages.
 		pages = new Page[(levels.levels.Length - 1) / 15 + 1]; // each page have max 15 elements
+		if (curPage > pages.Length - 1) curPage = pages.Length - 1;
 
 		for (int i = 0; i < pages.Length; i++) {
 			GameObject button = buttonPrefabs[0]; // regular level number

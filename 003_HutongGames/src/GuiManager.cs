@@ -161,8 +161,8 @@ public class GuiManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A default Color is all zeros, alpha included, so callers that leave out color get a fully
-	/// transparent notice.
+	/// A default Color is all zeros, alpha included, so callers that leave out color get a white
+	/// notice instead.
 	/// </summary>
 	public void ShowMessage(string messageText, float time, Color color = new Color())
 	{
@@ -171,7 +171,7 @@ public class GuiManager : MonoBehaviour
 		// it off again.
 		message.transform.parent.parent.parent.camera.enabled = true;
 		messageTime = time;
-		message.color = color;
+		message.color = color == new Color() ? Color.white : color;
 		message.enabled = true;
 		// The text goes in as a key on an English label.
 		message.TextKey = messageText;

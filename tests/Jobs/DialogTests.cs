@@ -85,11 +85,12 @@ public class DialogTests : HostTest
 		var hide = StoryScenes.Enter(guard, new HideDialog { gameObject = StoryScenes.Owner(), dialogSystemId = new FsmInt(), dialogName = new FsmString { Value = "Greet" } });
 		Assert.False(dialogs.DialogsGroup.GetDialog("Greet").isVisible);
 		Assert.True(dialogs.DialogsGroup.GetDialog("Ask").isVisible);
+		Assert.True(hide.Finished);
 
 		// An id past the object's dialog systems changes nothing.
 		StoryScenes.Enter(guard, new EnableDialog { gameObject = StoryScenes.Owner(), dialogSystemId = new FsmInt { Value = 1 }, dialogName = new FsmString { Value = "Greet" }, enable = true });
 		Assert.False(dialogs.DialogsGroup.GetDialog("Greet").isVisible);
-		StoryScenes.Enter(guard, new EnableDialog { gameObject = StoryScenes.Owner(), dialogSystemId = new FsmInt(), dialogName = new FsmString { Value = "Greet" }, enable = true });
+		Assert.True(StoryScenes.Enter(guard, new EnableDialog { gameObject = StoryScenes.Owner(), dialogSystemId = new FsmInt(), dialogName = new FsmString { Value = "Greet" }, enable = true }).Finished);
 		Assert.True(dialogs.DialogsGroup.GetDialog("Greet").isVisible);
 	}
 

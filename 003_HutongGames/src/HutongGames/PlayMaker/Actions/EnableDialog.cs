@@ -56,6 +56,8 @@ namespace HutongGames.PlayMaker.Actions
                 }
 
             }
+
+            Finish();
         }
     }
 }

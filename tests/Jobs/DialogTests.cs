@@ -60,6 +60,9 @@ public class DialogTests : HostTest
 		ShowDialogs show = Show();
 		OnGUI(show);
 		Assert.Equal(new[] { "Good evening, officer.", "Which way to the track?" }, GUI.Texts);
+		StoryScenes.Enter(guard, new EnableDialog { gameObject = StoryScenes.Owner(), dialogSystemId = new FsmInt(), dialogName = new FsmString { Value = "Bye" }, enable = true });
+		OnGUI(show);                                                              // shown since the state began
+		Assert.Equal(3, GUI.Texts.Count);
 
 		OnGUI(show, "Which way to the track?");
 		Assert.Equal("Which way to the track?", show.chosedCaption.Value);

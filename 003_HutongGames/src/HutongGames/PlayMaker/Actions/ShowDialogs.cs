@@ -249,11 +249,15 @@ namespace HutongGames.PlayMaker.Actions
                 }
             }
 
-            // Visibility is counted again each pass; if it changed since OnEnter the rect array no
-            // longer matches.
+            // Visibility is counted again each pass; the rects are rebuilt when the count no
+            // longer matches the array.
             if (numb == 0)
             {
                 return;
+            }
+            if (dialogsRects == null || dialogsRects.Length != numb)
+            {
+                CalculateSize();
             }
             int real = -1;
 			for (int i=0; i<dialogSystemComponent.Dialogs.Length; i++)

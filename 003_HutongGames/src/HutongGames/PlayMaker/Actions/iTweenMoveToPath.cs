@@ -204,6 +204,11 @@ namespace HutongGames.PlayMaker.Actions
 		{
 			OnExitiTween(gameObject);
 		}
+
+		private Vector3 GetVectorOffset(int i)
+		{
+			return (i < vectors.Length && !vectors[i].IsNone) ? vectors[i].Value : Vector3.zero;
+		}
 		
 		/// <summary>
 		/// Builds the iTween hash and starts the move; with fewer than two waypoints no path is
@@ -312,14 +317,14 @@ namespace HutongGames.PlayMaker.Actions
 					{
 						if (trChildList[i] == null)
 						{
-							tempVct3[tempVct3.Length - 1 - i] = vectors[i].IsNone ? Vector3.zero : vectors[i].Value;
+							tempVct3[tempVct3.Length - 1 - i] = GetVectorOffset(i);
 						}
 						else
 						{
 							if (trChildList[i] == null) {
-								tempVct3[tempVct3.Length - 1 - i] = vectors[i].IsNone ? Vector3.zero : vectors[i].Value;
+								tempVct3[tempVct3.Length - 1 - i] = GetVectorOffset(i);
 							} else {
-								tempVct3[tempVct3.Length - 1 - i] = (space == Space.World ? trChildList[i].transform.position : trChildList[i].transform.localPosition) + (vectors[i].IsNone ? Vector3.zero : vectors[i].Value);
+								tempVct3[tempVct3.Length - 1 - i] = (space == Space.World ? trChildList[i].transform.position : trChildList[i].transform.localPosition) + (loadVectorsFromRootObject.Value ? new Vector3(0f, .5f, 0f) : GetVectorOffset(i));
 							}
 						}
 					}
@@ -338,8 +343,8 @@ namespace HutongGames.PlayMaker.Actions
 								tempVct3[i] = vectors[i].IsNone ? Vector3.zero : vectors[i].Value;
 							} else {
 								// World-space waypoints use the child position raised 0.5 units
-								// and ignore vectors; local space needs the target to have a
-								// parent.
+								// and ignore vectors; local space uses world coordinates when the
+								// target has no parent.
 								if (space == Space.World)
 								{
                                     tempVct3[i] = new Vector3(trChildList[i].transform.position.x,
@@ -348,8 +353,8 @@ namespace HutongGames.PlayMaker.Actions
 								}
 								else
 								{
-									var vector3 = vectors[i].IsNone ? Vector3.zero : vectors[i].Value;
-									tempVct3[i] = goTarget.transform.parent.InverseTransformPoint(trChildList[i].transform.position) + vector3;
+									var vector3 = GetVectorOffset(i);
+									tempVct3[i] = goTarget.transform.parent == null ? trChildList[i].transform.position + vector3 : goTarget.transform.parent.InverseTransformPoint(trChildList[i].transform.position) + vector3;
 								}
 							}
 						}

@@ -51,7 +51,10 @@ public class InfoBoard : MonoBehaviour {
 		}
 		else {
 			carLabel.type = UILabelDynamic.Type.Localization;
-			driverLabel.type = UILabelDynamic.Type.Localization;
+			String modeName = PlayerPrefsWrapper.GetString("selected_gameMode", "quickrace").ToLower();
+			if(modeName == "career" || modeName == "quickrace") {
+				driverLabel.type = UILabelDynamic.Type.Localization;
+			}
 		}
 	}
 
@@ -151,6 +154,7 @@ public class InfoBoard : MonoBehaviour {
 		}
 		
 		if(imageTexture != null) {
+			imageTexture.gameObject.SetActiveRecursively(true);
 			imageTexture.enabled = false;
 			imageTexture.File = imageName;
 			imageTexture.enabled = true;

@@ -305,7 +305,7 @@ public class Item
             if (objName.Contains(i.part.ToLower()))
             {
 				// Destroy is deferred to the end of the frame, so the recursion below still visits
-				// the old children as well as the new clone.
+				// the old children when no clone is added.
 				foreach (Transform child in obj.transform)
 				{
 					GameObject.Destroy(child.gameObject);
@@ -318,6 +318,7 @@ public class Item
                     clone.transform.localPosition = prefab.transform.localPosition;
                     clone.transform.localRotation = prefab.transform.localRotation;
                     clone.transform.localScale = prefab.transform.localScale;
+                    return;
                 }
             }
         }

@@ -79,7 +79,7 @@ public class ItemsDesc : MonoBehaviour
 			
 			if( itemDesc != null )
 			{
-				int rand = Random.Range( 0, itemDesc.items.Length - 1 );
+				int rand = Random.Range( 0, itemDesc.items.Length );
 				ItemsDesc.allItems item = itemDesc.items[ rand ];
 				
 				obj.itemName = item.name;

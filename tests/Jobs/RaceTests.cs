@@ -332,11 +332,12 @@ public class RaceTests : HostTest
 	public void Boost_PickedUp_RaisesGripForItsPeriodThenRestores_AndCounts()
 	{
 		PlayerPrefsWrapper.SetInt("TotalBoostCollected", 9);
+		Random.seed = 1;                                                         // the items are drawn at random from both
 		RacingSystem rs = Race("lap", car: "car2");                              // the bought car picks it up as car1 does
 		var manager = GameObject.Find("PowerupManager").transform;
 		Assert.Equal(2, manager.childCount);
-		GameObject pickup = manager.GetChild(0).gameObject;
-		Assert.Equal("Boost", pickup.GetComponent<pickableObject>().itemName);   // the random item (the last is never drawn)
+		Assert.Equal(new[] { "Boost", "Food" }, manager.Cast<Transform>().Select(t => t.GetComponent<pickableObject>().itemName).OrderBy(n => n));
+		GameObject pickup = manager.Cast<Transform>().First(t => t.GetComponent<pickableObject>().itemName == "Boost").gameObject;
 		var control = rs.carObject.GetComponent<CarControl>();
 		float grip = control.ForwardWheelFriction.grip;
 		pickup.SendMessage("OnTriggerEnter", rs.carObject.transform.Find("Body/BodyCollider").collider);

@@ -92,7 +92,7 @@ public class JSON : MonoBehaviour
            
            // The pending value is stored before popping, so it lands in the container being
            // closed.
-           if( has_quote || last_token != null )
+           if( has_quote || last_token.Length > 0 )
            {
                if( arrayEntry ) // if the array contains a value
                    current_array.Add( last_token ); // add it to the current array then! Notice we are now back in Array work
@@ -132,7 +132,7 @@ public class JSON : MonoBehaviour
        }
        else if( c == ","[0] ) // we hit a comma, which means there is a value we should take care of inside a table
        {
-           if( has_quote || last_token != null )
+           if( has_quote || last_token.Length > 0 )
            {
                if( arrayEntry ) // if the array contains a value
                    current_array.Add( last_token ); // add it to the current array then!
@@ -153,7 +153,7 @@ public class JSON : MonoBehaviour
        }
         
        // Flushes the value left pending at the skipped final '}'.
-       if( has_quote || last_token != null )
+       if( has_quote || last_token.Length > 0 )
        {
        if( arrayEntry ) // if the array contains a value
            current_array.Add( last_token ); // add it to the current array then!

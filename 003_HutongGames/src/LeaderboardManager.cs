@@ -141,7 +141,9 @@ public class LeaderboardManager : MonoBehaviour
 
         while (dataRowParent.transform.childCount > 0)
         {
-            DestroyObject(dataRowParent.transform.GetChild(0).gameObject);
+            Transform child = dataRowParent.transform.GetChild(0);
+            child.parent = null;
+            DestroyObject(child.gameObject);
         }
 		List<ScoreRecord2> removeList = new List<ScoreRecord2>();
         foreach (ScoreRecord2 rec in scoreList)

@@ -24,6 +24,8 @@ public class LoadLevelCommand : Command
 	/// When set, menuScene is a PlayerPrefs key that holds the scene name, not the name itself.
 	/// </summary>
 	public bool frompref;
+	// The key frompref reads, kept because menuScene is overwritten with the stored name.
+	string prefKey;
 
 	/// <summary>
 	/// Cameras this command turned off, kept so UnDo turns back on only those.
@@ -70,11 +72,12 @@ public class LoadLevelCommand : Command
 			}
 		}
 
-		// Overwrites menuScene with the stored name, so running it a second time would look up the
-		// name as a key.
+		// Overwrites menuScene with the stored name, which Manager matches scenes on; a second run
+		// reads the key again from prefKey.
 		if (frompref)
 		{
-			menuScene = PlayerPrefsWrapper.GetString(menuScene);
+			if (prefKey == null) prefKey = menuScene;
+			menuScene = PlayerPrefsWrapper.GetString(prefKey);
 		}
 
 		//load new level
@@ -132,7 +135,8 @@ public class LoadLevelCommand : Command
 		{
 			if (frompref)
 			{
-				string levelFromPref = PlayerPrefsWrapper.GetString(menuScene);
+				if (prefKey == null) prefKey = menuScene;
+				string levelFromPref = PlayerPrefsWrapper.GetString(prefKey);
 				menuScene = levelFromPref;
 			}
 

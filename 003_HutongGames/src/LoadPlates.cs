@@ -203,8 +203,16 @@ public class LoadPlates : MonoBehaviour
 
 	private void OnSellNo()
 	{
-		// Builds the row again on top of the items that already exist, adding another copy each
-		// time the dialog is dismissed.
+		// Removes the existing plate items before building the row again.
+		for (int i = transform.childCount - 1; i >= 0; i--)
+		{
+			Transform child = transform.GetChild(i);
+			if (child.GetComponent<PlateInformations>() != null)
+			{
+				child.parent = null;
+				Destroy(child.gameObject);
+			}
+		}
 		reloadPlates();
 	}
 	

@@ -156,6 +156,11 @@ public class GarageTests : HostTest
 		Load(GarageScenes.MyPlates);
 		GarageScenes.Choose("MyPlates", 0);
 		Find<LoadPlates>().SellPlate();
+		Find<LoadPlates>().SendMessage("OnSellNo");                               // kept after all
+		Player.Step();
+		Assert.Single(Find<LoadPlates>().GetComponentsInChildren<PlateInformations>());
+		GarageScenes.Choose("MyPlates", 0);
+		Find<LoadPlates>().SellPlate();
 		Find<LoadPlates>().SendMessage("OnSellYes");
 		Assert.Equal(500 + 4400, PlayerPrefsWrapper.GetInt("Money"));   // less the 20 % kept by the shop
 		Assert.Equal("", PlayerPrefsWrapper.GetString("PurchasedPlates"));

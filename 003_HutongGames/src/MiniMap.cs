@@ -49,6 +49,7 @@ public class MiniMap : MonoBehaviour
                 offset.y = 0;
                 break;
         }
+        camera.rect = new Rect(offset.x, offset.y, size.x, size.y);
         // An optional scene object named "miniMapTarget" sets the start position. Its cameraSize
         // overrides the orthographic size only when non-zero.
         GameObject miniMapTarget = GameObject.Find("miniMapTarget");

@@ -138,9 +138,9 @@ public class NetworkHostsFiller : MonoBehaviour
 				string[] comment = hData.comment.Split(' ');
 				if(comment != null && comment.Length >= 4)
 				{
-					// Boolean.Parse throws if the first word is not true or false, which ends this
-					// coroutine.
-					bool started = Boolean.Parse(comment[0]);
+					// A first word that is not true or false is read as not started.
+					bool started;
+					Boolean.TryParse(comment[0], out started);
 					string level = comment[1];
 					string mode = comment[2];
 					string difficulty = comment[3];

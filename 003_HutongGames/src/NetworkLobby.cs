@@ -119,7 +119,7 @@ public class NetworkLobby : U.MonoBehaviour
     private static NetworkLobby instance = null;
     void Awake()
     {
-      instance = this;
+      if (instance == null) instance = this;
 
       playerList = new List<PlayerInfo>();
       hostList = new List<U.HostData>(10);
@@ -664,7 +664,7 @@ public class NetworkLobby : U.MonoBehaviour
                     {
                         gui.ShowMessage(theError.ToString(), 3, U.Color.red);
                         U.Debug.LogError(theError);
-                        yield return null;
+                        yield break;
                     }
                 }
             }
@@ -1104,7 +1104,7 @@ public class NetworkLobby : U.MonoBehaviour
             U.Debug.Log("playerLeft " + playerName);
         }
 
-        playerName = string.Empty;
+        string leftName = string.Empty;
         for (int i = 0; i < playerList.Count; i++)
         {
             if (playerList[i] == PlayerInfo.Null)
@@ -1112,10 +1112,10 @@ public class NetworkLobby : U.MonoBehaviour
 
             if (player == playerList[i].player)
             {
-                playerName = playerList[i].username;
+                leftName = playerList[i].username;
 
                 playerList[i] = PlayerInfo.Null;
-                if (Manager.Instance && !Manager.Instance.Release) U.Debug.Log(playerName + " has left");
+                if (Manager.Instance && !Manager.Instance.Release) U.Debug.Log(leftName + " has left");
                 break;
             }
         }

@@ -1,9 +1,10 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Command that runs Network.TestConnection once and runs the OnFailed commands for any status
-/// except the two private-IP ones.
+/// Command that polls Network.TestConnection until it is determined and runs the OnFailed
+/// commands for any status except the two private-IP ones.
 /// </summary>
 public class NetworkTestConnectionCommand : Command
 {
@@ -17,8 +18,17 @@ public class NetworkTestConnectionCommand : Command
 		base.Do();
 		Manager m = FindObjectOfType(typeof(Manager)) as Manager;
 		m.ShowLoading("Testing Connection",true,false,false);
-		// The TestConnection result is read only once here.
+		StartCoroutine(WaitForConnectionTest(m));
+	}
+	private IEnumerator WaitForConnectionTest(Manager m)
+	{
+		// The TestConnection result is polled until it is determined.
 		ConnectionTesterStatus TestCdnn = Network.TestConnection();
+		while (TestCdnn == ConnectionTesterStatus.Undetermined)
+		{
+			yield return null;
+			TestCdnn = Network.TestConnection();
+		}
 		switch(TestCdnn)
 		{
 			case ConnectionTesterStatus.Error:

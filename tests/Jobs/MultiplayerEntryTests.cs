@@ -117,11 +117,8 @@ public class MultiplayerEntryTests : HostTest
 		var failed = join.AddComponent<ShowMessageCommand>();
 		failed.message = "connection test failed";
 		test.OnFailed.Add(failed);
-		test.Do();                                   // the first answer is Undetermined, which the command takes as failed
-		Assert.Equal("Undetermined", failed.data);
+		test.Do();                                   // polled while Undetermined, then a private address with NAT punchthrough: nothing to report
 		Player.RunSeconds(1.1f);
-		failed.data = "";
-		test.Do();                                   // a private address with NAT punchthrough: nothing to report
 		Assert.Equal("", failed.data);
 
 		MenuScenes.Press("join");

@@ -530,9 +530,9 @@ public class PlayerPrefsWrapper
 	
 	public static object GetValue(string profile, string key, int typeIndex)
 	{
-		// Indexes follow DataType: 1 string, 2 int, 3 float. Texture (4) is not handled and logs
-		// an error.
-		if (typeIndex == 1) {//strint
+		// Indexes follow DataType: 1 string, 2 int, 3 float. Texture (4) is stored as a string and
+		// read like one.
+		if (typeIndex == 1 || typeIndex == 4) {//strint
 			return PlayerPrefs.GetString(profile + key);
 		} else if (typeIndex == 2) {//int
 			return PlayerPrefs.GetInt(profile + key);

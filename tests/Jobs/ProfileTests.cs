@@ -303,6 +303,7 @@ public class ProfileTests : HostTest
 		PlayerPrefsWrapper.SetStringToProfile("Profile2", "playerName", "Sam");
 		PlayerPrefsWrapper.SetStringToProfile("Profile2", "bad-key-name", "x");
 		PlayerPrefsWrapper.SetIntToProfile("Profile3", "Star", 9);
+		PlayerPrefsWrapper.SetIconToProfile("Profile2", "avatar", new Texture2D(2, 2));
 		string dump = PlayerPrefsWrapper.Dump("Profile2");
 
 		Assert.True(PlayerPrefsWrapper.Validate("Profile3", dump));
@@ -310,6 +311,7 @@ public class ProfileTests : HostTest
 		Assert.Equal(42, PlayerPrefsWrapper.GetIntFromProfile("Profile3", "Money"));
 		Assert.Equal(0.25f, PlayerPrefsWrapper.GetFloatFromProfile("Profile3", "SFXVolume"));
 		Assert.Equal("Sam", PlayerPrefsWrapper.GetStringFromProfile("Profile3", "playerName"));
+		Assert.StartsWith("2,2,", PlayerPrefsWrapper.GetStringFromProfile("Profile3", "avatar"));
 		Assert.False(PlayerPrefsWrapper.HasKeyInProfile("Profile3", "Star"));
 		Assert.DoesNotContain("bad-key-name", dump);
 

@@ -15,7 +15,7 @@ public class Prefs
 	private const string GetNamesQuery = "SELECT DISTINCT name FROM scores;";
 	private const string LevelCountQuery = "SELECT COUNT(DISTINCT level) FROM scores WHERE name=?;";
 	private const string LevelScoreQuery = "SELECT DISTINCT level, MAX(score) FROM scores WHERE name=?;";
-	private const string ScoreByLevelQuery = "SELECT DISTINCT level, MAX(score) FROM scores WHERE name=?;";
+	private const string ScoreByLevelQuery = "SELECT DISTINCT level, MAX(score) FROM scores WHERE name=? GROUP BY level;";
 	private const string LevelMaxQuery = "SELECT MAX(score) FROM scores WHERE level=?;";
 
 	int version = -1;

@@ -79,7 +79,8 @@ public class ProfileGui : MonoBehaviour
                 PlayerPrefsWrapper.DeleteAll(profile.key);
 
                 // if selected profile is current profile , change it
-                if (PlayerPrefsWrapper.GetCurrentProfile() == profile.key)
+                bool wasCurrent = PlayerPrefsWrapper.GetCurrentProfile() == profile.key;
+                if (wasCurrent)
                 {
                     PlayerPrefsWrapper.DeleteKeyFromProfile("Common","CurrentProfile");
                 }
@@ -88,12 +89,15 @@ public class ProfileGui : MonoBehaviour
 
                 // load other profile if there is
 
-                if (PlayerPrefsWrapper.GetStringFromProfile("Profile1", "LastPlayed", String.Empty) != String.Empty)
-                    PlayerPrefsWrapper.SelectProfile("Profile1");
-                else if (PlayerPrefsWrapper.GetStringFromProfile("Profile2", "LastPlayed", String.Empty) != String.Empty)
-                    PlayerPrefsWrapper.SelectProfile("Profile2");
-                else if (PlayerPrefsWrapper.GetStringFromProfile("Profile3", "LastPlayed", String.Empty) != String.Empty)
-                    PlayerPrefsWrapper.SelectProfile("Profile3");
+                if (wasCurrent)
+                {
+                    if (PlayerPrefsWrapper.GetStringFromProfile("Profile1", "LastPlayed", String.Empty) != String.Empty)
+                        PlayerPrefsWrapper.SelectProfile("Profile1");
+                    else if (PlayerPrefsWrapper.GetStringFromProfile("Profile2", "LastPlayed", String.Empty) != String.Empty)
+                        PlayerPrefsWrapper.SelectProfile("Profile2");
+                    else if (PlayerPrefsWrapper.GetStringFromProfile("Profile3", "LastPlayed", String.Empty) != String.Empty)
+                        PlayerPrefsWrapper.SelectProfile("Profile3");
+                }
 
                 // Reconfigures for whatever profile is current now, which may be none if no other
                 // profile has LastPlayed set.

@@ -88,6 +88,26 @@ public class ProfileTests : HostTest
 		Assert.Empty(Player.Exceptions);
 	}
 
+	[Fact]
+	public void DeletingAnotherProfileKeepsTheCurrentOne()
+	{
+		OpenMenu();
+		foreach (int slot in new[] { 2, 3 })
+		{
+			Slot(slot).SendMessage("OnPress", true);
+			Click("load");
+			Player.RunSeconds(0.3f);
+		}
+		Slot(2).SendMessage("OnPress", true);
+		Click("delete");
+		Player.RunFrames(3);
+		ProfileScenes.PressPopup(0);
+		Player.RunFrames(3);
+		Assert.True(PRMGR.Instance.IsProfileEmpty(1));
+		Assert.Equal("Profile3", PlayerPrefsWrapper.GetCurrentProfile());
+		Assert.Empty(Player.Exceptions);
+	}
+
 	static void Type(string path, string text) { ProfileScenes.Type(path, text); }
 
 	// The login menu, opened as the profile panel's "log in" does (GuiManager.ShowLogIn, a LoadMenuCommand).

@@ -355,6 +355,7 @@ public class ProfileManager : MonoBehaviour
             Debug.LogError("error in requesting on conflict\n " + request.error);
             if (Manager.Instance!=null && !Manager.Instance.Release)
                 Debug.Log("url is : " + ServerUrl + "/profiles/" + uuid + "/downlaod");
+            OnSyncFailed(request.error);
             yield break;
         }
         SQLiteDatabase db=null;
@@ -408,6 +409,7 @@ public class ProfileManager : MonoBehaviour
             else
             {
                 this.gui.ShowMessage("on conflict : wrong data base from server",4,Color.red);
+                OnSyncFailed("on conflict : wrong data base from server");
             }
            
             res.Cleanup();
@@ -417,6 +419,7 @@ public class ProfileManager : MonoBehaviour
             GuiManager._ShowMessage("exception in requesting on conflict/n"+ e.Message ,10,Color.red);
             m.HideLoading("Request Server Data");
             Debug.LogError("exception in requesting on conflict/n" + e.Message);
+            OnSyncFailed(e.Message);
             // If the exception came before OpenDatabase, db is still null here.
             db.CloseDatabase();
         }

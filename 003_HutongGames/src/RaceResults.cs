@@ -53,6 +53,7 @@ public class RaceResults : MonoBehaviour {
 	private GameInfo currentGame;
 	private string selectedGameMode = "quickrace";
 	private bool cameBackFromChampionship = false;
+	private bool basePayoutMade = false;
 	
 	/// <summary>
 	/// Posting is delegated by message to a scene object. If that object is missing, nothing
@@ -400,6 +401,7 @@ public class RaceResults : MonoBehaviour {
 							// third. With 900: 900, 450, 300.
 							totalMoney = tempMoney + ((int)currentGame.money/(carPos+1));
 							PlayerPrefsWrapper.SetInt("Money", totalMoney);
+							basePayoutMade = true;
 							
 							int tempXP = PlayerPrefsWrapper.GetInt("TotalXP", 0);
 							// XP is divided by a modifier that grows with a worse place, so lower
@@ -443,6 +445,7 @@ public class RaceResults : MonoBehaviour {
 						int tempMoney = PlayerPrefsWrapper.GetInt("Money", 0);
 						totalMoney = tempMoney + ((int)currentGame.money/(carPos+1));
 						PlayerPrefsWrapper.SetInt("Money", totalMoney);
+						basePayoutMade = true;
 						
 						int tempXP = PlayerPrefsWrapper.GetInt("TotalXP", 0);
 						int newXP	= ((int)(currentGame.earnedXP/xpModifier)) + tempXP;
@@ -995,7 +998,7 @@ public class RaceResults : MonoBehaviour {
 			multiImages[carOrder].SendMessage("Reset", SendMessageOptions.DontRequireReceiver);
 			multiImages[carOrder].SendMessage("Play", true, SendMessageOptions.DontRequireReceiver);
 			
-			if(racingSystem.carObject == playerCar && cameBackFromChampionship == false) {
+			if(racingSystem.carObject == playerCar && cameBackFromChampionship == false && basePayoutMade) {
 				int tempWinningMoney = PlayerPrefsWrapper.GetInt("Money", 0);
 				// Money already credited in Start was money for one place. Only the extra
 				// (multiplier - 1) share is added here, so the total matches money *

@@ -106,9 +106,12 @@ public class RacingCounter : MonoBehaviour {
             audio.Play();
         }
         // finalLap is only set when the finalLap child exists.
-        finalLap.enabled = true;
-        // The banner stays visible for the given number of seconds.
-        Invoke("hideFinalLap", time);
+        if (finalLap)
+        {
+            finalLap.enabled = true;
+            // The banner stays visible for the given number of seconds.
+            Invoke("hideFinalLap", time);
+        }
     }
     private void hideFinalLap()
     {

@@ -98,6 +98,9 @@ public class RacingHUD :MonoBehaviour {
 		
 		hudMoveVec = Vector3.zero;
 		
+		if(cameraObject != null)
+			orginalCameraPosition = cameraObject.transform.localPosition;
+		
 		if(shakingObjects.Length > 0) {
 			originalShakingPositions = new Vector3[shakingObjects.Length]; 
 			for(int i = 0;i < shakingObjects.Length;i++) {

@@ -990,7 +990,7 @@ public class RacingSystem : MonoBehaviour
             
             
             if (mode == GameMode.Multiplayer
-                && this.finalOrder == 1)
+                && this.finalOrder == 0)
             {
                 int count = PlayerPrefsWrapper.GetInt("MultiplayerWinCount", 0);
                 count++;
@@ -1032,7 +1032,7 @@ public class RacingSystem : MonoBehaviour
     private void CheckForRaceCompletion()
     {
         // Only career mode tracks wins and losses. In all three game types, a win means finishing
-        // exactly at the required position.
+        // at or better than the required position.
         if (PlayerPrefsWrapper.GetString("selected_gameMode").ToLower() == "career")
         {
             string divType = PlayerPrefsWrapper.GetString("CurrentCareerDivType");
@@ -1045,17 +1045,17 @@ public class RacingSystem : MonoBehaviour
             bool wasBetter = false;
             if (gameType.ToLower() == "lap")
             {
-                if (finalOrder == requiredPosition)
+                if (finalOrder <= requiredPosition)
                     wasBetter = true;
             }
             else if (gameType.ToLower() == "checkpoint")
             {
-                if (finalOrder == requiredPosition)
+                if (finalOrder <= requiredPosition)
                     wasBetter = true;
             }
             else if (gameType.ToLower() == "elimination")
             {
-                if (finalOrder == requiredPosition)
+                if (finalOrder <= requiredPosition)
                 {
                     wasBetter = true;
                     if (eliminationLabel != null)

@@ -152,6 +152,18 @@ public class RaceTests : HostTest
 	}
 
 	[Fact]
+	public void MultiplayerRace_FinishedFirst_CountsAWin()
+	{
+		RacingSystem rs = Race("multiplayer");
+		Assert.Equal(RacingSystem.GameMode.Multiplayer, rs.mode);
+		RaceScenes.Drive(rs.carObject, 0f, 1.05f);
+		Assert.True(rs.raceFinished);
+		Assert.Equal("0", PlayerPrefsWrapper.GetString("RacePosition"));
+		Assert.Equal(1, PlayerPrefsWrapper.GetInt("MultiplayerWinCount"));
+		NoErrors();
+	}
+
+	[Fact]
 	public void EliminationRace_LastCarOutEachLap_PlayerLeftAloneWins()
 	{
 		PlayerPrefsWrapper.SetInt("gameAIPlayers", 2);

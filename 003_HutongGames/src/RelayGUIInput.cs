@@ -93,6 +93,8 @@ public class RelayGUIInput : MonoBehaviour {
 		// These caches are the reference layout that flipControls mirrors from and restores to.
 		// They must be taken before any flip is applied, or the mirrored layout becomes the
 		// reference.
+		if(controlFlip)
+			flipControls(false);
 		CACHEaccelerateButton = accelerateButton.transform.localPosition;
 		CACHEreverseButton = reverseButton.transform.localPosition;
 		CACHEleftButton = leftButton.transform.localPosition;

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
@@ -62,15 +63,6 @@ public class ScoreManager : MonoBehaviour
 		if ( collapsed )
 		{
 			collapsed = false;
-
-			// ReadPixels here captures the frame as it stands when Submit is called; the JPEG is
-			// kept in bytes for the optional Facebook post in DoSubmit.
-			Texture2D screen = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
-			screen.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0, false);
-			JPGEncoder jPGEncoder = new JPGEncoder( screen, 75 );
-			jPGEncoder.doEncoding();
-			bytes = jPGEncoder.GetBytes();
-			Destroy(screen);
 
 			if ( inputNameDlg != null )
 			{
@@ -137,8 +129,23 @@ public class ScoreManager : MonoBehaviour
 		
 		if ( fbCheckbox != null && FacebookAndroid.isSessionValid () && fbCheckbox.isChecked == true )
 		{
-			Facebook.instance.postImage(bytes, "Play Example Studio Games", completionHandler);
+			StartCoroutine( CaptureAndPost() );
 		}
+	}
+
+	IEnumerator CaptureAndPost()
+	{
+		yield return new WaitForEndOfFrame();
+
+		// ReadPixels here captures the frame rendered once the dialog is hidden; the JPEG is
+		// posted to Facebook.
+		Texture2D screen = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
+		screen.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0, false);
+		JPGEncoder jPGEncoder = new JPGEncoder( screen, 75 );
+		jPGEncoder.doEncoding();
+		bytes = jPGEncoder.GetBytes();
+		Destroy(screen);
+		Facebook.instance.postImage(bytes, "Play Example Studio Games", completionHandler);
 	}
 
 	void completionHandler(string error, object result)

@@ -30,10 +30,8 @@ public class SelectedCar : MonoBehaviour {
 		// The second assignment wins, so the Android bundle name is used on every platform.
 		extension = "assetBundle_android";
 		
-		string streamingAssetsPath = Application.dataPath + "/StreamingAssets/";
-		if (Application.platform != RuntimePlatform.Android &&
-			Application.platform != RuntimePlatform.IPhonePlayer &&
-			! streamingAssetsPath.Contains("://")) 
+		string streamingAssetsPath = Application.streamingAssetsPath + "/";
+		if (! streamingAssetsPath.Contains("://")) 
 			streamingAssetsPath =  "file://" + streamingAssetsPath;
 		
 		string file = streamingAssetsPath + selected + "." + extension;

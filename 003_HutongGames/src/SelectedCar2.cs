@@ -126,16 +126,18 @@ public class SelectedCar2 : MonoBehaviour {
 					GameObject instantiatedObj = null;
 					GameObject racerPrefab = (GameObject)Resources.Load(racerPrefabName);
 					if (racerPrefab != null && racerSeatPositionTransform != null)
-						instantiatedObj = (GameObject)Instantiate(racerPrefab, racerPrefab.transform.position, racerPrefab.transform.rotation);
-					instantiatedObj.transform.parent = racerSeatPositionTransform.transform;
-					instantiatedObj.transform.localPosition = racerPrefab.transform.position;
-					instantiatedObj.transform.localRotation = racerPrefab.transform.rotation;
-					instantiatedObj.transform.localScale = racerPrefab.transform.localScale;
-					PrepareRacer racer = instantiatedObj.GetComponent<PrepareRacer>();
-					if (racer != null)
 					{
-						// The prefab's world pose is reused as its local pose under the seat.
-						racer.vehicleType = "Buggy";
+						instantiatedObj = (GameObject)Instantiate(racerPrefab, racerPrefab.transform.position, racerPrefab.transform.rotation);
+						instantiatedObj.transform.parent = racerSeatPositionTransform.transform;
+						instantiatedObj.transform.localPosition = racerPrefab.transform.position;
+						instantiatedObj.transform.localRotation = racerPrefab.transform.rotation;
+						instantiatedObj.transform.localScale = racerPrefab.transform.localScale;
+						PrepareRacer racer = instantiatedObj.GetComponent<PrepareRacer>();
+						if (racer != null)
+						{
+							// The prefab's world pose is reused as its local pose under the seat.
+							racer.vehicleType = "Buggy";
+						}
 					}
 				}
 			

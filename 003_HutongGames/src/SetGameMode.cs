@@ -117,8 +117,11 @@ public class SetGameMode : MonoBehaviour {
 		}
 		else if(currentGame.gameType.ToLower() == "elimination") {
 			currentGameType = GameType.Elimination;
-			// racingSystem is still unset here unless assigned in the inspector, because Start
-			// fills it only later.
+			// racingSystem may be unset here unless assigned in the inspector, so it is looked
+			// up now rather than waiting for Start.
+			if(racingSystem == null) {
+				racingSystem = GameObject.Find("racingSystem").GetComponent<RacingSystem>();
+			}
 			racingSystem.eliminationTime = currentGame.eliminationTime;
 		}
 		else if(currentGame.gameType.ToLower() == "practice") {

@@ -24,19 +24,21 @@ public class Shake : MonoBehaviour
 		void createShakeSpline ()
 		{
 				shakeSpline = new CatmullRomSplines ();
-				Vector3 totalPos = Vector3.zero;
+				Vector3 firstPos = Vector3.zero;
 				for (int i = 0; i < 20; i++) {
 						float xPos = Random.Range (-1.0f, 1.0f);
 						float yPos = Random.Range (-1.0f, 1.0f);
 						float zPos = Random.Range (-1.0f, 1.0f);
 						Vector3 randomPos = new Vector3 (xPos, yPos, zPos);
-						totalPos += randomPos;
+						if (i == 0) {
+								firstPos = randomPos;
+						}
 						shakeSpline.AddPoint (randomPos);
 				}
 		
-				// The closing point is minus the sum of the 20 random points, so the points add up
-				// to zero and the shake has no net drift.
-				shakeSpline.AddPoint (-totalPos);	
+				// The closing point repeats the first random point, so the path returns to where it
+				// began and the shake loops smoothly.
+				shakeSpline.AddPoint (firstPos);	
 		}
 	
 		// Use this for initialization

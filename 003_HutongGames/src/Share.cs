@@ -384,10 +384,10 @@ public class Share : MonoBehaviour
 
     void ComposeSMS()
     {
-        // ReadyToSendSMS uses Android Java classes, yet it is also called on iPhone here.
+        // ReadyToSendSMS uses Android Java classes, so it is only called on Android.
         if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
         {
-            if (ReadyToSendSMS())
+            if (Application.platform == RuntimePlatform.IPhonePlayer || ReadyToSendSMS())
             {
                 // GameObject.Find returns null if no object is named "SMS", and the SendMessage
                 // call then throws; DontRequireReceiver only covers a missing StartTimer method.

@@ -57,9 +57,12 @@ public class ShowLoginCommand : Command
         c.name = "commandClone";
         c.transform.parent = cRoot.transform;
         var sc = c.AddComponent<ShowLoginCommand>();
-        // onLoginSucceed, onLoginSFailed and clear are not copied; the clone keeps the defaults.
+        // onLoginSucceed, onLoginSFailed and clear are copied along with profileIndex.
         sc.CloneBaseFrom(this);
         sc.profileIndex = profileIndex;
+        sc.clear = clear;
+        sc.onLoginSucceed = onLoginSucceed;
+        sc.onLoginSFailed = onLoginSFailed;
 
         return sc;
     }

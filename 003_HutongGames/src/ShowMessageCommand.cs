@@ -41,7 +41,10 @@ public class ShowMessageCommand : Command
         c.name = "commandClone";
         c.transform.parent = cRoot.transform;
         var sc = c.AddComponent<ShowMessageCommand>();
-        // message, color and time are not copied, so a clone keeps its field defaults.
+        // message, color and time are copied so the clone shows the same message.
+        sc.message = message;
+        sc.color = color;
+        sc.time = time;
         sc.CloneBaseFrom(this);
 
         return sc;

@@ -201,7 +201,10 @@ public class StoryManager : MonoBehaviour {
 		else if (loadSceneAfterEnd == string.Empty)
 		{
 			MusicManager musicMng = (MusicManager) FindObjectOfType(typeof(MusicManager));
-			musicMng.Play(MusicManager.MusicType.MenuMusic);
+			if (musicMng)
+			{
+				musicMng.Play(MusicManager.MusicType.MenuMusic);
+			}
 			
 			removeAllCommands.menuScene = "career_menu";
 		}

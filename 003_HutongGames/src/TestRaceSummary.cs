@@ -136,7 +136,7 @@ public class TestRaceSummary : MonoBehaviour {
 			float marginSize = 0.05f * Mathf.Min(panelRect.width, panelRect.height);
 			// Rows are the header lines plus one per lap and the total row: laps + 5.
 			float innerHeight = cellSize.y * (cm.laps + 5);
-			float innerWidth = cellSize.x * (sectorCount + 1);
+			float innerWidth = cellSize.x * (sectorCount + 2);
 	        
 			GUI.Box(panelRect, string.Empty);
 			scrollPosition = GUI.BeginScrollView(

@@ -144,6 +144,7 @@ public class UILabelDynamic : MonoBehaviour{
 		}
 		set{
 			
+			fixArabic=value;
 			if(label!=null)
 			{
 				label.mFixArabic=value;
@@ -189,7 +190,8 @@ public class UILabelDynamic : MonoBehaviour{
 			// line for good.
 			string txt=textKey.Replace("\n",string.Empty);
 			textKey=txt;
-			Vector2 s= f.CalculatePrintedSize(textKey, label.supportEncoding, UIFont.SymbolStyle.None);
+			string shown=(type==Type.Localization)?Language.Get(textKey).Replace("\n",string.Empty):textKey;
+			Vector2 s= f.CalculatePrintedSize(shown, label.supportEncoding, UIFont.SymbolStyle.None);
 			float originalWidth=s.x*originalScale.x;
 					
 			float delta= originalWidth - lineWidth;
@@ -249,7 +251,8 @@ public class UILabelDynamic : MonoBehaviour{
 		// Font path is theme/resolution/font, for example theme1/HD/<font> with the defaults.
 		UIFont uiFont =(UIFont)Resources.Load(theme+ "/" + reselution+ "/" + font,typeof(UIFont));
 					
-		DoAutoResize(uiFont);
+		if(uiFont!=null)
+			DoAutoResize(uiFont);
 				
 		if(uiFont!=null)
 		{

@@ -55,6 +55,7 @@ public class WalkAtClick : MonoBehaviour
 					// turns them off.
 					agent.updateRotation = true;
 					agent.updatePosition = true;
+					agent.Resume();
 					agent.SetDestination(pointObject.transform.position);
 				}
 			}

@@ -150,6 +150,7 @@ namespace UnityEngine
 
 		public bool SetDestination(Vector3 target) { if (!moving || updatePosition) at = transform.position; destination = target; moving = true; return true; }
 		public void Stop() { moving = false; velocity = Vector3.zero; }
+		public void Resume() { moving = at != destination; }
 
 		void Update()
 		{

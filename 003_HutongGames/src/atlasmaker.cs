@@ -2,10 +2,10 @@ using UnityEngine;
 
 public class atlasmaker : MonoBehaviour {
     public Texture2D[] textures = new Texture2D[0];
-    public Texture2D texture = new Texture2D(4096, 4096);
+    public Texture2D texture;
 
     void Start() {
-        // The field initialiser's texture is replaced here, so only this one gets packed.
+        // The texture is created here, so only this one gets packed.
         texture = new Texture2D(4096, 4096);
         if (Manager.Instance != null && !Manager.Instance.Release) {
             Debug.Log(texture.name);

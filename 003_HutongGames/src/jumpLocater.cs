@@ -50,9 +50,9 @@ public class jumpLocater : MonoBehaviour {
         float cHigh = cPos.y - source.position.y;
         float nHigh = nPos.y - source.position.y;
         if (cHigh > 0 && nHigh < 0)
-            return false;
-        if (cHigh < 0 && nHigh > 0)
             return true;
+        if (cHigh < 0 && nHigh > 0)
+            return false;
         Vector3 cDir = source.position - cPos; cDir.y = 0;
         cHigh = cDir.magnitude;
         cDir = source.position - nPos; cDir.y = 0;
@@ -74,7 +74,7 @@ public class jumpLocater : MonoBehaviour {
         }
 
         inPlaceJump = false;
-        jumpStepSize = 1;
+        jumpStepSize = Mathf.Max(jumpStepSize, 1);
 
         transform.rotation = source.rotation;
         // The child transforms are the candidate spots; moving this object in front of the player

@@ -139,7 +139,7 @@ public class levelDAManager : MonoBehaviour
 
         // The stored best is never below firstStar. For example, firstStar 3 with score 1 stores
         // 3.
-        PlayerPrefsWrapper.SetInt(currentLevelMan.appKey + "_LevelScore_Max_" + currentLevelMan.currentLevel, (currentlevel.firstStar > score) ? currentlevel.firstStar : score);
+        PlayerPrefsWrapper.SetInt(currentLevelMan.appKey + "_LevelScore_Max_" + currentLevelMan.currentLevel, Mathf.Max(PlayerPrefsWrapper.GetInt(currentLevelMan.appKey + "_LevelScore_Max_" + currentLevelMan.currentLevel, 0), (currentlevel.firstStar > score) ? currentlevel.firstStar : score));
 		
 		PlayerPrefsWrapper.SetInt(currentLevelMan.appKey+"_PlayerFinesCash"+currentLevelMan.currentLevel, driveAcademyInterface.currentDAInt.finesMoney);
 		PlayerPrefsWrapper.SetInt(currentLevelMan.appKey+"_PlayerBlackPoints"+currentLevelMan.currentLevel, driveAcademyInterface.currentDAInt.blackPoints);

@@ -73,6 +73,20 @@ public class AcademyTests : HostTest
 	// Fines during a lesson: two obstacles hit (collisions) and leaving the road (the car's OutOfRoadChecking through RacingSystem); the score
 	// drops 15 a fine, the cash and black points are saved with the lesson.
 	[Fact]
+	public void LessonReplayedWithAFine_KeepsItsBestScore()
+	{
+		PlayerPrefsWrapper.SetInt(Key(0), 100);                                   // passed before without fines
+		RacingSystem rs = StartLesson();
+		GameObject car = rs.carObject;
+		GameObject.Find("Lesson0/obstacles").SendMessage("OnTriggerEnter", car.collider);
+		GameObject.Find("Lesson0/obstacles/cone").SendMessage("OnCollisionEnter", new Collision { collider = car.collider, relativeVelocity = Vector3.forward });
+		GameObject.Find("Lesson0/test/finish").SendMessage("OnTriggerEnter", car.collider);
+		Player.RunFrames(3);
+		Assert.Equal(100, PlayerPrefsWrapper.GetInt(Key(0)));
+		Assert.Empty(Player.Exceptions);
+	}
+
+	[Fact]
 	public void LessonWithFines_FewerStarsAndTheFinesSaved()
 	{
 		PlayerPrefsWrapper.SetString("car_body_model", "car2");   // the bought car, its own off-road checker bound by RacingSystem

@@ -83,7 +83,7 @@ public class messageShowSystem : MonoBehaviour
 	IEnumerator playExitAnimation(float waitFor)
 	{
 		yield return new WaitForSeconds(waitFor);
-		AnimationState AnimState = panel.animation[enterAnim.name];
+		AnimationState AnimState = panel.animation[exitAnim.name];
 		panel.animation.Play(exitAnim.name);
 		AnimState.speed = outSpeed * currentSpeed;
 		if (AnimState.speed < 0)

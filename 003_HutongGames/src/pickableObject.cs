@@ -56,7 +56,7 @@ public class pickableObject : MonoBehaviour
 		if( player != null )
 			ItemsDesc.captureObject( this );
 		
-		if( itemName == "Boost" )
+		if( player != null && itemName == "Boost" )
 		{
 			ApplyBoost ac = body.GetComponent<ApplyBoost>();
 			if( ac == null )
@@ -78,9 +78,14 @@ public class pickableObject : MonoBehaviour
 	
 	void Update ()
 	{
-		//if not visible, exit
+		//if not visible, count down to showing again
 		if( !visible )
+		{
+			timeToShow -= Time.deltaTime;
+			if( timeToShow <= 0f )
+				visible = true;
 			return;
+		}
 		
 		//rotate it
 		transform.rotation *= Quaternion.Euler( rotateSpeed * Time.deltaTime );

@@ -141,7 +141,7 @@ public class playerFollowPath : MonoBehaviour {
 			{
 				break;
 			}
-			else if(paths[i].transform == aPath.transform.parent)
+			else if(paths[i] && paths[i].transform == aPath.transform.parent)
 			{
 				aPath = paths[i];
 			}
@@ -175,7 +175,7 @@ public class playerFollowPath : MonoBehaviour {
 		}
 		for (int i = 0; i < paths.Length; i++) 
 		{
-			if(paths[i] == crntPath || paths[i].transform == crntPath.transform.parent)
+			if(paths[i] == crntPath || (paths[i] && paths[i].transform == crntPath.transform.parent))
 			{
 				return getNextPath(i);
 			}

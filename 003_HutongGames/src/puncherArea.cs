@@ -38,6 +38,7 @@ public class puncherArea : MonoBehaviour
 	}
 	public void carPuncher(GameObject obj)
 	{
+		int lastWheel = puncheredWheel;
 		// The upper bound is exclusive, so the value is 0 to 3: FL, FR, RL, RR.
 		puncheredWheel =Random.Range(0,4);
 		carObject = obj;
@@ -75,12 +76,16 @@ public class puncherArea : MonoBehaviour
 			if (!meshRender)
 			{
 				Debug.LogError("wheel not recognized !!!");
+				puncheredWheel = lastWheel;
 				return;
 			}
 			wheelTrans = meshRender.transform;
 		}
 		if (!meshRender.enabled)
+		{
+			puncheredWheel = lastWheel;
 			return;
+		}
 		orginalCarWheel = wheel;
 		// The wheel collider and mesh are halved here. ToDestroy doubles them back, so each must
 		// run exactly once per burst.

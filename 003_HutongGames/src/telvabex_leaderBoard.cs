@@ -171,8 +171,8 @@ public class telvabex_leaderBoard : MonoBehaviour
 
     /// <summary>
     /// Destroy only takes effect at the end of the frame, so two frame ends pass before rows are
-    /// added again. StopAllCoroutines cancels any earlier Request still waiting on the server, so
-    /// only the latest selection fills the table.
+    /// added again. StopCoroutine cancels the other DoRequests and any earlier Request still
+    /// waiting on the server, but not changeModeLabels, so only one selection fills the table.
     /// </summary>
     IEnumerator DoRequest()
     {
@@ -181,7 +181,8 @@ public class telvabex_leaderBoard : MonoBehaviour
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
 
-        StopAllCoroutines();
+        StopCoroutine("DoRequest");
+        StopCoroutine("Request");
         StartCoroutine("Request");
     }
 
@@ -199,7 +200,10 @@ public class telvabex_leaderBoard : MonoBehaviour
             foreach (string mode in selectedMode)
             {
                 string[] difficulties = null;
-                difficulties = selectedLevel.ToArray();
+                if (mode.ToLower() == "time")
+                    difficulties = selectedTime.ToArray();
+                else
+                    difficulties = selectedLevel.ToArray();
 
                 foreach (string difficulty in difficulties)
                 {

@@ -9,7 +9,8 @@ public class telvabex_mainMenu_init : MonoBehaviour
 	// Use this for initialization
 	void Start () 
     {
-        PlayerPrefsWrapper.SetInt("Money", 10000);
+        if (PlayerPrefsWrapper.GetInt("Money", -1) < 0)
+            PlayerPrefsWrapper.SetInt("Money", 10000);
 
         Time.timeScale = 1.0f;
 

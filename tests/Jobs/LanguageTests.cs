@@ -71,7 +71,7 @@ public class LanguageTests : HostTest
 		flag.gameObject.SetActive(true);
 		Assert.Equal("flag_AR", flag.GetComponent<UITexture>().material.mainTexture.name);
 
-		// Next session: the main menu applies the stored language and writes its first-run defaults.
+		// Next session: the main menu applies the stored language and writes its first-run defaults, keeping the money.
 		Language.SwitchLanguage(LanguageCode.EN);
 		Player.RegisterScene(Main, () =>
 		{
@@ -79,7 +79,9 @@ public class LanguageTests : HostTest
 			new GameObject("Button(single)").AddComponent<UIRadioButton>();
 			Child(new GameObject("menu"), "caption", typeof(UILabel)).AddComponent<UILocalize2>().key = "Yes";
 		});
+		PlayerPrefsWrapper.SetInt("Money", 250);                                  // earned in the last session
 		Load(Main);
+		Assert.Equal(250, PlayerPrefsWrapper.GetInt("Money"));
 		Assert.Equal(LanguageCode.AR, Language.CurrentLanguage());
 		Assert.Equal("نعم", GameObject.Find("menu/caption").GetComponent<UILabel>().text);
 		Assert.True(Find<UIRadioButton>().isActive);

@@ -192,6 +192,8 @@ public class wayPointsPathMesh : MonoBehaviour {
 				prevSide = prevStart;
 			}	
 			
+			for (int v = 0; v < pointCount; v++)
+				vertices1 [v] = transform.InverseTransformPoint(vertices1 [v]);
 			mesh.vertices = vertices1;
 			mesh.uv = uvs1;
 			mesh.triangles = indices;

@@ -16,9 +16,10 @@ public class LoadMenuCommand : Command
 
 	/// <summary>
 	/// When true, menuScene holds a PlayerPrefs key and the scene name is read from that key at Do
-	/// time, overwriting menuScene, so a second Do reads the scene name itself as a key.
+	/// time, overwriting menuScene; the key is kept in prefKey, so a second Do reads it again.
 	/// </summary>
 	public bool frompref = false;
+	string prefKey;
 
 	/// <summary>
 	/// The name of the current scene.
@@ -111,7 +112,8 @@ public class LoadMenuCommand : Command
 		{
 			if(menuScene != null && menuScene != String.Empty)
 			{
-				menuScene = PlayerPrefsWrapper.GetString(menuScene);
+				if(prefKey == null) prefKey = menuScene;
+				menuScene = PlayerPrefsWrapper.GetString(prefKey);
 			}
 			else
 			{
@@ -202,7 +204,8 @@ public class LoadMenuCommand : Command
 		{
 			if(frompref == true)
 			{
-				string l = PlayerPrefsWrapper.GetString(menuScene);
+				if(prefKey == null) prefKey = menuScene;
+				string l = PlayerPrefsWrapper.GetString(prefKey);
 				menuScene = l;
 			}
 		

@@ -44,6 +44,8 @@ namespace HutongGames.PlayMaker.Actions
                 if (dialog.Name == dialogName.Value)
                     dialog.isVisible = false;
             }
+
+            Finish();
         }
     }
 }

@@ -281,14 +281,16 @@ public class NetworkRigidbody : MonoBehaviour
 				}
 			}		
 			
-			// Throws if the prefab failed to load, since instanceObj stays null.
-			instanceObj.transform.parent = racerPos.transform;
-			
-			PrepareRacer pr = instanceObj.GetComponent<PrepareRacer>();
-			
-			if(pr != null)
+			if(instanceObj != null)
 			{
-				pr.vehicleType = "Buggy";
+				instanceObj.transform.parent = racerPos.transform;
+				
+				PrepareRacer pr = instanceObj.GetComponent<PrepareRacer>();
+				
+				if(pr != null)
+				{
+					pr.vehicleType = "Buggy";
+				}
 			}
 		}
 

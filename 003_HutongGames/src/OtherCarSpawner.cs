@@ -183,26 +183,28 @@ public class OtherCarSpawner : MonoBehaviour
 				
 				GameObject newracerprefab 	= null;
 				if(racerprefab != null && seat != null)
+				{
 					newracerprefab 	= (GameObject) Instantiate(racerprefab, racerprefab.transform.position, racerprefab.transform.rotation);
 				
-				newracerprefab.transform.parent 			= seat.transform;
-				// The prefab's own position and rotation become offsets relative to the seat.
-				newracerprefab.transform.localPosition 	= racerprefab.transform.position;
-				newracerprefab.transform.localRotation 	= racerprefab.transform.rotation;
-				newracerprefab.transform.localScale 		= racerprefab.transform.localScale;
+					newracerprefab.transform.parent 			= seat.transform;
+					// The prefab's own position and rotation become offsets relative to the seat.
+					newracerprefab.transform.localPosition 	= racerprefab.transform.position;
+					newracerprefab.transform.localRotation 	= racerprefab.transform.rotation;
+					newracerprefab.transform.localScale 		= racerprefab.transform.localScale;
 				
-				PrepareRacer prepare = newracerprefab.GetComponent<PrepareRacer>();
-				if(prepare != null) 
-				{
-					prepare.vehicleType = "Buggy";
+					PrepareRacer prepare = newracerprefab.GetComponent<PrepareRacer>();
+					if(prepare != null) 
+					{
+						prepare.vehicleType = "Buggy";
 					
 #region this will reduce the processing on mobile. should turn prepareRacer off after initaializationg				
-					// Below quality 50, PrepareRacer is turned off on AI racers to save
-					// processing.
-					if(optimizeAICarsOnMobile && quality < 50) {
-						prepare.enabled = false;
-					}
+						// Below quality 50, PrepareRacer is turned off on AI racers to save
+						// processing.
+						if(optimizeAICarsOnMobile && quality < 50) {
+							prepare.enabled = false;
+						}
 #endregion	
+					}
 				}
 			}
 			GameObject ropes = utiles.findChildByName(car, "ropes" );

@@ -741,7 +741,8 @@ public class NetworkLobby : U.MonoBehaviour
                 if (Manager.Instance && !Manager.Instance.Release) U.Debug.Log("host comment is : " + hostData[i].comment);
 
                 string[] spectedTextForCommant = hostData[i].comment.Split(' ');
-                bool hostStarted = bool.Parse(spectedTextForCommant[0]);
+                bool hostStarted;
+                bool.TryParse(spectedTextForCommant[0], out hostStarted);
                 if (stopLobbyWhenServerStart && hostStarted)
                 {
                     i++;

@@ -64,7 +64,7 @@ public class InitializeSystem : MonoBehaviour {
 		// pfPathScript must be set by now; the loop throws if the scoring object was not found
 		// above.
 		for(int i=0;i<pfPathScript.paths.Length;i++){
-			if(pfPathScript.paths[i].name==selectPath){
+			if(pfPathScript.paths[i] && pfPathScript.paths[i].name==selectPath){
 				findPath=pfPathScript.paths[i];
 				break;
 			}

@@ -209,6 +209,8 @@ public class wayPPMeshFlame : MonoBehaviour {
 			uStart = uEnd;
 		}	
 		
+		for (int v = 0; v < pointCount; v++)
+			vertices1 [v] = transform.InverseTransformPoint(vertices1 [v]);
 		mesh.vertices = vertices1;
 		mesh.uv = uvs1;
 		mesh.triangles = indices;

@@ -151,7 +151,7 @@ public static class MultiplayerScenes
 		Network.HostDeliverRPC(Lobby.networkView, rpc, sender, args);
 	}
 
-	// The cones track of a multiplayer time trial (J12b): MAIN (CarMain, RelayGUIInput with the controls of RaceScenes, its
+	// The cones track of a multiplayer time trial: MAIN (CarMain, RelayGUIInput with the controls of RaceScenes, its
 	// NetworkView, InitializeMultiplayerTimeTrialMode beside MultiplayerMode and a disabled CheckpointMode as on the race
 	// tracks' MAIN), "cars", spawn
 	// points, the cameras ("MainCamera" looking at the car, "Main Camera" following the cone, an orbit camera), the fly-by

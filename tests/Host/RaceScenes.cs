@@ -49,7 +49,7 @@ public static class RaceScenes
 		rr.serverPanel = Child("serverPanel", go.transform).transform;
 		rr.clientPanel = Child("clientPanel", go.transform).transform;
 		rr.championButton = Child("championButton", go.transform);
-		// The licence and black points of the player, and the multiplier badges of the rows (academy fines, J9b).
+		// The licence and black points of the player, and the multiplier badges of the rows (academy fines).
 		rr.nolicenseImage = Child("nolicense", go.transform, typeof(UITexture)).AddComponent<UITextureDynamic>();
 		rr.labelBlackPoints = Label("blackPoints", go.transform);
 		rr.multiImages = new GameObject[4];

@@ -69,7 +69,7 @@ public class MultiplayerMatchTests : HostTest
 		NoExceptions();
 	}
 
-	// Ali joins Omar's game (J12's join), both ready: Omar's server loads the cones track here.
+	// Ali joins Omar's game, both ready: Omar's server loads the cones track here.
 	static InitializeMultiplayerTimeTrialMode JoinOnCones(out NetworkPlayer server)
 	{
 		MultiplayerScenes.RemoteHost("Omar's game");

@@ -35,12 +35,11 @@ public class multiplayer_changeMaxPlayers : MonoBehaviour
 			
 			// Defaults to 4 when nothing is stored. A stored value missing from `players` is
 			// replaced by the first entry, which is then saved.
-			int pcPref = PlayerPrefsWrapper.GetInt(pref, 4);
-			int selected = pcPref;
+			int selected = PlayerPrefsWrapper.GetInt(pref, 4);
 			
-			foreach(int mode in players)
+			foreach(int count in players)
 			{
-				if(mode == selected)
+				if(count == selected)
 				{
 					found = true;
 					break;
@@ -49,7 +48,7 @@ public class multiplayer_changeMaxPlayers : MonoBehaviour
 			
 			if(found == true)
 			{
-				label.text = pcPref.ToString();
+				label.text = selected.ToString();
 			}
 			else
 			{

@@ -49,8 +49,6 @@ public class playerControllScript : MonoBehaviour {
     private float angleOffset = 0;
     public float stepSize = 0;
 
-    private static  Dictionary<string,int> gg;
-
     private static bool  mobileOS = true;
 
     public void updateUC () {

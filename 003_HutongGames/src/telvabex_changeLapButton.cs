@@ -15,20 +15,19 @@ public class telvabex_changeLapButton : MonoBehaviour {
     {
         if (times.Length > 0)
         {
-            bool foundTime = false;
+            bool foundLap = false;
             // When nothing is stored, the lap count is 1.
             int lap = PlayerPrefsWrapper.GetInt("LapNumber", 1);
-            int timeInPlayerPref = lap;
             foreach (int n in times)
             {
-                if (n == timeInPlayerPref)
+                if (n == lap)
                 {
-                    foundTime = true;
+                    foundLap = true;
                     break;
                 }
             }
 
-            if (foundTime)
+            if (foundLap)
             {
                 timeLabel.text = lap.ToString();
             }

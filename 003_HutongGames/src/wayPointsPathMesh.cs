@@ -57,8 +57,8 @@ public class wayPointsPathMesh : MonoBehaviour {
 		
 			length = Mathf.Clamp(length,0,100);
 			// length is a percentage of children; 50 of 10 children uses 5, giving 4 segments.
-			int numLapCount = length * transform.childCount / 100;
-			float pathLength = getPathLength(numLapCount);
+			int nodesCount = length * transform.childCount / 100;
+			float pathLength = getPathLength(nodesCount);
 			// Skips rebuilding unless path length, width, UV scale or sidedness changed; moving
 			// points at equal total length is not picked up.
 			if (pathLength == lastPathLength && lastPathWidth == width && lastuvScale == this.uvScale && lastDoubleSided == doubleSided)
@@ -72,7 +72,7 @@ public class wayPointsPathMesh : MonoBehaviour {
 		
 			// Each segment uses 6 unshared vertices per side; trailing slots stay zero as
 			// degenerate triangles.
-			int nodesCount1 =numLapCount*(doubleSided?12:6);
+			int nodesCount1 =nodesCount*(doubleSided?12:6);
 			Vector3[] vertices1 = new Vector3[nodesCount1];
 			int[] indices = new int[nodesCount1];
 			Vector2[] uvs1 = new Vector2[nodesCount1];
@@ -88,7 +88,7 @@ public class wayPointsPathMesh : MonoBehaviour {
 			
 			float prevStart = 0;			
 			float prevSide = 0;
-			for (int i = 1; i < numLapCount; i++) {
+			for (int i = 1; i < nodesCount; i++) {
 				Transform point = transform.GetChild (i);
 				
 				Vector3 dir1 = lastPoint.position - point.position;				

@@ -121,15 +121,14 @@ namespace HutongGames.PlayMaker.Actions
                 {
                     crntPosY -= responses_info[i].rect.height;
 
-                    // Despite the name, this is the x position that centres the entry
-                    // horizontally.
-                    float r_width = Screen.width * 0.5f - responses_info[i].rect.width * 0.5f;
+                    // The x position that centres the entry horizontally.
+                    float r_x = Screen.width * 0.5f - responses_info[i].rect.width * 0.5f;
                     float r_y = crntPosY;
                     float l_width = responses_info[i].rect.width;
                     float l_height = responses_info[i].rect.height;
 
 
-                    responses_info[i].rect = new Rect(r_width, r_y, l_width, l_height);
+                    responses_info[i].rect = new Rect(r_x, r_y, l_width, l_height);
                 }
             }
 

@@ -46,8 +46,7 @@ public class multiplayer_changeDifficultyButton : MonoBehaviour
             bool found = false;
 
             //from save
-            string pl = PlayerPrefsWrapper.GetString(pref, "difficultyPref");
-            string playerPrefsString = pl;
+            string playerPrefsString = PlayerPrefsWrapper.GetString(pref, "difficultyPref");
 
             foreach (Difficulty d in difficulties)
             {
@@ -66,7 +65,7 @@ public class multiplayer_changeDifficultyButton : MonoBehaviour
 
             if (found)
             {
-                label.text = pl;
+                label.text = playerPrefsString;
             }
             else
             {

@@ -38,8 +38,7 @@ public class multiplayer_changeLap : MonoBehaviour
 			
 				// Missing pref counts as 1 lap; a value not in the list is replaced by the first
 				// entry.
-				int l = PlayerPrefsWrapper.GetInt(pref, 1);
-			int playerPrefsInt = l;
+				int playerPrefsInt = PlayerPrefsWrapper.GetInt(pref, 1);
 			
 			foreach(int i in lapes)
 			{
@@ -52,7 +51,7 @@ public class multiplayer_changeLap : MonoBehaviour
 			
 			if(found)
 			{
-				label.text = ""+l;
+				label.text = ""+playerPrefsInt;
 			}
 			else
 			{

@@ -45,8 +45,7 @@ public class multiplayer_changeModeButton : MonoBehaviour
 			
 			// Falls back to the first mode, and saves it, when the stored name (default
 			// "modePref") matches no mode.
-			string pcPref = PlayerPrefsWrapper.GetString(pref, "modePref");
-			string selected = pcPref;
+			string selected = PlayerPrefsWrapper.GetString(pref, "modePref");
 			
 			foreach(Mode mode in modes)
 			{
@@ -65,7 +64,7 @@ public class multiplayer_changeModeButton : MonoBehaviour
 			
 			if(found == true)
 			{
-				label.text = pcPref;
+				label.text = selected;
 			}
 			else
 			{

@@ -22,10 +22,9 @@ public class telvabex_changeAIPlayerButton : MonoBehaviour {
         {
             bool foundAIPlayer = false;
             int  aiPlayer = PlayerPrefsWrapper.GetInt("gameAIPlayers", 0);
-            int AIPlayerInPlayerPref = aiPlayer;
             foreach (int n in aiPlayers)
             {
-                if (n == AIPlayerInPlayerPref)
+                if (n == aiPlayer)
                 {
                     foundAIPlayer = true;
                     break;

@@ -393,8 +393,7 @@ public class telvabex_leaderBoard : MonoBehaviour
     /// </summary>
     public static int Compare(ScoreRecord x, ScoreRecord y)
     {
-        int cC = y.score.CompareTo(x.score);
-        return cC;
+        return y.score.CompareTo(x.score);
     }
 
     /// <summary>

@@ -27,7 +27,7 @@ public class telvabex_pathdriftSetter : MonoBehaviour
         for (int i = 0; i < root.transform.childCount; i++)
         {
             GameObject body = root.transform.GetChild(i).gameObject;
-            UISprite img = ((UISprite)(body.transform.FindChild("lock").GetComponent<UISprite>()));
+            UISprite img = body.transform.FindChild("lock").GetComponent<UISprite>();
 
             LevelInformation info = body.GetComponent<LevelInformation>();
             string itemName = UppercaseFirst(PlayerPrefsWrapper.GetString("scene")) + "_"

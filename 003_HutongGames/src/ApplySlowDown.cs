@@ -75,35 +75,35 @@ public class ApplySlowDown : MonoBehaviour {
 			control.brakeMax = orignalBrakeMax;
 			control.handbrakeInput = 0;
 			
+			float effectAlpha=0;
 			float leftAlpha=0;
-			float middleAlpha=0;
 			float rightAlpha=0;
 			
 			if(effect!=null)
-				leftAlpha=effect.color.a;
+				effectAlpha=effect.color.a;
 			
 			if(left!=null)
-				middleAlpha=left.color.a;
+				leftAlpha=left.color.a;
 			
 			if(right!=null)
 				rightAlpha=right.color.a;		
 	
 			float deltaTime = Time.deltaTime;
 	
-			if(leftAlpha>0){
-				leftAlpha=Mathf.Max(0,leftAlpha-deltaTime);
+			if(effectAlpha>0){
+				effectAlpha=Mathf.Max(0,effectAlpha-deltaTime);
 				if(effect!=null){
 					color = effect.color;
-					color.a = leftAlpha;
+					color.a = effectAlpha;
 					effect.color=color;
 				}
 			}
 	
-			if(middleAlpha>0){
-				middleAlpha=Mathf.Max(0,middleAlpha-deltaTime);
+			if(leftAlpha>0){
+				leftAlpha=Mathf.Max(0,leftAlpha-deltaTime);
 				if(left!=null){
 					color = left.color;
-					color.a = middleAlpha;
+					color.a = leftAlpha;
 					left.color = color;
 				}
 			}
@@ -117,7 +117,7 @@ public class ApplySlowDown : MonoBehaviour {
 				}
 			}
 			
-			if(leftAlpha==0 && middleAlpha==0 && rightAlpha==0){
+			if(effectAlpha==0 && leftAlpha==0 && rightAlpha==0){
 				if(sound){
 					sound.engineMaxRPM = engineMaxRPM;
 				}

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Button that grants a social achievement's reward once, with star and cash labels filled from
+/// Button that grants a social achievement's reward once, with star and stars labels filled from
 /// that achievement.
 /// </summary>
 public class ButtonAchievement : MonoBehaviour {
@@ -33,8 +33,8 @@ public class ButtonAchievement : MonoBehaviour {
 		{
 			// Adding to the stored totals is a read followed by a write with no clamp, so a very
 			// large total could overflow int.
-			int cash = PlayerPrefsWrapper.GetInt("Star", 0);
-			PlayerPrefsWrapper.SetInt ("Star", cash + achievement.star);
+			int stars = PlayerPrefsWrapper.GetInt("Star", 0);
+			PlayerPrefsWrapper.SetInt ("Star", stars + achievement.star);
 			int money = PlayerPrefsWrapper.GetInt("Money", 0);	
 			PlayerPrefsWrapper.SetInt("Money", money + achievement.money);
 			int xp = PlayerPrefsWrapper.GetInt("TotalXP", 0);	

@@ -31,7 +31,7 @@ public class CarAntiRoll : MonoBehaviour {
 	/// reversed and cut to 20%.
 	/// </summary>
 	void Update () {
-        bool falsify = false;
+        bool clamped = false;
         temp = transform.localEulerAngles;
         // Euler angles come back in 0..360; this maps them to -180..180, so 350 becomes -10 and
         // the limits can be negative.
@@ -46,25 +46,25 @@ public class CarAntiRoll : MonoBehaviour {
         if (temp.x < minX)
         {
             temp.x = minX;
-            falsify = true;
+            clamped = true;
         }
         if (temp.x > maxX)
         {
             temp.x = maxX;
-            falsify = true;
+            clamped = true;
         }
         if (temp.z < minZ)
         {
             temp.z = minZ;
-            falsify = true;
+            clamped = true;
         }
         if (temp.z > maxZ)
         {
             temp.z = maxZ;
-            falsify = true;
+            clamped = true;
         }
 
-        if (falsify)
+        if (clamped)
         {
             transform.localEulerAngles = temp;
             rigidbody.angularVelocity = -rigidbody.angularVelocity * 0.2f;

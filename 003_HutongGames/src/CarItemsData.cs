@@ -241,10 +241,10 @@ public class CarItemsData : ScriptableObject {
         // part's changeTo before lookup.
         if (!attributes[3].Contains(changeTo))
         {
-            Item ggg = getFirsFreeItemWhichContains(category, changeTo);
-            if (ggg != null)
+            Item freeItem = getFirsFreeItemWhichContains(category, changeTo);
+            if (freeItem != null)
             {
-                itm.changeTo = ggg.changeTo;
+                itm.changeTo = freeItem.changeTo;
             }
         }
         itm.price = int.Parse(attributes[4]);

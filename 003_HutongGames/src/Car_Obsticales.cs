@@ -28,7 +28,7 @@ public class carObstacles : MonoBehaviour {
 
     Vector3 sposition = Vector3.zero;
 
-    private float maxDist;
+    private float startTime;
     /// <summary>
     /// Used as a lifetime in seconds for animated obstacles, not as a distance.
     /// </summary>
@@ -51,10 +51,10 @@ public class carObstacles : MonoBehaviour {
 	void Update () {
         if (animated)
         {
-            // maxDist holds the start time, set on the first animated frame.
-            if (maxDist == 0)
+            // startTime is set on the first animated frame.
+            if (startTime == 0)
             {
-                maxDist = Time.time;
+                startTime = Time.time;
             }
 
             
@@ -63,7 +63,7 @@ public class carObstacles : MonoBehaviour {
             gameObject.transform.localPosition += speed * Time.deltaTime;
             // Example: starting at t=3 with width 8, the object is removed about one second after
             // t=11.
-            if (Time.time > maxDist + streetWidth)
+            if (Time.time > startTime + streetWidth)
             {
                 Object.DestroyObject(gameObject,1);
             }
@@ -72,9 +72,9 @@ public class carObstacles : MonoBehaviour {
 	}
     bool carObstacle(GameObject obj)
     {
-        RacingSystem mlrcrs = FindObjectOfType(typeof(RacingSystem)) as RacingSystem;
+        RacingSystem racingSystem = FindObjectOfType(typeof(RacingSystem)) as RacingSystem;
         // Only the player's car is fined; every other collider is ignored.
-        if (obj != mlrcrs.carObject)
+        if (obj != racingSystem.carObject)
             return false;
         // Moving or living obstacles count as running someone over and cost far more than a plain
         // collision.

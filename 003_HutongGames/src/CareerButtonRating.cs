@@ -99,8 +99,8 @@ public class CareerButtonRating : MonoBehaviour
 		// requirement label and icon are shown again below, so this call must stay before them.
 		SetRating(0);
 		
-		UILabel requiredlabel = transform.FindChild("label").GetComponent<UILabel>();
-		requiredlabel.gameObject.SetActiveRecursively(false);
+		UILabel difficultyLabel = transform.FindChild("label").GetComponent<UILabel>();
+		difficultyLabel.gameObject.SetActiveRecursively(false);
 		
 		
 		UILabel label = transform.FindChild("requiredDesclabel").GetComponent<UILabel>();

@@ -65,8 +65,7 @@ public class CareerSetup : MonoBehaviour
 				info.isCompleted = true;
 			}
 
-			int ratings = PlayerPrefsWrapper.GetInt(info.gameID + "_Rating", 0);
-			info.rating = ratings;
+			info.rating = PlayerPrefsWrapper.GetInt(info.gameID + "_Rating", 0);
 		}
 		
 		
@@ -109,12 +108,12 @@ public class CareerSetup : MonoBehaviour
 		}
 		
 		if(match){
-			int achievementID = AchievementsManager.Instance.AchievementCompleted("A2");
+			int bonusXP = AchievementsManager.Instance.AchievementCompleted("A2");
 			
-			if(achievementID > 0){
+			if(bonusXP > 0){
 			
 				int totalXP = PlayerPrefsWrapper.GetInt("TotalXP",0);
-				int newTotalXP = achievementID + totalXP;
+				int newTotalXP = bonusXP + totalXP;
 				PlayerPrefsWrapper.SetInt("TotalXP",newTotalXP);
 				
 			}
@@ -142,12 +141,12 @@ public class CareerSetup : MonoBehaviour
 		
 		if(match){
 			
-			int achievementID = AchievementsManager.Instance.AchievementCompleted("A3");
+			int bonusXP = AchievementsManager.Instance.AchievementCompleted("A3");
 			
-			if(achievementID > 0){
+			if(bonusXP > 0){
 			
 				int totalXP = PlayerPrefsWrapper.GetInt("TotalXP",0);
-				int newTotalXP = achievementID + totalXP;
+				int newTotalXP = bonusXP + totalXP;
 				PlayerPrefsWrapper.SetInt("TotalXP",newTotalXP);
 				
 			}
@@ -194,12 +193,12 @@ public class CareerSetup : MonoBehaviour
 		
 		if(match){
 			
-			int achievementID = AchievementsManager.Instance.AchievementCompleted("A4");
+			int bonusXP = AchievementsManager.Instance.AchievementCompleted("A4");
 			
-			if(achievementID > 0){
+			if(bonusXP > 0){
 			
 				int totalXP = PlayerPrefsWrapper.GetInt("TotalXP",0);
-				int newTotalXP = achievementID + totalXP;
+				int newTotalXP = bonusXP + totalXP;
 				PlayerPrefsWrapper.SetInt("TotalXP",newTotalXP);
 				
 			}
@@ -230,22 +229,22 @@ public class CareerSetup : MonoBehaviour
 		
 		if(match){
 			
-			int achievementID = AchievementsManager.Instance.AchievementCompleted("A10");
+			int bonusXP = AchievementsManager.Instance.AchievementCompleted("A10");
 			
-			if(achievementID > 0){
+			if(bonusXP > 0){
 			
 				int totalXP = PlayerPrefsWrapper.GetInt("TotalXP",0);
-				int newTotalXP = achievementID + totalXP;
+				int newTotalXP = bonusXP + totalXP;
 				PlayerPrefsWrapper.SetInt("TotalXP",newTotalXP);
 				
 			}
 			
-			achievementID = AchievementsManager.Instance.AchievementCompleted("A11");
+			bonusXP = AchievementsManager.Instance.AchievementCompleted("A11");
 			
-			if(achievementID > 0){
+			if(bonusXP > 0){
 			
 				int totalXP = PlayerPrefsWrapper.GetInt("TotalXP",0);
-				int newTotalXP = achievementID + totalXP;
+				int newTotalXP = bonusXP + totalXP;
 				PlayerPrefsWrapper.SetInt("TotalXP",newTotalXP);
 				
 			}
@@ -262,12 +261,12 @@ public class CareerSetup : MonoBehaviour
 		
 		if(match){
 			
-			int achievementID = AchievementsManager.Instance.AchievementCompleted("A21");
+			int bonusXP = AchievementsManager.Instance.AchievementCompleted("A21");
 			
-			if(achievementID > 0){
+			if(bonusXP > 0){
 			
 				int totalXP = PlayerPrefsWrapper.GetInt("TotalXP",0);
-				int newTotalXP = achievementID + totalXP;
+				int newTotalXP = bonusXP + totalXP;
 				PlayerPrefsWrapper.SetInt("TotalXP",newTotalXP);
 				
 			}
@@ -286,12 +285,12 @@ public class CareerSetup : MonoBehaviour
 		
 		if(match){
 			
-			int achievementID = AchievementsManager.Instance.AchievementCompleted("A22");
+			int bonusXP = AchievementsManager.Instance.AchievementCompleted("A22");
 			
-			if(achievementID > 0){
+			if(bonusXP > 0){
 			
 				int totalXP = PlayerPrefsWrapper.GetInt("TotalXP",0);
-				int newTotalXP = achievementID + totalXP;
+				int newTotalXP = bonusXP + totalXP;
 				PlayerPrefsWrapper.SetInt("TotalXP",newTotalXP);
 				
 			}
@@ -302,24 +301,24 @@ public class CareerSetup : MonoBehaviour
 		// same pass.
 		int money = PlayerPrefsWrapper.GetInt("Money",0);
 		if(money >= 500){
-			int achievementID = AchievementsManager.Instance.AchievementCompleted("A50");
+			int bonusXP = AchievementsManager.Instance.AchievementCompleted("A50");
 			
-			if(achievementID > 0){
+			if(bonusXP > 0){
 			
 				int totalXP = PlayerPrefsWrapper.GetInt("TotalXP",0);
-				int newTotalXP = achievementID + totalXP;
+				int newTotalXP = bonusXP + totalXP;
 				PlayerPrefsWrapper.SetInt("TotalXP",newTotalXP);
 				
 			}
 		}
 		
 		if(money >= 2000){
-			int achievementID = AchievementsManager.Instance.AchievementCompleted("A51");
+			int bonusXP = AchievementsManager.Instance.AchievementCompleted("A51");
 			
-			if(achievementID > 0){
+			if(bonusXP > 0){
 			
 				int totalXP = PlayerPrefsWrapper.GetInt("TotalXP",0);
-				int newTotalXP = achievementID + totalXP;
+				int newTotalXP = bonusXP + totalXP;
 				PlayerPrefsWrapper.SetInt("TotalXP",newTotalXP);
 				
 			}

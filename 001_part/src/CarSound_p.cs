@@ -113,7 +113,6 @@ public class CarSound_p : MonoBehaviour
 	}
 	
 	public virtual AudioSource CreateAudioSource ( AudioClip clip ,   bool loop ,   bool PlayOnAwake  ){
-		bool play = true;
 		GameObject audioSource = new GameObject ("audio");
 		audioSource.transform.parent = transform;
 		audioSource.transform.localPosition = Vector3.zero;
@@ -123,7 +122,7 @@ public class CarSound_p : MonoBehaviour
 		audioSource.audio.playOnAwake = PlayOnAwake;
 		// Looping sources start playing at zero volume, so their volume must be raised elsewhere
 		// to be heard.
-		if(loop == play)
+		if(loop)
 		{
 			audioSource.audio.volume = 0;
 			audioSource.audio.loop = true;

@@ -65,17 +65,17 @@ public class AcademyButtonRating : MonoBehaviour
 	{
 		DisableAllStars();
 		
-		UILabelDynamic champLab = (UILabelDynamic)this.transform.FindChild("championlabel").GetComponent<UILabelDynamic>();
+		UILabelDynamic champLab = this.transform.FindChild("championlabel").GetComponent<UILabelDynamic>();
 		champLab.gameObject.SetActiveRecursively(true);
-		UITextureDynamic trackImg = (UITextureDynamic)this.transform.FindChild("trackImage").GetComponent<UITextureDynamic>();
+		UITextureDynamic trackImg = this.transform.FindChild("trackImage").GetComponent<UITextureDynamic>();
 		trackImg.gameObject.SetActiveRecursively(false);		
-		UITextureDynamic tImg_d = (UITextureDynamic)this.transform.FindChild("trackImage_d").GetComponent<UITextureDynamic>();
+		UITextureDynamic tImg_d = this.transform.FindChild("trackImage_d").GetComponent<UITextureDynamic>();
 		tImg_d.gameObject.SetActiveRecursively(false);
 				
 		
 		for(int i=0; i<this.stars.Length; i++)
 		{
-			GameObject o = (GameObject)this.stars[i];
+			GameObject o = this.stars[i];
 			Transform st_bk = o.transform.FindChild("starIcon");
 			Transform st_bk_d = o.transform.FindChild("starIconDark");
 			Transform st_stroke = o.transform.FindChild("starIconStroke");
@@ -119,10 +119,10 @@ public class AcademyButtonRating : MonoBehaviour
 		UITextureDynamic reqSIcon = this.transform.FindChild("reqstarIcon").GetComponent<UITextureDynamic>();
 		reqSIcon.gameObject.SetActiveRecursively(true);
 		
-		UITextureDynamic trackImg = (UITextureDynamic)this.transform.FindChild("trackImage").GetComponent<UITextureDynamic>();
+		UITextureDynamic trackImg = this.transform.FindChild("trackImage").GetComponent<UITextureDynamic>();
 		trackImg.gameObject.SetActiveRecursively(false);
 				
-		UITextureDynamic tImg_d = (UITextureDynamic)this.transform.FindChild("trackImage_d").GetComponent<UITextureDynamic>();
+		UITextureDynamic tImg_d = this.transform.FindChild("trackImage_d").GetComponent<UITextureDynamic>();
 		tImg_d.gameObject.SetActiveRecursively(true);
 	}
 	
@@ -131,10 +131,10 @@ public class AcademyButtonRating : MonoBehaviour
 		UIRadioButton r = this.GetComponent<UIRadioButton>();
 		r.enabled = true;
 		
-		UITextureDynamic trackImg = (UITextureDynamic)this.transform.FindChild("trackImage").GetComponent<UITextureDynamic>();
+		UITextureDynamic trackImg = this.transform.FindChild("trackImage").GetComponent<UITextureDynamic>();
 		trackImg.gameObject.SetActiveRecursively(true);
 				
-		UITextureDynamic tImg_d = (UITextureDynamic)this.transform.FindChild("trackImage_d").GetComponent<UITextureDynamic>();
+		UITextureDynamic tImg_d = this.transform.FindChild("trackImage_d").GetComponent<UITextureDynamic>();
 		tImg_d.gameObject.SetActiveRecursively(false);
 	}
 

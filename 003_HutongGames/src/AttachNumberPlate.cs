@@ -122,8 +122,7 @@ public class AttachNumberPlate : MonoBehaviour {
     /// </summary>
     private int GetNumber()
     {
-        int _num = Random.Range(0, 9);
-        return _num;
+        return Random.Range(0, 9);
     }
 
     private string GetLetter()

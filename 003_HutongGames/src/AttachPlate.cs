@@ -399,8 +399,7 @@ public class AttachPlate : MonoBehaviour {
 
     int GetNumber()
     {
-        int _num = Random.Range(0, 9);
-        return _num;
+        return Random.Range(0, 9);
     }
 
     string GetLetter()

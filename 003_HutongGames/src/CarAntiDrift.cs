@@ -9,9 +9,8 @@ public class CarAntiDrift : MonoBehaviour {
     Vector3 temp2;
 
 	void Start () {
-        // The constant converts degrees to radians, so cosAngle is the cosine of maxAngle; for 30
-        // degrees it is about 0.866.
-        cosAngle = Mathf.Cos(0.0174532925f * maxAngle);
+        // cosAngle is the cosine of maxAngle; for 30 degrees it is about 0.866.
+        cosAngle = Mathf.Cos(Mathf.Deg2Rad * maxAngle);
 	}
 	
 	/// <summary>

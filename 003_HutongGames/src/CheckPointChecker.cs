@@ -257,7 +257,7 @@ public class CheckPointChecker : MonoBehaviour
     {
         while (system.finishedCars.Count <= system.maxJointedCars )
         {
-            system.finishedCars.Add( (RacingSystem.PlayerInfo) null);
+            system.finishedCars.Add(null);
         }
 
         GameObject cone = transform.FindChild("cone").gameObject;

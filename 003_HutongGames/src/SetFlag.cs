@@ -154,17 +154,17 @@ public class SetFlag : MonoBehaviour {
 				
 		// Textures load from "theme1/HD/<flag name>". A name with no texture falls back to
 		// defaultFlagTexture.
-		Material flagTexture = new Material(Shader.Find("Unlit/Texture"));
+		Material flagMaterial = new Material(Shader.Find("Unlit/Texture"));
 		Texture2D flagTex2d = (Texture2D)Resources.Load(path, typeof(Texture2D));				
 			// if we didnt find any flag, set to default one
 		if(flagTex2d == null) {
             path = "theme1/HD/" + defaultFlagTexture;
             flagTex2d = (Texture2D)Resources.Load(path, typeof(Texture2D));				
 		}
-		flagTexture.mainTexture = flagTex2d;
+		flagMaterial.mainTexture = flagTex2d;
 		SkinnedMeshRenderer smr_flag = carflag.GetComponent<SkinnedMeshRenderer>();
-		if(flagTexture != null && smr_flag != null) {
-			smr_flag.renderer.material = flagTexture;			
+		if(flagMaterial != null && smr_flag != null) {
+			smr_flag.renderer.material = flagMaterial;			
 		}
 		
 			// flag animation

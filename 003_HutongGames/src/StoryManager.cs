@@ -134,8 +134,7 @@ public class StoryManager : MonoBehaviour {
 			
 			// requireZoom works as a magnification, so an original size of 5 with requireZoom 2
 			// gives a size of 2.5. A value of 0 here would divide by zero.
-			float requireZoom = fsmOriginalZoom.Value / storyInfo.requireZoom;
-			fsmRequireZoom.Value = requireZoom;
+			fsmRequireZoom.Value = fsmOriginalZoom.Value / storyInfo.requireZoom;
 			
 			fsmZoomTime.Value = storyInfo.zoomTime;
 			
@@ -174,16 +173,16 @@ public class StoryManager : MonoBehaviour {
 			obj.gameObject.SetActiveRecursively(false);
 		}
 		
-		LoadLevelCommand removeAllCommands = gameObject.GetComponent<LoadLevelCommand>();
-		if (removeAllCommands == null)
+		LoadLevelCommand loadLevelCommand = gameObject.GetComponent<LoadLevelCommand>();
+		if (loadLevelCommand == null)
 		{
-			removeAllCommands = gameObject.AddComponent<LoadLevelCommand>();
+			loadLevelCommand = gameObject.AddComponent<LoadLevelCommand>();
 		}
 		
-		removeAllCommands.undoOnEscape = false;
-		removeAllCommands.currentScene = "career_menu";
-		removeAllCommands.Start();
-		removeAllCommands.currentScene = "career_menu";
+		loadLevelCommand.undoOnEscape = false;
+		loadLevelCommand.currentScene = "career_menu";
+		loadLevelCommand.Start();
+		loadLevelCommand.currentScene = "career_menu";
 		
 		Manager manager = FindObjectOfType(typeof(Manager)) as Manager;
 		manager.RemoveAllCommandsAfterScene("career_menu");
@@ -195,7 +194,7 @@ public class StoryManager : MonoBehaviour {
 			
 			string track = PlayerPrefsWrapper.GetString("selected_track");
 			
-			removeAllCommands.menuScene = track;
+			loadLevelCommand.menuScene = track;
 			
 		}
 		else if (loadSceneAfterEnd == string.Empty)
@@ -206,14 +205,14 @@ public class StoryManager : MonoBehaviour {
 				musicMng.Play(MusicManager.MusicType.MenuMusic);
 			}
 			
-			removeAllCommands.menuScene = "career_menu";
+			loadLevelCommand.menuScene = "career_menu";
 		}
 		else
 		{
-			removeAllCommands.menuScene = loadSceneAfterEnd;
+			loadLevelCommand.menuScene = loadSceneAfterEnd;
 		}
 		
-		removeAllCommands.Do();
+		loadLevelCommand.Do();
 	}
 	
 	void reset()

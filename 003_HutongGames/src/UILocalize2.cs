@@ -43,40 +43,40 @@ public class UILocalize2 : MonoBehaviour
         if (mLanguage != Language.CurrentLanguage())
         {
             UIWidget component = GetComponent<UIWidget>();
-            UILabel item = component as UILabel;
-            UISprite item2 = component as UISprite;
-            if (item != null)
+            UILabel label = component as UILabel;
+            UISprite sprite = component as UISprite;
+            if (label != null)
             {
-                item.mFixArabic = false;
+                label.mFixArabic = false;
                 if (orginalFont == null)
                 {
                     orginalFont = new FontsAtlas();
                 }
                 // Captures the label's own font and scale once, before any per-language rescale,
                 // as the fallback for languages without an entry.
-                if ((orginalFont.font == null) && (item.font != null))
+                if ((orginalFont.font == null) && (label.font != null))
                 {
-                    orginalFont.font = item.font;
+                    orginalFont.font = label.font;
                     orginalFont.scale = base.transform.localScale;
                 }
             }
-            if (((mLanguage == LanguageCode.N) && string.IsNullOrEmpty(key)) && (item != null))
+            if (((mLanguage == LanguageCode.N) && string.IsNullOrEmpty(key)) && (label != null))
             {
-                key = item.text;
+                key = label.text;
             }
             string str = !string.IsNullOrEmpty(key) ? Language.Get(key) : Language.Get(component.name);
-            if (item != null)
+            if (label != null)
             {
-                item.text = str;
+                label.text = str;
             }
-            else if (item2 != null)
+            else if (sprite != null)
             {
-                item2.spriteName = str;
+                sprite.spriteName = str;
             }
             mLanguage = Language.CurrentLanguage();
-            if (item && (fonts.Length > 0))
+            if (label && (fonts.Length > 0))
             {
-                bool flag = false;
+                bool found = false;
                 FontsAtlas[] fonts = this.fonts;
                 int index = 0;
                 while (index < fonts.Length)
@@ -84,8 +84,8 @@ public class UILocalize2 : MonoBehaviour
                     FontsAtlas atlas = fonts[index];
                     if (atlas.language == mLanguage)
                     {
-                        item.font = atlas.font;
-                        flag = true;
+                        label.font = atlas.font;
+                        found = true;
                         // Multiplies the captured scale, not the current one, so repeated switches
                         // never compound. For example, (2,2,1) with an entry of (0.5,0.5,1) gives
                         // (1,1,1).
@@ -98,9 +98,9 @@ public class UILocalize2 : MonoBehaviour
                     index++;
                 }
                 // No entry matches this language, so restore the captured font and scale.
-                if (!flag && (orginalFont.font != null))
+                if (!found && (orginalFont.font != null))
                 {
-                    item.font = orginalFont.font;
+                    label.font = orginalFont.font;
                     base.transform.localScale = orginalFont.scale;
                 }
             }

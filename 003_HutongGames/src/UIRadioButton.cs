@@ -80,14 +80,14 @@ public class UIRadioButton : MonoBehaviour {
     /// whose name is in exclude are skipped, but their children are still visited.
     /// </summary>
     void SetActiveRecursively(GameObject obj, bool state){
-        bool dontInclud = true;
+        bool include = true;
         foreach (string name in exclude){
             if (obj.name == name){
-                dontInclud = false;
+                include = false;
                 break;
             }
         }
-        if (dontInclud && state)
+        if (include && state)
             obj.active = true;
 
         foreach (Transform child in obj.transform){

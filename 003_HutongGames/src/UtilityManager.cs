@@ -80,7 +80,7 @@ public class UtilityManager : MonoBehaviour
 				// which it clears first, so it must be read before the next call. It is null when
 				// the download failed.
 				yield return StartCoroutine(GetImage(reader.data[i].id.ToString()));
-				Texture2D icon = (Texture2D)currentIcon;
+				Texture2D icon = currentIcon;
 				reader.data[i].icon = icon;
 				string pathToImage = IconPath(reader.data[i].eng_title);
 				// Without an icon, or with a path IconPath rejects, nothing is written and the row
@@ -188,11 +188,11 @@ public class UtilityManager : MonoBehaviour
 	/// Takes a game's eng_title, not a path. Returns null for an empty title, a name IconPath
 	/// rejects, or a missing cached file.
 	/// </summary>
-	public Texture2D RetrieveTexture(string pathToImage)
+	public Texture2D RetrieveTexture(string title)
 	{
-		if (!string.IsNullOrEmpty(pathToImage))
+		if (!string.IsNullOrEmpty(title))
 		{
-			string path = IconPath(pathToImage);
+			string path = IconPath(title);
 			if (path == null || !File.Exists(path))
 			{
 				return null;
@@ -201,8 +201,8 @@ public class UtilityManager : MonoBehaviour
 			byte[] bytes = File.ReadAllBytes(path);	
 			// 0 when no size was stored. LoadImage resizes the texture to the PNG's own
 			// dimensions, so these only seed the allocation.
-			int width = PlayerPrefs.GetInt(pathToImage + "_w", 0);
-			int height = PlayerPrefs.GetInt(pathToImage + "_h", 0);
+			int width = PlayerPrefs.GetInt(title + "_w", 0);
+			int height = PlayerPrefs.GetInt(title + "_h", 0);
 			Texture2D result = new Texture2D(width,height, TextureFormat.RGBA32, false);
 			result.LoadImage(bytes);
 							

@@ -114,7 +114,7 @@ public class WalkAtClick : MonoBehaviour
 		}
 		float walkMaxAnimationSpeed = 0.3f;
 		float runMaxAnimationSpeed = 2f;
-		float speedDampTime = 0.1f;
+		float idleSpeedThreshold = 0.1f;
 		
 		Vector3 velocity = new Vector3(agent.velocity.x, 0, agent.velocity.z);
 		
@@ -125,8 +125,8 @@ public class WalkAtClick : MonoBehaviour
 			
 			// Walk playback scales with ground speed: at 2 units per second it plays at 0.6.
 			anim_[walkAnim].speed = speed * walkMaxAnimationSpeed;
-			// speedDampTime doubles as the speed threshold; below 0.1 the idle clip is used.
-			if (speed > speedDampTime) {
+			// Below idleSpeedThreshold the idle clip is used.
+			if (speed > idleSpeedThreshold) {
 				anim_.CrossFade(walkAnim);
 			} else {
 				if (idleAnim != string.Empty) {

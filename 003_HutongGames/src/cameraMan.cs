@@ -153,10 +153,10 @@ public class cameraMan : MonoBehaviour
 
 			// Layers are cut from the player's parent layer, so the ray does not stop on the
 			// player.
-			int ayliayle=1<<player.parent.gameObject.layer;
+			int playerLayerMask=1<<player.parent.gameObject.layer;
 			// On a hit the camera is placed at the wall point instead of the zoomed position; the
 			// return value is not used by iUpdate.
-			if (Physics.Raycast (player.position, del, out hit, del.magnitude,~ayliayle)){
+			if (Physics.Raycast (player.position, del, out hit, del.magnitude,~playerLayerMask)){
 				cameraPlacer.position=hit.point;
 				return hit.distance;
 			}

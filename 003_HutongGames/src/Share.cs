@@ -217,8 +217,7 @@ public class Share : MonoBehaviour
                 // since the int upper bound is exclusive.
                 if (urls.reply.Length > 0)
                 {
-                    string aurl = urls.reply[UnityEngine.Random.Range(0, urls.reply.Length)];
-                    Application.OpenURL(aurl);
+                    Application.OpenURL(urls.reply[UnityEngine.Random.Range(0, urls.reply.Length)]);
                 }
             }
             catch (JsonException e)

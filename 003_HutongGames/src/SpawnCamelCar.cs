@@ -18,8 +18,7 @@ public class SpawnCamelCar : MonoBehaviour {
 		GameObject carGO = (GameObject)Instantiate(car,carSpawnPoint.position, carSpawnPoint.rotation);
 		carGO.transform.parent = carParent.transform;
 		AI4EdyVehiclePhysics vp = carGO.GetComponent<AI4EdyVehiclePhysics>();
-		int index = vp.proRacingAI.IndexOfRacingLine(racingLine);
-		vp.proRacingAI.currentRacingLine = index;
+		vp.proRacingAI.currentRacingLine = vp.proRacingAI.IndexOfRacingLine(racingLine);
 		
 		vp.proRacingAI.commonParameters.respawn.respawnOnStuck = true;
 		vp.proRacingAI.commonParameters.respawn.respawnOutOfLimits = true;

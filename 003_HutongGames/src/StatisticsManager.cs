@@ -28,7 +28,7 @@ public class StatisticsManager {
 	
 	void updateDataFromPrefs() {
 		for (int i = 0; i < statisticList.Length; i++) {
-			StatisticInfo s = statisticList[i] as StatisticInfo;
+			StatisticInfo s = statisticList[i];
 			
 			EconomyDataBase.EconomyData e = EconomyManager.Instance.GetDataForKey(s.key);
 			// Economy values are copied only for keys the economy data knows; "nil" marks a

@@ -69,8 +69,7 @@ public class TeamChannelManager : MonoBehaviour
 		if(t != null) t.repositionNow = true ;
 		
 		if(scaffold != null) {
-			UIButtonTween scaf = scaffold.GetComponent<UIButtonTween>();
-			scaf.Play(true);
+			scaffold.GetComponent<UIButtonTween>().Play(true);
  		}
 	}
 	

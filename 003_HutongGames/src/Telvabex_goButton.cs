@@ -38,8 +38,7 @@ public class Telvabex_goButton : MonoBehaviour {
         // Preferences are saved before the scene change so that the new scene reads the choices
         // just made.
         PlayerPrefsWrapper.Save();
-        string scene=PlayerPrefsWrapper.GetString("scene");
-        Application.LoadLevel(scene);
+        Application.LoadLevel(PlayerPrefsWrapper.GetString("scene"));
         
         
         if (Manager.Instance != null && !Manager.Instance.Release)

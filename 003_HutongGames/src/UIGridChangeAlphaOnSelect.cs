@@ -28,14 +28,12 @@ public class UIGridChangeAlphaOnSelect : MonoBehaviour {
         UISprite[] ss = objToChange.GetComponentsInChildren<UISprite>();
         foreach (UISprite s in ss)
         {
-            Color temp = new Color(s.color.r, s.color.g, s.color.b, selectedAlpha);
-            s.color = temp;
+            s.color = new Color(s.color.r, s.color.g, s.color.b, selectedAlpha);
         }
         UILabel[] ls = objToChange.GetComponentsInChildren<UILabel>();
         foreach (UILabel s in ls)
         {
-            Color temp = new Color(s.color.r, s.color.g, s.color.b, selectedAlpha);
-            s.color = temp;
+            s.color = new Color(s.color.r, s.color.g, s.color.b, selectedAlpha);
         }
     }
 
@@ -48,14 +46,12 @@ public class UIGridChangeAlphaOnSelect : MonoBehaviour {
         UISprite[] ss = objToChange.GetComponentsInChildren<UISprite>();
         foreach (UISprite s in ss)
         {
-            Color temp = new Color(s.color.r, s.color.g, s.color.b, unselectedAlpha);
-            s.color = temp;
+            s.color = new Color(s.color.r, s.color.g, s.color.b, unselectedAlpha);
         }
         UILabel[] ls = objToChange.GetComponentsInChildren<UILabel>();
         foreach (UILabel s in ls)
         {
-            Color temp = new Color(s.color.r, s.color.g, s.color.b, unselectedAlpha);
-            s.color = temp;
+            s.color = new Color(s.color.r, s.color.g, s.color.b, unselectedAlpha);
         }
     }
 }

@@ -188,8 +188,7 @@ public class UILabelDynamic : MonoBehaviour{
 		{
 			// Line breaks are removed and stored back into textKey, so a resizing label shows one
 			// line for good.
-			string txt=textKey.Replace("\n",string.Empty);
-			textKey=txt;
+			textKey=textKey.Replace("\n",string.Empty);
 			string shown=(type==Type.Localization)?Language.Get(textKey).Replace("\n",string.Empty):textKey;
 			Vector2 s= f.CalculatePrintedSize(shown, label.supportEncoding, UIFont.SymbolStyle.None);
 			float originalWidth=s.x*originalScale.x;
@@ -242,9 +241,9 @@ public class UILabelDynamic : MonoBehaviour{
 		string theme = PlayerPrefs.GetString("gui_theme","theme1");
 		string reselution = PlayerPrefs.GetString("gui_theme_reselution","HD");
 		
-		label=(UILabel)gameObject.GetComponent<UILabel>();
+		label=gameObject.GetComponent<UILabel>();
 		if(label==null)
-			label=(UILabel)gameObject.AddComponent<UILabel>();
+			label=gameObject.AddComponent<UILabel>();
 		
 		
 		label.mFixArabic=fixArabic;		

@@ -62,8 +62,7 @@ public class UISteering : MonoBehaviour
 		{
 			if (sprite == null) continue;
 
-			Color lastColor = sprite.color;
-			Color newColor = lastColor;
+			Color newColor = sprite.color;
 			newColor.a = fadeOutAlpha;
 			TweenColor.Begin(sprite.gameObject, 0.5f, newColor).method = UITweener.Method.EaseOut;
 		}

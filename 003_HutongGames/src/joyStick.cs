@@ -250,7 +250,7 @@ public class JoyStick : MonoBehaviour {
              {
                  // Item i sits i slots clockwise from the top; with 4 commands they are at -90,
                  // -180, -270 and -360 degrees.
-                 float current_angle = -0.0174532924F * i * angle_diff - 90 * 0.0174532924F;
+                 float current_angle = -Mathf.Deg2Rad * i * angle_diff - 90 * Mathf.Deg2Rad;
                 
 
                  Vector3 optionPos = new Vector2(mCenter.x + radius * Mathf.Cos(current_angle), 

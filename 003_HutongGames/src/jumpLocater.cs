@@ -111,8 +111,7 @@ public class jumpLocater : MonoBehaviour {
             if (Physics.SphereCast(pos, SphereRadius, Vector3.down, out hit, JumpHeight*2, ~layerMask))
             {//get the position of jump location a raycast straight to the ground
 
-                Vector3 pos0 = hit.point ;
-                pos.y = pos0.y  ;
+                pos.y = hit.point.y;
                 
                
                 if(first)

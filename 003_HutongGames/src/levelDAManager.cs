@@ -77,8 +77,7 @@ public class levelDAManager : MonoBehaviour
 		{
 			// The backdrop is destroyed after 0.2 s, which is later than the 0.1 s invoke of
 			// showLevelGUI, so the menu is up before the backdrop goes.
-			Transform tr =transform.Find("levels_menuBack");
-			DestroyObject(tr.gameObject, 0.2f);
+			DestroyObject(transform.Find("levels_menuBack").gameObject, 0.2f);
 		}
         mCurrentLevelMan = this;
 		if (levelTogo != -1)

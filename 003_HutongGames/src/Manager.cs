@@ -292,8 +292,7 @@ public class Manager: MonoBehaviour
 		
 		if(loading_list.Count > 0)
 		{
-			LoadingCommand l = loading_list[loading_list.Count-1];
-			SetLoading(l);
+			SetLoading(loading_list[loading_list.Count-1]);
 			return;
 		}
 		
@@ -332,8 +331,7 @@ public class Manager: MonoBehaviour
 	{
 		if(menu_stack.Count == 0) return null;
 		
-		Command rt = menu_stack.Pop();
-		return rt;
+		return menu_stack.Pop();
 	}
 	
 	public void AddCommandToHistory(Command sender)
@@ -634,8 +632,8 @@ public class Manager: MonoBehaviour
 		if(Application.platform == RuntimePlatform.IPhonePlayer)
 			return;
 		
-		GuiManager go = FindObjectOfType(typeof(GuiManager)) as GuiManager;
-		go.ShowMessageTwoButtons(gameObject,
+		GuiManager gui = FindObjectOfType(typeof(GuiManager)) as GuiManager;
+		gui.ShowMessageTwoButtons(gameObject,
 			"Application Quit",
 			"Yes",
 			"No",

@@ -14,8 +14,8 @@ public class MultiplayerInit : MonoBehaviour
 		}
 		else
 		{
-			GuiManager go = FindObjectOfType(typeof(GuiManager)) as GuiManager;
-			go.ShowMessage("MultiplayerInit lobby is null",3,Color.red);
+			GuiManager gui = FindObjectOfType(typeof(GuiManager)) as GuiManager;
+			gui.ShowMessage("MultiplayerInit lobby is null",3,Color.red);
 		}
 	}
 }

@@ -19,8 +19,8 @@ public class MultiplayerInitializer : MonoBehaviour
 		}
 		else
 		{
-			GuiManager go = FindObjectOfType(typeof(GuiManager)) as GuiManager;
-			go.ShowMessage("MultiplayerInit lobby is null",3f,Color.red);
+			GuiManager gui = FindObjectOfType(typeof(GuiManager)) as GuiManager;
+			gui.ShowMessage("MultiplayerInit lobby is null",3f,Color.red);
 		}
 	}
 	
@@ -75,8 +75,7 @@ public class MultiplayerInitializer : MonoBehaviour
 	{
 		try{
 			IPAddress[] ar = Dns.EndGetHostAddresses(result);
-			IPAddress a = ar[0];
-			serverIp = a.ToString();
+			serverIp = ar[0].ToString();
 			pinged = true;
 		}catch(System.Exception){}
 	}

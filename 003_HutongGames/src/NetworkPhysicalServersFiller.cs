@@ -119,8 +119,8 @@ public class NetworkPhysicalServersFiller : MonoBehaviour
 		}   
 		
 		// Callbacks finish in any order, so servers are sorted by id before display.
-		physicalServers.Sort((PhysicalServerCreate go1, PhysicalServerCreate go2) => {
- 			return go1.id.CompareTo(go2.id);
+		physicalServers.Sort((PhysicalServerCreate a, PhysicalServerCreate b) => {
+ 			return a.id.CompareTo(b.id);
  		});
  		
  		// Shifts the start left by half the total width to centre the row, for example 4 servers
@@ -163,13 +163,12 @@ public class NetworkPhysicalServersFiller : MonoBehaviour
 	void GetHostAddressesCallback(IAsyncResult result)
     {
 		try {
- 			IPAddress[] localHostAddressFromDns = Dns.EndGetHostAddresses(result);
+ 			IPAddress[] addresses = Dns.EndGetHostAddresses(result);
  			// Only the first address returned is used.
- 			IPAddress ipAddress = localHostAddressFromDns[0];
+ 			IPAddress ipAddress = addresses[0];
 			PhysicalServerCreate p = new PhysicalServerCreate();
 			p.id = (int)result.AsyncState;
-			string ip = ipAddress.ToString();
-			p.ip = ip;
+			p.ip = ipAddress.ToString();
 			
 			lock(physicalServers)
 			{

@@ -67,9 +67,9 @@ public class NetworkRigidbody : MonoBehaviour
 		id++;
 		oneTimeDone=0;
 
-		carControl = GetComponent<CarControl>() as CarControl;
+		carControl = GetComponent<CarControl>();
 
-        plate = gameObject.GetComponentInChildren<AttachPlate>() as AttachPlate;
+        plate = gameObject.GetComponentInChildren<AttachPlate>();
     }
 
     /// <summary>
@@ -157,11 +157,11 @@ public class NetworkRigidbody : MonoBehaviour
 		GameObject carsObj = GameObject.Find("cars");
 		transform.parent = carsObj.transform;
 
-        UIPanel ppp = GetComponent<UIPanel>();
+        UIPanel panel = GetComponent<UIPanel>();
 
-        if (ppp)
+        if (panel)
         {
-            Destroy(ppp);
+            Destroy(panel);
         }
 		
 		Transform t = transform.FindChild("cone");
@@ -187,11 +187,11 @@ public class NetworkRigidbody : MonoBehaviour
 			// AI input and respawning are turned off because a networked car's motion comes from
 			// the stream.
 			an.applyInput = false;
-			(an as AI4EdyVehiclePhysics).proRacingAI.commonParameters.respawn.respawnOnStuck = false;
-			(an as AI4EdyVehiclePhysics).proRacingAI.commonParameters.respawn.respawnOutOfLimits = false;
-			(an as AI4EdyVehiclePhysics).proRacingAI.commonParameters.respawn.respawnOnWrongWay = false;
-			(an as AI4EdyVehiclePhysics).proRacingAI.commonParameters.respawn.timeStuckTillRespawn = 2f;
-			(an as AI4EdyVehiclePhysics).proRacingAI.aiParameters.collisionAvoidance.enabled = false;
+			an.proRacingAI.commonParameters.respawn.respawnOnStuck = false;
+			an.proRacingAI.commonParameters.respawn.respawnOutOfLimits = false;
+			an.proRacingAI.commonParameters.respawn.respawnOnWrongWay = false;
+			an.proRacingAI.commonParameters.respawn.timeStuckTillRespawn = 2f;
+			an.proRacingAI.aiParameters.collisionAvoidance.enabled = false;
 		}
 		
 		CheckPointChecker cc = gameObject.GetComponent<CheckPointChecker>();

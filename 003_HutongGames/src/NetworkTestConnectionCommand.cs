@@ -23,13 +23,13 @@ public class NetworkTestConnectionCommand : Command
 	private IEnumerator WaitForConnectionTest(Manager m)
 	{
 		// The TestConnection result is polled until it is determined.
-		ConnectionTesterStatus TestCdnn = Network.TestConnection();
-		while (TestCdnn == ConnectionTesterStatus.Undetermined)
+		ConnectionTesterStatus status = Network.TestConnection();
+		while (status == ConnectionTesterStatus.Undetermined)
 		{
 			yield return null;
-			TestCdnn = Network.TestConnection();
+			status = Network.TestConnection();
 		}
-		switch(TestCdnn)
+		switch(status)
 		{
 			case ConnectionTesterStatus.Error:
 			case ConnectionTesterStatus.Undetermined:
@@ -42,7 +42,7 @@ public class NetworkTestConnectionCommand : Command
 			case ConnectionTesterStatus.NATpunchthroughAddressRestrictedCone:
 				
 				foreach (Command c in this.OnFailed)
-				{c.data = TestCdnn.ToString();c.Do();}
+				{c.data = status.ToString();c.Do();}
 				break;
 			case ConnectionTesterStatus.PrivateIPNoNATPunchthrough:
 			case ConnectionTesterStatus.PrivateIPHasNATPunchThrough:

@@ -63,7 +63,7 @@ public class OtherCarSpawner : MonoBehaviour
 		GameInfo achieveGame 			= new GameInfo();
 		Opponent currentOpponent 			= new Opponent();
 		
-		string modeName = "";
+		string opponentModel = "";
 		string upgrade = "";
 		// An empty list means no opponents remain, so this spawner spawns nothing.
 		if(oppListStr == string.Empty) { 
@@ -75,7 +75,7 @@ public class OtherCarSpawner : MonoBehaviour
 		string[]	oppList 	= oppListStr.Split(';');
 		string[] str = oppList[oppList.Length-1].Split(new string[]{"-upgrade-"},System.StringSplitOptions.None);
 
-		modeName =  str[0];
+		opponentModel =  str[0];
 		upgrade = str[1];
 		
 		
@@ -103,7 +103,7 @@ public class OtherCarSpawner : MonoBehaviour
 		}
 		
 		
-		currentOpponent.model = modeName;
+		currentOpponent.model = opponentModel;
 		currentOpponent.upgrade = int.Parse(upgrade);
 		
 		
@@ -502,37 +502,37 @@ public class OtherCarSpawner : MonoBehaviour
 					}
 					
 					// disable sounds
-					CarSound sound = (CarSound) car.GetComponent<CarSound>();
+					CarSound sound = car.GetComponent<CarSound>();
 					if(sound) 
 					{
 						sound.enabled = false;
 					}
 					
-					CarSound_p soundX = (CarSound_p) car.GetComponent<CarSound_p>();
+					CarSound_p soundX = car.GetComponent<CarSound_p>();
 					if(soundX) 
 					{
 						soundX.enabled = false;
 					}
 					
-					CarCameras cameras = (CarCameras) car.GetComponent<CarCameras>();
+					CarCameras cameras = car.GetComponent<CarCameras>();
 					if(cameras) 
 					{
 						cameras.enabled = false;
 					}
 					
-					CarSpeedFines speedFines = (CarSpeedFines) car.GetComponent<CarSpeedFines>();
+					CarSpeedFines speedFines = car.GetComponent<CarSpeedFines>();
 					if(speedFines)
 					{
 						speedFines.enabled = false;
 					}
 					
-					OutOfRoadChecking roadChecking = (OutOfRoadChecking) car.GetComponent<OutOfRoadChecking>();
+					OutOfRoadChecking roadChecking = car.GetComponent<OutOfRoadChecking>();
 					if(roadChecking) 
 					{
 						roadChecking.enabled = false;
 					}
 					
-					AttachSpeedo speedo = (AttachSpeedo) car.GetComponent<AttachSpeedo>();
+					AttachSpeedo speedo = car.GetComponent<AttachSpeedo>();
 					if(speedo) {
 						speedo.enabled = false;
 					}

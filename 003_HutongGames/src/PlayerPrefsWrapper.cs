@@ -54,13 +54,13 @@ public class PlayerPrefsWrapper
 	/// <summary>
 	/// The null case logs an error and still reports StringType.
 	/// </summary>
-	private static DataType getType(object key)
+	private static DataType getType(object value)
 	{
-		if (key == null) {
+		if (value == null) {
 			Debug.LogError("value of key is null");
 			return DataType.StringType;
 		}
-		Type t = key.GetType();
+		Type t = value.GetType();
 		if (t == typeof(string)) {
 			return DataType.StringType;
 		} else if (t == typeof(string)) {
@@ -77,9 +77,9 @@ public class PlayerPrefsWrapper
 	}
 	
 	
-	private static int getTypeIndex(object key)
+	private static int getTypeIndex(object value)
 	{
-		return (int)getType(key);
+		return (int)getType(value);
 	}
 	
 	
@@ -512,19 +512,19 @@ public class PlayerPrefsWrapper
 	
 	private static void fillPrefFromAllKeys(string profile)
 	{
-		string kk = string.Empty;
+		string allKeys = string.Empty;
 		if (allTypedKeyes[profile] == null) {
 			return;
 		}
 		
 		for (int i = 0; i < allTypedKeyes[profile].Count; i++) {
 			if (i == 0) {
-				kk = allTypedKeyes[profile][i];
+				allKeys = allTypedKeyes[profile][i];
 			} else {
-				kk = kk + typedKeysSeperator + allTypedKeyes[profile][i];
+				allKeys = allKeys + typedKeysSeperator + allTypedKeyes[profile][i];
 			}
 		}
-		PlayerPrefs.SetString(profile + "_AllKeys", kk);
+		PlayerPrefs.SetString(profile + "_AllKeys", allKeys);
 	}
 	
 	
@@ -532,11 +532,11 @@ public class PlayerPrefsWrapper
 	{
 		// Indexes follow DataType: 1 string, 2 int, 3 float. Texture (4) is stored as a string and
 		// read like one.
-		if (typeIndex == 1 || typeIndex == 4) {//strint
+		if (typeIndex == (int)DataType.StringType || typeIndex == (int)DataType.TextureType) {//strint
 			return PlayerPrefs.GetString(profile + key);
-		} else if (typeIndex == 2) {//int
+		} else if (typeIndex == (int)DataType.IntType) {//int
 			return PlayerPrefs.GetInt(profile + key);
-		} else if (typeIndex == 3) {//float
+		} else if (typeIndex == (int)DataType.FloatType) {//float
 			return PlayerPrefs.GetFloat(profile + key);
 		}
 		Debug.LogError("Unknow key type " + key + " " + typeIndex);

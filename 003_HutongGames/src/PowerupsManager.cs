@@ -47,14 +47,14 @@ public class PowerupsManager: MonoBehaviour
 	/// <summary>
 	/// Waits respawnTime seconds, 5 by default, then recreates a pickup at the same position.
 	/// </summary>
-	IEnumerator SpawnCone (Vector3 es) {
+	IEnumerator SpawnCone (Vector3 spawnPosition) {
 		yield return new WaitForSeconds(respawnTime);
 				
 		GameObject po = null;
 		if(Network.isServer) {
-			po = (GameObject) Network.Instantiate(powerupPrefabs, es, Quaternion.Euler(0,0,0), 0);						
+			po = (GameObject) Network.Instantiate(powerupPrefabs, spawnPosition, Quaternion.Euler(0,0,0), 0);						
 		} else {
-			po = (GameObject) Instantiate(powerupPrefabs, es, Quaternion.Euler(0,0,0));
+			po = (GameObject) Instantiate(powerupPrefabs, spawnPosition, Quaternion.Euler(0,0,0));
 		}
 		
 		powerups.Add(po.GetHashCode().ToString(), po.transform.position);
@@ -72,8 +72,8 @@ public class PowerupsManager: MonoBehaviour
 		if(Network.isClient) return;
 		if(powerups == null) return;
 		
-		Vector3 es;
-		if(powerups.TryGetValue(hashCode.ToString(), out es) ) {		
+		Vector3 spawnPosition;
+		if(powerups.TryGetValue(hashCode.ToString(), out spawnPosition) ) {		
 			
 			// check achievements stuff...
 			int count = PlayerPrefsWrapper.GetInt("TotalBoostCollected", 0);
@@ -103,7 +103,7 @@ public class PowerupsManager: MonoBehaviour
 			// The entry is removed before the respawn is scheduled; the new pickup gets a new key.
 			powerups.Remove(hashCode.ToString());
 			
-			StartCoroutine(SpawnCone(es));
+			StartCoroutine(SpawnCone(spawnPosition));
 			
 			StatisticsManager.Instance.UpdateStatistic("S4", AchievementsManager.Instance.AchievementCompletedCount() );
 					

@@ -399,7 +399,7 @@ public class RaceResults : MonoBehaviour {
 							int tempMoney = PlayerPrefsWrapper.GetInt("Money", 0);
 							// Money is split by position: 1st gets all of it, 2nd half, 3rd a
 							// third. With 900: 900, 450, 300.
-							totalMoney = tempMoney + ((int)currentGame.money/(carPos+1));
+							totalMoney = tempMoney + (currentGame.money/(carPos+1));
 							PlayerPrefsWrapper.SetInt("Money", totalMoney);
 							basePayoutMade = true;
 							
@@ -426,11 +426,11 @@ public class RaceResults : MonoBehaviour {
 							PlayerPrefsWrapper.SetInt("XP", tempLevel);
 							
 						}
-						int temping = PlayerPrefsWrapper.GetInt("S8", 0);
-						StatisticsManager.Instance.UpdateStatistic("S8", temping + 1);
+						int s8 = PlayerPrefsWrapper.GetInt("S8", 0);
+						StatisticsManager.Instance.UpdateStatistic("S8", s8 + 1);
 					} else {
-						int tempings = PlayerPrefsWrapper.GetInt("S9", 0);
-						StatisticsManager.Instance.UpdateStatistic("S9", tempings + 1);
+						int s9 = PlayerPrefsWrapper.GetInt("S9", 0);
+						StatisticsManager.Instance.UpdateStatistic("S9", s9 + 1);
 					}
 					PlayerPrefsWrapper.Save();
 				} else if(selectedGameMode.ToLower() == "multiplayer" || selectedGameMode.ToLower() == "quickrace") {
@@ -443,7 +443,7 @@ public class RaceResults : MonoBehaviour {
 						PlayerPrefsWrapper.SetInt("Star", totalStar);
 						
 						int tempMoney = PlayerPrefsWrapper.GetInt("Money", 0);
-						totalMoney = tempMoney + ((int)currentGame.money/(carPos+1));
+						totalMoney = tempMoney + (currentGame.money/(carPos+1));
 						PlayerPrefsWrapper.SetInt("Money", totalMoney);
 						basePayoutMade = true;
 						

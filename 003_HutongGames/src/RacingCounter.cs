@@ -8,7 +8,7 @@ using System.Collections;
 public class RacingCounter : MonoBehaviour {
 
     private UISprite one;
-    private UISprite tow;
+    private UISprite two;
     private UISprite three;
     private UISprite go;
     private UISprite finalLap;
@@ -24,7 +24,7 @@ public class RacingCounter : MonoBehaviour {
 
         // These child paths must exist, or GetComponent fails. Only finalLap is optional.
         one = transform.FindChild("Camera/Anchor/Panel/Sprite (1s)").GetComponent<UISprite>();
-        tow = transform.FindChild("Camera/Anchor/Panel/Sprite (2s)").GetComponent<UISprite>();
+        two = transform.FindChild("Camera/Anchor/Panel/Sprite (2s)").GetComponent<UISprite>();
         three = transform.FindChild("Camera/Anchor/Panel/Sprite (3s)").GetComponent<UISprite>();
         go = transform.FindChild("Camera/Anchor/Panel/Sprite (0s)").GetComponent<UISprite>();
         Transform trFinalLap = transform.FindChild("Camera/Anchor/Panel/finalLap");
@@ -34,7 +34,7 @@ public class RacingCounter : MonoBehaviour {
             finalLap.enabled = false;
         }
         one.enabled = false;
-        tow.enabled = false;
+        two.enabled = false;
         three.enabled = false;
         go.enabled = false;
 	}
@@ -47,7 +47,7 @@ public class RacingCounter : MonoBehaviour {
     {
 
         one.enabled = false;
-        tow.enabled = false;
+        two.enabled = false;
         three.enabled = false;
         go.enabled = false;
         switch (c)
@@ -73,7 +73,7 @@ public class RacingCounter : MonoBehaviour {
                     audio.clip = count_2;
                     audio.Play();
                 }
-                tow.enabled = true;
+                two.enabled = true;
                 break;
             case 3:
 

@@ -300,15 +300,14 @@ public class RacingHUD :MonoBehaviour {
 		GameObject hudUIRoot = transform.FindChild("UI Root (3D)").gameObject;
 		hudUIRoot.SetActiveRecursively(false);
 		
-		string pos = racingSystem.finalOrder.ToString();
-		PlayerPrefsWrapper.SetString("RacePosition",pos);
+		PlayerPrefsWrapper.SetString("RacePosition",racingSystem.finalOrder.ToString());
 		
 		int rt = (int)racingSystem.finalTime;
 		int s = rt % 60;
 		int m = (rt / 60) % 60;
 		int h = ((rt / 60 ) / 60 ) % 60;
-		string min = h.ToString() + ":" + m.ToString() + ":" + s.ToString() ;
-		PlayerPrefsWrapper.SetString("RaceTime",min);
+		string timeText = h.ToString() + ":" + m.ToString() + ":" + s.ToString() ;
+		PlayerPrefsWrapper.SetString("RaceTime",timeText);
 		
 		int t = ( racingSystem.finalWrongWayCount + racingSystem.finalOutOfTrackCount + racingSystem.finalSpeedFinesCount );
 		PlayerPrefsWrapper.SetString("RaceFines",t.ToString());

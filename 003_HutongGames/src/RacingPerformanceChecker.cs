@@ -278,16 +278,16 @@ public class RacingPerformanceChecker : MonoBehaviour
 						roadObjects.Clear ();
 				} else {
 						roadLabel.text = "Show Road";
-						GameObject side1 = GameObject.Find ("TerrainTrack1");
-						if (side1 != null) {
-								side1.SetActiveRecursively (false);
-								roadObjects.Add (side1);
+						GameObject road1 = GameObject.Find ("TerrainTrack1");
+						if (road1 != null) {
+								road1.SetActiveRecursively (false);
+								roadObjects.Add (road1);
 						}
 						
-						GameObject side2 = GameObject.Find ("road");
-						if (side2 != null) {
-								side2.SetActiveRecursively (false);
-								roadObjects.Add (side2);
+						GameObject road2 = GameObject.Find ("road");
+						if (road2 != null) {
+								road2.SetActiveRecursively (false);
+								roadObjects.Add (road2);
 						}
 				}
 		}

@@ -893,13 +893,13 @@ public class RacingSystem : MonoBehaviour
                         carControl1.brakeInput = 1.0f;
                     }
                 }
-                foreach (PlayerInfo go in finishedCars)
+                foreach (PlayerInfo info in finishedCars)
                 {
-                    if (go == null)
+                    if (info == null)
                         continue;
-                    AI4EdyVehiclePhysics edy = go.obj.GetComponent<AI4EdyVehiclePhysics>();
+                    AI4EdyVehiclePhysics edy = info.obj.GetComponent<AI4EdyVehiclePhysics>();
                     edy.applyInput = false;
-                    CarControl carControl1 = go.obj.GetComponent<CarControl>();
+                    CarControl carControl1 = info.obj.GetComponent<CarControl>();
                     if (carControl1)
                     {
                         carControl1.motorInput = 0.0f;
@@ -1456,10 +1456,10 @@ public class RacingSystem : MonoBehaviour
             {
                 foc.enabled = state;
             }
-            CarAntiRoll car = current.GetComponent<CarAntiRoll>();
-            if (car)
+            CarAntiRoll antiRoll = current.GetComponent<CarAntiRoll>();
+            if (antiRoll)
             {
-                car.enabled = state;
+                antiRoll.enabled = state;
             }
             PreventCarSpawnWhenIdle pcsfi = current.GetComponent<PreventCarSpawnWhenIdle>();
             if (pcsfi)

@@ -50,21 +50,21 @@ public class RpmPointer : MonoBehaviour {
 		
 		// Example: 4000 rpm with maxAngle 180 adds 90 degrees. Above 8000 rpm the needle passes
 		// maxAngle.
-		float percent = (rpm / 8000) * maxAngle;
+		float angle = (rpm / 8000) * maxAngle;
 		
 		Vector3 rot = startRotation;
 		
 		switch(rotationAxis) {
 			case ConstraintAxis.X:
-				rot.x += percent;
+				rot.x += angle;
 				transform.localEulerAngles = rot;
 				break;
 			case ConstraintAxis.Y:
-				rot.y += percent;
+				rot.y += angle;
 				transform.localEulerAngles = rot;
 				break;
 			case ConstraintAxis.Z:
-				rot.z +=percent;
+				rot.z +=angle;
 				transform.localEulerAngles = rot;
 				break;
 		}

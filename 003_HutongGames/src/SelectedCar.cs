@@ -89,22 +89,22 @@ public class SelectedCar : MonoBehaviour {
 			GameObject racingHud = GameObject.Find("racingHUD");
 			if (racingHud)
 			{
-				RacingHUD system = racingHud.GetComponent<RacingHUD>();
+				RacingHUD hud = racingHud.GetComponent<RacingHUD>();
 				
-				if (system)
+				if (hud)
 				{
-					system.car = car;
+					hud.car = car;
 				}
 			}
 			GameObject miniMapCamera = GameObject.Find("miniMap/Camera");
 			//  miniMap camera
 			if (miniMapCamera)
 			{
-				MiniMap system = miniMapCamera.GetComponent<MiniMap>();
+				MiniMap miniMap = miniMapCamera.GetComponent<MiniMap>();
 				
-				if (system)
+				if (miniMap)
 				{
-					system.target = car;
+					miniMap.target = car;
 				}
 			}
 		}

@@ -234,11 +234,11 @@ public class SelectedCar2 : MonoBehaviour {
 		//  miniMap camera
 		if (miniMapCamera)
 		{
-			MiniMap system = miniMapCamera.GetComponent<MiniMap>();
+			MiniMap miniMap = miniMapCamera.GetComponent<MiniMap>();
 			
-			if (system)
+			if (miniMap)
 			{
-				system.target = car;
+				miniMap.target = car;
 			}
 		}
 		OutOfRoadChecking outOfRoad = car.GetComponent<OutOfRoadChecking>();
@@ -286,10 +286,10 @@ public class SelectedCar2 : MonoBehaviour {
 		//  HUD
 		if (racingHUD)
 		{
-			RacingHUD infoBoard = racingHUD.GetComponent<RacingHUD>();
-			if (infoBoard)
+			RacingHUD hud = racingHUD.GetComponent<RacingHUD>();
+			if (hud)
 			{
-				infoBoard.Car = car;
+				hud.Car = car;
 			}
 		}
 		//get Positions

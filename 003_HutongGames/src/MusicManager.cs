@@ -55,7 +55,7 @@ public class MusicManager : MonoBehaviour {
 			if (levelMusics != null && levelMusics.Length > 0) {
 				//endless loop
 				while (true) {
-					int random = UnityEngine.Random.Range(0, (int)levelMusics.GetLength(0));
+					int random = UnityEngine.Random.Range(0, levelMusics.GetLength(0));
 					AudioClip f = levelMusicsClip[random];
 					// A missing clip ends the playlist for this type; a later Play with the same
 					// type does nothing, because currentType already matches.
@@ -76,7 +76,7 @@ public class MusicManager : MonoBehaviour {
 			case MusicType.MenuMusic:
 			if (menueMusics != null && menueMusics.Length > 0) {
 				while(true) {
-					int random = UnityEngine.Random.Range(0, (int)menueMusics.GetLength(0));
+					int random = UnityEngine.Random.Range(0, menueMusics.GetLength(0));
 					AudioClip f = menueMusicsClip[random];
 					if (f == null) {
 						yield break;
@@ -94,7 +94,7 @@ public class MusicManager : MonoBehaviour {
 			case MusicType.StoryMusic:
 			if (storyMusic != null && storyMusic.Length > 0) {
 				while(true) {
-					int random = UnityEngine.Random.Range(0, (int)storyMusic.GetLength(0));
+					int random = UnityEngine.Random.Range(0, storyMusic.GetLength(0));
 					AudioClip f = storyMusicClip[random];
 					if (f == null) {
 						yield break;

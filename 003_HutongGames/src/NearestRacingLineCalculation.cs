@@ -18,8 +18,7 @@ public class NearestRacingLineCalculation : MonoBehaviour {
 			if(uptodate) return nearest;
 			uptodate = true;
 			nearest = system.GetNearestRacingLine(system.carObject.transform.position);
-			int newIndex = ai.proRacingAI.IndexOfRacingLine(nearest);
-			ai.proRacingAI.currentRacingLine = newIndex;
+			ai.proRacingAI.currentRacingLine = ai.proRacingAI.IndexOfRacingLine(nearest);
 			return nearest;
 		}
 	}

@@ -28,7 +28,7 @@ public class PhysicalServerInformation : MonoBehaviour
   }
   public void Init()
   {
-    UILabelDynamic la = (UILabelDynamic)transform.FindChild("hostLabel").GetComponent<UILabelDynamic>();
+    UILabelDynamic la = transform.FindChild("hostLabel").GetComponent<UILabelDynamic>();
     la.TextKey = Namelabel;
   }
 	

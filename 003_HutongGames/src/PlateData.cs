@@ -36,8 +36,7 @@ using UnityEngine;
 			hashcode = (code.ToLower() + number.ToLower()).GetHashCode();
 			// Mathf.Abs of int.MinValue throws an overflow exception.
 			int testhashcode = Mathf.Abs(hashcode);
-			string text = testhashcode.ToString();
-			return text;
+			return testhashcode.ToString();
 		}
 
 		public string getPlateType()

@@ -13,7 +13,7 @@ public class PreventCarSpawnWhenIdle : MonoBehaviour {
 	// Use this for initialization
 	void Start ()
 	{
-		physics 		= (AI4EdyVehiclePhysics) gameObject.GetComponent<AI4EdyVehiclePhysics>();
+		physics 		= gameObject.GetComponent<AI4EdyVehiclePhysics>();
 		if( physics == null )
 		{
 			if(Manager.Instance != null && !Manager.Instance.Release)
@@ -23,7 +23,7 @@ public class PreventCarSpawnWhenIdle : MonoBehaviour {
 			enabled = false;
 			return;
 		}
-		ai				= (ProRacingAI) physics.GetProRacingAI();
+		ai				= physics.GetProRacingAI();
 		if( ai == null )
 		{
 			if(Manager.Instance != null && !Manager.Instance.Release)
@@ -32,7 +32,7 @@ public class PreventCarSpawnWhenIdle : MonoBehaviour {
 			return;
 		}
 		
-		control 		= (CarControl) gameObject.GetComponent<CarControl>();
+		control 		= gameObject.GetComponent<CarControl>();
 		if( control == null )
 		{
 			if(Manager.Instance != null && !Manager.Instance.Release)

@@ -226,9 +226,7 @@ public class ProfileManager : MonoBehaviour
         
         string local = PlayerPrefsWrapper.Dump(profileViewIndex);
         byte[] data = System.Text.Encoding.ASCII.GetBytes(local);
-        var b = data.Length;
-        float bF = b;
-        float kb = bF/1024f;
+        float kb = data.Length/1024f;
         // Limit is 0.8 MB of ASCII text, about 838,861 bytes; e.g. 900,000 bytes is 878.9 kb and
         // fails.
         float mb = kb/1024f;

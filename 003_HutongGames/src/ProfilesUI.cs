@@ -244,8 +244,7 @@ public class ProfilesUI : MonoBehaviour {
         // Login process
         if ( loginWindowShown ) {
             if (loginWindowStatusLabel != null) {
-                var msg = PRMGR.Instance.GetProfileLoginProgressStatus(viewProfileIndex);
-                loginWindowStatusLabel.text = msg;
+                loginWindowStatusLabel.text = PRMGR.Instance.GetProfileLoginProgressStatus(viewProfileIndex);
             }
 
             if (PRMGR.Instance.IsLoginProfileSucceed()) {

@@ -24,8 +24,7 @@ public class RadioChanger : MonoBehaviour
 		// afterwards.
 		audio.Stop();
 		
-		AudioClip clip = (AudioClip)Resources.Load(audioFile, typeof(AudioClip));
-		audio.clip = clip;
+		audio.clip = (AudioClip)Resources.Load(audioFile, typeof(AudioClip));
 		audio.Play();
 		
 		yield return null;

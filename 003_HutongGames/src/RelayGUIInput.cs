@@ -88,7 +88,7 @@ public class RelayGUIInput : MonoBehaviour {
 		currentCarObject = currentCarControl.gameObject;
 
 		// Only motionsStick components on this same GameObject are collected.
-		mStick = gameObject.GetComponents<motionsStick>() as motionsStick[];
+		mStick = gameObject.GetComponents<motionsStick>();
 		
 		// These caches are the reference layout that flipControls mirrors from and restores to.
 		// They must be taken before any flip is applied, or the mirrored layout becomes the

@@ -25,8 +25,7 @@ public class RequestPasswordButton : MonoBehaviour
         {
             m.ShowLoading("Request New Password", true,false,false);
         }
-        var token = email.TextKey;
-        StartCoroutine(SDNet.Instance.RecoverPW(OnRecoverPW, token));
+        StartCoroutine(SDNet.Instance.RecoverPW(OnRecoverPW, email.TextKey));
     }
 
     private void OnRecoverPW(SDNet.ReturnCode code, string result, byte[] bytes)

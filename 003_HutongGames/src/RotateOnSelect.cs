@@ -43,8 +43,7 @@ public class RotateOnSelect : MonoBehaviour {
             UISprite[] ss = objToChange.GetComponentsInChildren<UISprite>();
             foreach (UISprite s in ss)
             {
-                Color temp = new Color(s.color.r, s.color.g, s.color.b, 1f);
-                s.color = temp;
+                s.color = new Color(s.color.r, s.color.g, s.color.b, 1f);
             }
         }
     }
@@ -60,8 +59,7 @@ public class RotateOnSelect : MonoBehaviour {
             foreach (UISprite s in ss)
             {
                 // Deselected sprites keep their colour but drop to 20% alpha.
-                Color temp = new Color(s.color.r, s.color.g, s.color.b, 0.2f);
-                s.color = temp;
+                s.color = new Color(s.color.r, s.color.g, s.color.b, 0.2f);
             }
         }   
     }

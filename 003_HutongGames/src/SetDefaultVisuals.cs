@@ -13,7 +13,7 @@ public class SetDefaultVisuals : MonoBehaviour {
 	void Start () {		
 		for(int i = 0; i < allObjects.Length; i++)
 		{
-			GameObject obj = allObjects[i] as GameObject;
+			GameObject obj = allObjects[i];
 			string newKey = carName + "_" + obj.name;
             if (Manager.Instance != null && Manager.Instance.Release == false)
             {

@@ -15,7 +15,6 @@ public class GUIAU {
     /// </summary>
     static CharSetControl.csRes mConvText;
 
-	// TEST634
     private static void StartKeyboard(CharSetControl.csRes text)
     {
     }
@@ -55,7 +54,6 @@ public class GUIAU {
             return text.charPlaces[text.charPlaces.Length - 1];
     }
 
-    // @TEST630_ARABIC_EDIT_CURSRO
     private static void DrawTextWithCursor(TextEditor textEditor, CharSetControl.csRes text)
     {
         // Get cusor start position
@@ -189,7 +187,6 @@ public class GUIAU {
         textEditor.content.text = backupText;
     }
 
-    // TEST637 - 638 3
     private static void DoTextFieldEvents(CharSetControl.csRes text, Rect position, int id, GUIContent content,
            bool multiline, int maxLength, GUIStyle style)
     {
@@ -229,7 +226,7 @@ public class GUIAU {
                     StartKeyboard(text);
                     // Taking hotControl as well as keyboard focus keeps drag and mouse-up events
                     // with this field when several fields are on screen.
-                    GUIUtility.hotControl = id; // TEST327 fix multi text edit
+                    GUIUtility.hotControl = id;
                     GUIUtility.keyboardControl = id;
                     //* set and sel text cursor, => will be used to edit 
                     textEditor.MoveCursorToPosition(mouseposition);
@@ -381,7 +378,6 @@ public class GUIAU {
         }
     }
 
-    // TEST637 - 638
     private static string DoTextField(string text, int maxLength, bool multiline, GUIStyle style, GUILayoutOption[] options)
     {
         // Reshaped copy of the text, used both to size the layout rect and to place the cursor.
@@ -428,7 +424,6 @@ public class GUIAU {
         return ret;
     }
 
-    // TEST637 - 638
     // #Wrapper_1 : #TextField#
     public static string TextField(string text, params GUILayoutOption[] options)
     {
@@ -564,7 +559,7 @@ public class GUIAU {
         return GUILayout.Toggle(value, fixString(text), style, options);
     }
 
-    // @TEST630_ARABIC #Label(GUI)#
+    // #Label(GUI)#
     public static void GLabel (Rect rect,string text, GUIStyle style)
     {
         GUI.Label (rect,fixString (text), style);

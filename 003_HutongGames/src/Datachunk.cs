@@ -89,8 +89,7 @@ public class DataChunk {
 	}
 	
 	public string GetString(string key){
-		string val = (string)GetValue (key, string.Empty);
-		return val;
+		return (string)GetValue (key, string.Empty);
 	}
 	
 	public string GetString(string key , string defaultValue){
@@ -118,8 +117,7 @@ public class DataChunk {
 	}
 	
 	public string GetIconAsString(string key){
-		string textureStringData =  (string)GetValue(key,string.Empty);
-		return textureStringData;
+		return (string)GetValue(key,string.Empty);
 	}
 	
 	public Texture2D GetIcon(string key , Texture2D defaultValue){
@@ -178,21 +176,21 @@ public class DataChunk {
 	}
 	
 	public void Set(string data){
-		string [] encryptedKeys = data.Split (new string[]{typedKeysSeperator} , System.StringSplitOptions.None);
-		for(int a=0; a< encryptedKeys.Length ; a++){
+		string [] entries = data.Split (new string[]{typedKeysSeperator} , System.StringSplitOptions.None);
+		for(int a=0; a< entries.Length ; a++){
 			// The trailing "-key-" from Dump leaves an empty last part, which is skipped; any
 			// other empty or malformed part stops the parse and keeps the keys read so far.
-			if(encryptedKeys[a] == string.Empty && a == encryptedKeys.Length -1 )
+			if(entries[a] == string.Empty && a == entries.Length -1 )
 				continue;
 			string [] pair = new string[2];
-			int index = encryptedKeys[a].IndexOf(keyValueSeperator);
+			int index = entries[a].IndexOf(keyValueSeperator);
 			if(index == -1)
 			{
 				Debug.LogError("Profile : pair key is not correct : data is " + data);
 				return;
 			}
-			pair[0] = encryptedKeys[a].Substring (0, index);
-			pair[1] = encryptedKeys[a].Substring (index + keyValueSeperator.Length);
+			pair[0] = entries[a].Substring (0, index);
+			pair[1] = entries[a].Substring (index + keyValueSeperator.Length);
 			if(pair.Length != 2){
 				Debug.LogError("Profile : pair key is not correct : data is " + data);
 				return;
@@ -207,8 +205,8 @@ public class DataChunk {
 			string key = typedKey[0];
 			// The type is stored as the enum's integer value, so the order of DataType members
 			// must not change.
-			DataType type = (DataType)int.Parse (typedKey[1]);
-			SetValue(key , type , pair[1]);
+			DataType dataType = (DataType)int.Parse (typedKey[1]);
+			SetValue(key , dataType , pair[1]);
 			
 		}
 	}

@@ -190,9 +190,9 @@ public class DayNightController : MonoBehaviour {
 	
 	void Update () {
 		
-		float theor = 0f;
-		int modeId = getCurrentMod(ref theor);
-		applyMode (modeId , theor);
+		float timePassed = 0f;
+		int modeId = getCurrentMod(ref timePassed);
+		applyMode (modeId , timePassed);
 		if(autoTimeProgress){
 			// Adds 10 units per second, so a 100-unit cycle lasts 10 seconds.
 			dayPercentage += Time.deltaTime*10f;

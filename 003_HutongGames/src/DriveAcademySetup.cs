@@ -44,7 +44,7 @@ public class DriveAcademySetup : MonoBehaviour
 		
 		int lastMoney = 0;
         bool canOpenLevel = true;
-        int lastOpenedLevel = 1;
+        int levelNumber = 1;
 		
 		int startIndex = 0;
 		
@@ -54,16 +54,16 @@ public class DriveAcademySetup : MonoBehaviour
 		{
 			// levelIndex is zero-based and also the suffix of the saved score key, so reordering
 			// levels moves their saved scores.
-			level.levelIndex = lastOpenedLevel-1; //index
+			level.levelIndex = levelNumber-1; //index
 			if (level.levelNum == null || level.levelNum == string.Empty)
 			{
-				level.levelNum = lastOpenedLevel.ToString ();
+				level.levelNum = levelNumber.ToString ();
 			}
 			
 			level.maxScore = PlayerPrefsWrapper.GetInt (levels.appKey+"_LevelScore_Max_"+level.levelIndex, 0);
 			// With a valid license a level opens only if every earlier level reached its first
 			// star; with an invalid one only the last level is locked.
-			level.locked = licenseInvalid == 0? !canOpenLevel : lastOpenedLevel>levels.levels.Length-1;
+			level.locked = licenseInvalid == 0? !canOpenLevel : levelNumber>levels.levels.Length-1;
 			
 			
 			if (canOpenLevel == true)
@@ -75,7 +75,7 @@ public class DriveAcademySetup : MonoBehaviour
 				}
 			
 			
-			lastOpenedLevel ++;
+			levelNumber ++;
 		}
 		
 		// Linear map of startIndex onto the camera's y range. Example: 11 levels, startIndex 5

@@ -19,7 +19,7 @@ public class EquipItems : MonoBehaviour
 		{
 			InvEquipment equipment = GetComponent<InvEquipment>();
 			if (equipment == null) equipment = gameObject.AddComponent<InvEquipment>();
-			int itemLevel = 12;
+			int qualityLevels = 12;
 
 			for (int i = 0, imax = itemIDs.Length; i < imax; ++i)
 			{
@@ -30,7 +30,7 @@ public class EquipItems : MonoBehaviour
 				{
 					InvGameItem item = new InvGameItem(itemID, baseItem);
 					// The integer Random.Range excludes its maximum, so quality is 0 to 11.
-					item.quality = (InvGameItem.Quality) Random.Range(0, itemLevel);
+					item.quality = (InvGameItem.Quality) Random.Range(0, qualityLevels);
 					item.itemLevel = NGUITools.RandomRange(baseItem.minItemLevel, baseItem.maxItemLevel);
 					equipment.Equip(item);
 				}

@@ -20,13 +20,13 @@ public class EquipRandomItem : MonoBehaviour
 		List<InvBaseItem> items = InvDatabase.list[0].items;
 		if (items.Count == 0) return;
 
-		int itemLevel = 12;
+		int qualityLevels = 12;
 
 		int itemIndex = Random.Range(0, items.Count);
 		InvBaseItem baseItem = items[itemIndex];
 		InvGameItem item = new InvGameItem(itemIndex, baseItem);
 		// Quality is 0 to 11, since the integer Random.Range excludes 12.
-		item.quality = (InvGameItem.Quality) Random.Range(0, itemLevel);
+		item.quality = (InvGameItem.Quality) Random.Range(0, qualityLevels);
 		item.itemLevel = NGUITools.RandomRange(baseItem.minItemLevel, baseItem.maxItemLevel);
 
 		equipment.Equip(item);

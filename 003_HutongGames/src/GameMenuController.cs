@@ -594,9 +594,9 @@ public class GameMenuController : MonoBehaviour {
 	{
 		// A missing key gives -1, so next loads index 0. An index past the last level is ignored
 		// by LoadLevel.
-		int currentScore = PlayerPrefsWrapper.GetInt(levels.appKey+"_LevelIndex", -1);
-		currentScore++;
-		LoadLevel(currentScore.ToString ());
+		int levelIndex = PlayerPrefsWrapper.GetInt(levels.appKey+"_LevelIndex", -1);
+		levelIndex++;
+		LoadLevel(levelIndex.ToString ());
 	}
 	
 	private void OnReplay()
@@ -721,10 +721,10 @@ public class GameMenuController : MonoBehaviour {
 			PlayerPrefsWrapper.SetInt (levels.appKey + "_GameOver", 0);
 			PlayerPrefsWrapper.SetString (levels.appKey + "_LevelOpts", levels.levels[lIndex].levelOpts);
 			
-			int levelNum = 0;
+			int levelOptsInt = 0;
 			// Non-numeric levelOpts store 0.
-			int.TryParse(levels.levels[lIndex].levelOpts, out levelNum);
-			PlayerPrefsWrapper.SetInt (levels.appKey + "_LevelOptsInt", levelNum);
+			int.TryParse(levels.levels[lIndex].levelOpts, out levelOptsInt);
+			PlayerPrefsWrapper.SetInt (levels.appKey + "_LevelOptsInt", levelOptsInt);
 					
 			// Switches levels in-scene only when the level manager is active and the options are
 			// exactly "inSceneCalling"; otherwise the scene is loaded by name.

@@ -11,7 +11,7 @@ public class ImproveCarStartup : MonoBehaviour {
 	private CarControl			control;
 	
 	public bool					isImproved = false;
-	private float				timeForLastBeak;
+	private float				boostStartTime;
 
 	public float				oldMotorPerformancePeak = -1;
 	public float				increasFactor = 3.0f;
@@ -59,7 +59,7 @@ public class ImproveCarStartup : MonoBehaviour {
 					control.motorPerformancePeak = Mathf.Min(control.motorPerformancePeak * increasFactor, 15);
 				}
 				isImproved = true;
-				timeForLastBeak = Time.realtimeSinceStartup;
+				boostStartTime = Time.realtimeSinceStartup;
 			}
 		}
 		else
@@ -68,7 +68,7 @@ public class ImproveCarStartup : MonoBehaviour {
 			{
 				// Other cars lose the boost at once. system.carObject keeps it until more than 2
 				// real-time seconds have passed since it began.
-				if(Time.realtimeSinceStartup - timeForLastBeak > 2 || system.carObject != gameObject)
+				if(Time.realtimeSinceStartup - boostStartTime > 2 || system.carObject != gameObject)
 				{
 					control.motorPerformancePeak = oldMotorPerformancePeak;
 					isImproved = false;

@@ -134,9 +134,9 @@ public class InitializeMultiplayerTimeTrialMode : MonoBehaviour {
 		}
 		
 		//score
-		string totalScore = Application.loadedLevelName + "_Score";
+		string highScoreKey = Application.loadedLevelName + "_Score";
 		
-		int highScore = PlayerPrefsWrapper.GetInt(totalScore, 0);
+		int highScore = PlayerPrefsWrapper.GetInt(highScoreKey, 0);
 		highScoreLabel.text = "Highest Score: " + highScore;
 		rankObject.gameObject.SetActiveRecursively(true);
 

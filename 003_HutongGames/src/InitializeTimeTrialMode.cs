@@ -94,7 +94,7 @@ public class InitializeTimeTrialMode : MonoBehaviour
 		if(! enabled)
 			return;
 		InitCar();
-		CarMain carMain = ((CarMain) ((CarMain) this.GetComponent("CarMain")));
+		CarMain carMain = (CarMain) this.GetComponent("CarMain");
 		CarControl carControl=playerCar.GetComponent<CarControl>();
 		carMain.Cars[0]=carControl;
 		carMain.DisableCar(carMain.Cars[0]);//disable the car,but not its children objects
@@ -227,11 +227,11 @@ public class InitializeTimeTrialMode : MonoBehaviour
 		// scene prefix used by the best-count key in showGameOver.
 		if(coneValue>0.0f){
 			
-			string currentCone="Cone"+currentDifficulty+"Count";
+			string coneCountKey="Cone"+currentDifficulty+"Count";
 			//save count
-			int highScore=PlayerPrefsWrapper.GetInt(currentCone, 0);
-			highScore+=1;
-			PlayerPrefsWrapper.SetInt(currentCone,highScore);
+			int coneCount=PlayerPrefsWrapper.GetInt(coneCountKey, 0);
+			coneCount+=1;
+			PlayerPrefsWrapper.SetInt(coneCountKey,coneCount);
 		}
 	}
 	
@@ -288,10 +288,10 @@ public class InitializeTimeTrialMode : MonoBehaviour
 		currentDifficulty=PlayerPrefsWrapper.GetString("TimeTrialDifficult","Easy");
 
 		string game_type=PlayerPrefsWrapper.GetString("gameType");
-		string level_string=PlayerPrefsWrapper.GetString("TimeTrialDifficult","Easy");
+		string difficulty=PlayerPrefsWrapper.GetString("TimeTrialDifficult","Easy");
 		// The best count is keyed by scene, game type and difficulty, e.g. "Desert_time_Easy";
 		// only a strictly higher count replaces it.
-		string levelStr=Application.loadedLevelName+"_" +game_type+ "_"+ level_string;
+		string levelStr=Application.loadedLevelName+"_" +game_type+ "_"+ difficulty;
 		
 		int highScore=PlayerPrefsWrapper.GetInt(levelStr, 0);
 		
@@ -305,8 +305,7 @@ public class InitializeTimeTrialMode : MonoBehaviour
 		ScoreManager obj = (ScoreManager)FindObjectOfType(typeof(ScoreManager));
 		if (obj)
 		{
-			string tempString=levelStr;
-			obj.PushLevel( new ScoreManager.Level( tempString, "", count, 0 ) );//string itemName, string teamName, float teamTotal, int itemIcon
+			obj.PushLevel( new ScoreManager.Level( levelStr, "", count, 0 ) );//string itemName, string teamName, float teamTotal, int itemIcon
 		}
 		
 		highScoreLabel.text="Highest Score: " + highScore;

@@ -169,21 +169,21 @@ public class LeaderboardManager : MonoBehaviour
 			
 			UILabelDynamic label1 = go.transform.FindChild("Label - Title").GetComponent<UILabelDynamic>();
 			UILabelDynamic label2 = go.transform.FindChild("Label - Value").GetComponent<UILabelDynamic>();
-			UITextureDynamic label3 = go.transform.FindChild("Texture - Row").GetComponent<UITextureDynamic>();
+			UITextureDynamic rowTexture = go.transform.FindChild("Texture - Row").GetComponent<UITextureDynamic>();
 			Color color = new Color(1,1,1,1);
 			if (index % 2 == 0)
 				color = new Color (60 / 64.0f, 165 / 256.0f, 26 / 256.0f, 1);
 			if (rec.self)
 				color = new Color (60 / 64.0f, 37 / 256.0f, 26 / 256.0f, 1);
-			label3.enabled = false;
+			rowTexture.enabled = false;
 			if (index == 0 || index == scoreList.Count - 1)
-				label3.File="ListBoardRound";
+				rowTexture.File="ListBoardRound";
 			else
-				label3.File="ListBoardStraight";
+				rowTexture.File="ListBoardStraight";
 			if (index == scoreList.Count - 1) {
-				label3.gameObject.transform.localRotation = new Quaternion(0,0,0,0);
+				rowTexture.gameObject.transform.localRotation = new Quaternion(0,0,0,0);
 			}
-			label3.enabled = true;
+			rowTexture.enabled = true;
 			
 			label1.enabled = false;
 			label1.color = color;
@@ -208,7 +208,7 @@ public class LeaderboardManager : MonoBehaviour
 				label1.type = UILabelDynamic.Type.Localization;
 				label1.TextKey = "Your position";
 				label2.enabled = false;
-				label3.enabled = false;
+				rowTexture.enabled = false;
 			}
 			allDataRows.Add(go.transform);
             
@@ -240,8 +240,7 @@ public class LeaderboardManager : MonoBehaviour
     public static int Compare(ScoreRecord x, ScoreRecord y)  //sorting delegate
     {
 
-        int comp = y.score.CompareTo(x.score);
-        return comp;
+        return y.score.CompareTo(x.score);
     }
 
 	IEnumerator Request () {
@@ -291,10 +290,10 @@ public class LeaderboardManager : MonoBehaviour
 			
 			try {
 				
-				string[] lit = www.text.Split ('\n');
+				string[] lines = www.text.Split ('\n');
 				if (Manager.Instance != null && !Manager.Instance.Release)
-					Debug.Log(lit[0]);
-				ScoreReplay2 replay = JsonMapper.ToObject<ScoreReplay2> (lit[0]);
+					Debug.Log(lines[0]);
+				ScoreReplay2 replay = JsonMapper.ToObject<ScoreReplay2> (lines[0]);
 				for (int i = 0; i < replay.scores.Length; i++) {
 					replay.scores [i].name = (1 + i) + " - " + replay.scores [i].name;
 				}

@@ -136,14 +136,13 @@ public class LoadLevelCommand : Command
 			if (frompref)
 			{
 				if (prefKey == null) prefKey = menuScene;
-				string levelFromPref = PlayerPrefsWrapper.GetString(prefKey);
-				menuScene = levelFromPref;
+				menuScene = PlayerPrefsWrapper.GetString(prefKey);
 			}
 
 			// Any value but "HD" tries an "SD" variant of the scene first and falls back to the
 			// plain name if it can't be loaded.
-			string lang = PlayerPrefs.GetString("gui_theme_reselution", "HD");
-			if(lang == "HD")
+			string themeResolution = PlayerPrefs.GetString("gui_theme_reselution", "HD");
+			if(themeResolution == "HD")
 			{
 				Application.LoadLevelAsync(menuScene);
 			}

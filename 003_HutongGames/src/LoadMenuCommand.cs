@@ -205,8 +205,7 @@ public class LoadMenuCommand : Command
 			if(frompref == true)
 			{
 				if(prefKey == null) prefKey = menuScene;
-				string l = PlayerPrefsWrapper.GetString(prefKey);
-				menuScene = l;
+				menuScene = PlayerPrefsWrapper.GetString(prefKey);
 			}
 		
 			if(Manager.Instance!=null && !Manager.Instance.Release)
@@ -394,10 +393,10 @@ public class LoadMenuCommand : Command
 			cr = commandsRootGameObject.AddComponent<CommandsRoot>();
 		}
 		
-		GameObject gameObject= new GameObject();
-		gameObject.name = "commandClone";
-		gameObject.transform.parent = cr.transform;
-		LoadMenuCommand command = gameObject.AddComponent<LoadMenuCommand>();		
+		GameObject cloneObject= new GameObject();
+		cloneObject.name = "commandClone";
+		cloneObject.transform.parent = cr.transform;
+		LoadMenuCommand command = cloneObject.AddComponent<LoadMenuCommand>();		
 		command.CloneBaseFrom(this);
 		
 
@@ -455,10 +454,10 @@ public class LoadMenuCommand : Command
 			cr = commandsRootGameObject.AddComponent<CommandsRoot>();
 		}
 		
-		GameObject gameObject= new GameObject();
-		gameObject.name = "commandClone";
-		gameObject.transform.parent = cr.transform;
-		LoadMenuCommand command = gameObject.AddComponent<LoadMenuCommand>();
+		GameObject cloneObject= new GameObject();
+		cloneObject.name = "commandClone";
+		cloneObject.transform.parent = cr.transform;
+		LoadMenuCommand command = cloneObject.AddComponent<LoadMenuCommand>();
 
 		command.menuScene = level;
 		
@@ -489,10 +488,10 @@ public class LoadMenuCommand : Command
 			cr = commandsRootGameObject.AddComponent<CommandsRoot>();
 		}
 		
-		GameObject gameObject= new GameObject();
-		gameObject.name = "commandClone";
-		gameObject.transform.parent = cr.transform;
-		LoadMenuCommand command = gameObject.AddComponent<LoadMenuCommand>();
+		GameObject cloneObject= new GameObject();
+		cloneObject.name = "commandClone";
+		cloneObject.transform.parent = cr.transform;
+		LoadMenuCommand command = cloneObject.AddComponent<LoadMenuCommand>();
 		
 		command.currentScene = current;
 		command.menuScene = level;

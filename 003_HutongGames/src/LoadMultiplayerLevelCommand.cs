@@ -100,10 +100,10 @@ public class LoadMultiplayerLevelCommand : Command
 			cr = commandsRootGameObject.AddComponent<CommandsRoot>();
 		}
 		
-		GameObject gameObject= new GameObject();
-		gameObject.name = "commandClone";
-		gameObject.transform.parent = cr.transform;
-		LoadMultiplayerLevelCommand command = gameObject.AddComponent<LoadMultiplayerLevelCommand>();
+		GameObject cloneObject= new GameObject();
+		cloneObject.name = "commandClone";
+		cloneObject.transform.parent = cr.transform;
+		LoadMultiplayerLevelCommand command = cloneObject.AddComponent<LoadMultiplayerLevelCommand>();
 		command.CloneBaseFrom(this);
 		
 		command.level = level;
@@ -127,10 +127,10 @@ public class LoadMultiplayerLevelCommand : Command
 			cr = commandsRootGameObject.AddComponent<CommandsRoot>();
 		}
 		
-		GameObject gameObject= new GameObject();
-		gameObject.name = "commandClone";
-		gameObject.transform.parent = cr.transform;
-		LoadMultiplayerLevelCommand command = gameObject.AddComponent<LoadMultiplayerLevelCommand>();
+		GameObject cloneObject= new GameObject();
+		cloneObject.name = "commandClone";
+		cloneObject.transform.parent = cr.transform;
+		LoadMultiplayerLevelCommand command = cloneObject.AddComponent<LoadMultiplayerLevelCommand>();
 		
 		command.level = level;
 		

@@ -788,9 +788,7 @@ public class CommentaryManager : MonoBehaviour {
 
         // The index comes from the list stored for type t, so l must be that same list or the
         // index may be out of range.
-        AudioEvent res = l[nextIndex];
-
-        return res;
+        return l[nextIndex];
     }
 
     /// <summary>

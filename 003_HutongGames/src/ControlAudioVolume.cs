@@ -21,7 +21,7 @@ public class ControlAudioVolume : MonoBehaviour {
 		// Each AudioSource keeps its authored volume in init_volumes at the same index, so the
 		// saved setting scales it rather than replacing it; e.g. 0.8 authored × 0.5 setting plays
 		// at 0.4.
-		audios = GetComponents<AudioSource>() as AudioSource[];
+		audios = GetComponents<AudioSource>();
 		if(audios != null && audios.Length > 0){
 			init_volumes = new float[audios.Length];
 			for(int a=0; a<audios.Length; a++){

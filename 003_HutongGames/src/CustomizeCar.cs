@@ -296,7 +296,7 @@ public class CustomizeCar : MonoBehaviour
 			int extraGrip = int.Parse(item.values[1]);
 			int extraTurnnSpeed = int.Parse(item.values[2]);
 			
-			CarControl carControl = (CarControl)GetComponent<CarControl>();
+			CarControl carControl = GetComponent<CarControl>();
 			
 			
 			if(carControl)

@@ -34,7 +34,7 @@ public class CycleImages : MonoBehaviour
 			if(loopImages == false && targetFSM != null)
 			{
 				cycleButton.gameObject.SetActiveRecursively(false);
-				HutongGames.PlayMaker.FsmString v = targetFSM.FsmVariables.GetFsmString("levelToLoad") as HutongGames.PlayMaker.FsmString;
+				HutongGames.PlayMaker.FsmString v = targetFSM.FsmVariables.GetFsmString("levelToLoad");
 				v.Value = levelToLoad;
 				targetFSM.SendEvent(eventName);
 				return;

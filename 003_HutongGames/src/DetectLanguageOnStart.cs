@@ -10,8 +10,7 @@ public class DetectLanguageOnStart : MonoBehaviour {
 
         // When no language has been stored, "English" is used.
         lan = PlayerPrefsWrapper.GetString("CurrentLanguage", "English");
-        LanguageCode l = Language.NameToCode(lan);
-        Language.SwitchLanguage(l);
+        Language.SwitchLanguage(Language.NameToCode(lan));
 
         if (Manager.Instance != null && !Manager.Instance.Release)
             Debug.Log("telvabex_mainMenu_init : you select language " + lan);

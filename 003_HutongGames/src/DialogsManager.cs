@@ -74,8 +74,7 @@ public class DialogsManager : MonoBehaviour {
 		{
 			man.Play(MusicManager.MusicType.StoryMusic);
 			
-			AudioListener l = man.GetComponent<AudioListener>();
-			l.enabled = false;
+			man.GetComponent<AudioListener>().enabled = false;
 		}
 	}
 	
@@ -158,8 +157,7 @@ public class DialogsManager : MonoBehaviour {
 		}	
 		else if(loadSceneAfterEnd == string.Empty)
 		{
-			LoadMenuCommand load = new LoadMenuCommand() { addToStack = false, menuScene = "career_menu"};
-			load.Do();
+			new LoadMenuCommand() { addToStack = false, menuScene = "career_menu"}.Do();
 		}
 		else
 		{

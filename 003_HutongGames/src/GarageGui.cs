@@ -36,8 +36,7 @@ public class GarageGui : MonoBehaviour {
 						buttons[i].SendMessage ("DeActivate");
 						continue;
 				} else {
-						bool ret = buttons[i].items[0].IsSelected ();
-						if (ret == true) {
+						if (buttons[i].items[0].IsSelected ()) {
 								buttons[i].SendMessage ("Activate");
 						} else {
 								buttons[i].SendMessage ("DeActivate");

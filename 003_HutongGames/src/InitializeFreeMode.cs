@@ -48,14 +48,14 @@ public class InitializeFreeMode : MonoBehaviour
 		CameraObstruct smCameraObstruct = GameObject.Find("MainCamera").GetComponent<CameraObstruct>();
 		smCameraObstruct.playerTransform = playerCar.transform;
 		
-		RelayGUIInput relayInput = (RelayGUIInput)GetComponent<RelayGUIInput>();
+		RelayGUIInput relayInput = GetComponent<RelayGUIInput>();
 		relayInput.callStart();
 	
 		// fix look at targets for chaser police cars
 		GameObject[] policeCars = GameObject.FindGameObjectsWithTag("Laser");
 		foreach(GameObject car in policeCars)
 		{
-			LookAtTarget laser = (LookAtTarget)car.GetComponent<LookAtTarget>();
+			LookAtTarget laser = car.GetComponent<LookAtTarget>();
 			laser.target = playerCar.transform;
 		}
 	
@@ -68,7 +68,7 @@ public class InitializeFreeMode : MonoBehaviour
 		
 
 			
-		smLookAt = (LookAtTheTarget)(GameObject.Find("MainCamera")).GetComponent<LookAtTheTarget>();
+		smLookAt = GameObject.Find("MainCamera").GetComponent<LookAtTheTarget>();
         // With a look-at camera the fly-by runs first; otherwise free mode starts at once.
         if (smLookAt != null)
         {
@@ -119,7 +119,7 @@ public class InitializeFreeMode : MonoBehaviour
 		if(fsmObj == null)
 			return;
 		
-		HutongGames.PlayMaker.FsmGameObject f = (HutongGames.PlayMaker.FsmGameObject)fsmObj.FsmVariables.GetFsmGameObject("storePlayerCar");
+		HutongGames.PlayMaker.FsmGameObject f = fsmObj.FsmVariables.GetFsmGameObject("storePlayerCar");
 		f.Value = playerCar;
 		
 

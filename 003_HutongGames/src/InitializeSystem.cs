@@ -100,7 +100,7 @@ public class InitializeSystem : MonoBehaviour {
 		// before it.
 		pfPathScript.path=pathGame;
 		pfPathScript.playerTransform=playerCar.transform;
-		CarMain carMain = ((CarMain) ((CarMain) this.GetComponent("CarMain")));
+		CarMain carMain = (CarMain) this.GetComponent("CarMain");
 		CarControl carControl=playerCar.GetComponent<CarControl>();
 		// Slot 0 of CarMain is replaced by the spawned car; disabling before selecting leaves only
 		// that car's children switched on as the inline notes describe.

@@ -359,8 +359,7 @@ public class Item
         // Loads the "<owner>_items" resource. Returns null and logs an error if it is missing.
         CarItemsData data = (CarItemsData)Resources.Load(owner.ToLower()+"_items", typeof(CarItemsData));
 		if(data == null){
-			string debg = "no item for : " + owner;	
-			Debug.LogError(debg);
+			Debug.LogError("no item for : " + owner);
 			return null;
 		}
 		List<Item> result = new List<Item>();

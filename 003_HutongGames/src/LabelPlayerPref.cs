@@ -20,11 +20,10 @@ public class LabelPlayerPref : MonoBehaviour {
             label = GetComponent<UILabel>();
         }
 
-        string Val = PlayerPrefsWrapper.GetString(key, defaultValue);
-        label.text = Val;
+        label.text = PlayerPrefsWrapper.GetString(key, defaultValue);
         // oldText matches the loaded text, so Update does not write the loaded value straight
         // back.
-        oldText = (string)label.text;
+        oldText = label.text;
 	}
 
     void OnEnable()
@@ -34,9 +33,8 @@ public class LabelPlayerPref : MonoBehaviour {
             label = GetComponent<UILabel>();
         }
 
-        string Val = PlayerPrefsWrapper.GetString(key, defaultValue);
-        label.text = Val;
-        oldText = (string)label.text;
+        label.text = PlayerPrefsWrapper.GetString(key, defaultValue);
+        oldText = label.text;
     }
 
 	/// <summary>
@@ -45,8 +43,8 @@ public class LabelPlayerPref : MonoBehaviour {
 	void Update () {
         if (label.text != oldText)
         {
-            PlayerPrefsWrapper.SetString(key, (string)label.text);
-            oldText = (string)label.text;
+            PlayerPrefsWrapper.SetString(key, label.text);
+            oldText = label.text;
         }
 	}
 }

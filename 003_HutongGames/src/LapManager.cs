@@ -62,8 +62,7 @@ public class LapManager : MonoBehaviour {
 		int minutes = (int)tTime / 60;
 		int seconds = (int)tTime % 60;
 		int fraction = (int)(tTime * 100) % 100;
-		string timeText = string.Format("{0:00}:{1:00}:{2:000}", minutes, seconds, fraction);
-		return timeText;
+		return string.Format("{0:00}:{1:00}:{2:000}", minutes, seconds, fraction);
 	}
 	
 	public string returnTextForTotalTime() {

@@ -9,7 +9,7 @@ public class LoadStatistics : MonoBehaviour {
 	/// </summary>
 	void updateDataFromPrefs() {
 		for (int i = 0; i < statisticList.Length; i++) {
-			StatisticInfo s = statisticList[i] as StatisticInfo;
+			StatisticInfo s = statisticList[i];
 			s.isCompleted = true;				
 		}
 	}
@@ -34,7 +34,7 @@ public class LoadStatistics : MonoBehaviour {
 		AchievementInfo[] achievementList = aid.achievementList;
 		int achievementComplete = 0;
 		for (int i = 0; i < achievementList.Length; i++) {
-			AchievementInfo a = achievementList[i] as AchievementInfo;
+			AchievementInfo a = achievementList[i];
 			// An achievement counts as done only when its saved value is exactly 1.
 			int status = PlayerPrefsWrapper.GetInt(a.key, 0);
 			if(status == 1) {
@@ -55,7 +55,7 @@ public class LoadStatistics : MonoBehaviour {
 	void MakeTable() {
 		
 		for (int i = 0; i < statisticList.Length; i++) {
-			StatisticInfo a = statisticList[i] as StatisticInfo;
+			StatisticInfo a = statisticList[i];
 			// Each statistic gets a fresh copy of the "statisticItem" prefab.
 			GameObject prefab = (GameObject) Resources.Load("statisticItem");
 			GameObject newItem = (GameObject) Instantiate(prefab);

@@ -234,10 +234,6 @@ public class CarInformations : MonoBehaviour {
 		if (carData == null) { loadCarData(); }
 		if (!found)
 		{
-			if (carData == null)
-			{
-				loadCarData();
-			}
 			InstantiateCar((GameObject)Resources.Load(carData.model));
 		}
 	}

@@ -32,7 +32,6 @@ public class NetworkTestConnectionCommand : Command
 		switch(status)
 		{
 			case ConnectionTesterStatus.Error:
-			case ConnectionTesterStatus.Undetermined:
 			case ConnectionTesterStatus.PublicIPIsConnectable:
 			case ConnectionTesterStatus.PublicIPPortBlocked:
 			case ConnectionTesterStatus.PublicIPNoServerStarted:

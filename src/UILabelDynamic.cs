@@ -251,10 +251,8 @@ public class UILabelDynamic : MonoBehaviour{
 		UIFont uiFont =(UIFont)Resources.Load(theme+ "/" + reselution+ "/" + font,typeof(UIFont));
 					
 		if(uiFont!=null)
-			DoAutoResize(uiFont);
-				
-		if(uiFont!=null)
 		{
+			DoAutoResize(uiFont);
 			label.font=uiFont;
 		
 			if(type==Type.Localization && textKey!=string.Empty)			

@@ -335,12 +335,12 @@ namespace HutongGames.PlayMaker.Actions
 					{
 						if (trChildList[i] == null)
 						{
-							tempVct3[i] = vectors[i].IsNone ? Vector3.zero : vectors[i].Value;
+							tempVct3[i] = GetVectorOffset(i);
 						}
 						else
 						{
 							if (trChildList[i] == null) {
-								tempVct3[i] = vectors[i].IsNone ? Vector3.zero : vectors[i].Value;
+								tempVct3[i] = GetVectorOffset(i);
 							} else {
 								// World-space waypoints use the child position raised 0.5 units
 								// and ignore vectors; local space uses world coordinates when the

@@ -109,8 +109,6 @@ public class NetworkRigidbody : MonoBehaviour
 
             networkView.RPC("receiveRacer", RPCMode.AllBuffered, racerPrefabName);
 
-            string s1 = string.Empty;
-
             Transform p = transform.FindChild("InfoBoard");
 
             if (p != null)
@@ -141,12 +139,6 @@ public class NetworkRigidbody : MonoBehaviour
 
                 racerFlag.gameObject.SendMessage("setFlagTextureTo", flagText, SendMessageOptions.DontRequireReceiver);
             }
-
-            // The owner runs receiveRacer directly as well as through the RPC, so the driver model
-            // is spawned twice locally.
-            receiveRacer(s1);
-
-            networkView.RPC("receiveRacer", RPCMode.AllBuffered, "");
         }
     }
 

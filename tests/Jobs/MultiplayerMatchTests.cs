@@ -29,6 +29,8 @@ public class MultiplayerMatchTests : HostTest
 		Assert.Equal(RaceScenes.Track, Application.loadedLevelName);
 		InitializeMultiplayerTimeTrialMode tt = Cones;
 		Assert.Equal(Network.player, tt.playerCar.GetComponent<NetworkRigidbody>().owner);
+		Assert.Single(Network.HostBuffered, r => r.name == "receiveRacer");   // one driver for the peers
+		Assert.Equal(1, utiles.findChildByName(tt.playerCar, "RacerSeatPosition").transform.childCount);
 		MultiplayerScenes.RemoteCar(omar, "Omar", new Vector3(10, 0, 0));
 
 		Main.SendMessage("PreStartMultiplayerMode");   // the host's start button

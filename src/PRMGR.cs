@@ -612,9 +612,13 @@ public class PRMGR : MonoBehaviour
 					fs.Write(bytes2, 0, bytes2.Length);
 					fs.Close();
 				}
-			}
 
-			succeed(string.Empty);
+				succeed(string.Empty);
+			}
+			else
+			{
+				failed(res);
+			}
 		}
 
 		void OnUpdate(SDNet.ReturnCode code, string res, byte[] bytes)

@@ -48,9 +48,9 @@ public class DownloadMoreGames: MonoBehaviour {
             if (string.IsNullOrEmpty(www.error)) {
 
                 if (Manager.Instance != null && !Manager.Instance.Release) { Debug.Log(www.text); }
-                UnityEngine.PlayerPrefs.SetString("more_games_data", www.text);
-
                 reader = JsonMapper.ToObject < MoreGames>(www.text);
+
+                UnityEngine.PlayerPrefs.SetString("more_games_data", www.text);
 
                 string currentGameKey = PlayerPrefsWrapper.GetString("ApplicationKey");
                 for (int count = 0; count < reader.data.Count; count++) {

@@ -61,10 +61,9 @@ public class UtilityManager : MonoBehaviour
 			if(m)
 				m.ShowLoading("Get Games", false, false, false);
 			
-			// Stored before parsing, so a reply that fails to parse is still cached and read again
-			// by LoadLocally on the next start.
-			PlayerPrefs.SetString("more_games_data", www.text);
+			// Stored after parsing, so a reply that fails to parse is not cached for LoadLocally.
 			reader = JsonMapper.ToObject<MoreGames>(www.text);
+			PlayerPrefs.SetString("more_games_data", www.text);
 			
 			string currentGameKey = PlayerPrefsWrapper.GetString("ApplicationKey");
 			for (int i = 0; i < reader.data.Count; i++)

@@ -268,6 +268,28 @@ public class SocialTests : HostTest
 	}
 
 	[Fact]
+	public void AListThatIsNotJsonIsNotCachedSoTheNextVisitFetchesItAgain()
+	{
+		string portal = System.IO.Path.Combine(dataPath, "portal");   // a sign-in page answering in the server's place
+		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(portal, "more_games"));
+		System.IO.File.WriteAllText(System.IO.Path.Combine(portal, "more_games", "getmoregames"), "<html>Sign in</html>");
+		string serverUrl = PlayerPrefsWrapper.GetString("MoreGamesUrl");
+		PlayerPrefsWrapper.SetString("MoreGamesUrl", new System.Uri(portal).AbsoluteUri);
+		About();
+		Assert.True(Player.RunUntil(() => Player.Exceptions.Count == 1));
+		Assert.False(PlayerPrefs.HasKey("more_games_data"));
+		SocialScenes.Object<DownloadMoreGames>("DownloadMoreGames");
+		Assert.True(Player.RunUntil(() => Player.Exceptions.Count == 2));
+		Assert.False(PlayerPrefs.HasKey("more_games_data"));
+
+		server.Games.Add(new GameServer.MoreGame { id = 4, eng_title = "Boats" });
+		PlayerPrefsWrapper.SetString("MoreGamesUrl", serverUrl);
+		Player.Reset();
+		UtilityManager about = About();
+		Assert.True(Player.RunUntil(() => about.parentOffset.transform.childCount == 1));
+	}
+
+	[Fact]
 	public void TheDownloaderCachesTheListAndIconsThenGoes()
 	{
 		server.Games.Add(new GameServer.MoreGame { id = 2, eng_title = "Drift", Icon = new Texture2D(4, 2).EncodeToPNG() });

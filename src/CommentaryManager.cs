@@ -120,9 +120,16 @@ public class CommentaryManager : MonoBehaviour {
     void Awake()
     {
         // Relative names are resolved against the data folder; the header line marks where each
-        // loaded level's history starts in the appended file.
+        // loaded level's history starts in the appended file. A folder that can't be written leaves
+        // the history out and the commentary plays on.
         dumpFile = Application.dataPath + "/" + dumpFile;
-        System.IO.File.AppendAllText(dumpFile, "\r\n-------------------------------------------------------------------------\r\n" + Application.loadedLevelName + "\r\n-------------------------------------------------------------------------\r\n");
+        try
+        {
+            System.IO.File.AppendAllText(dumpFile, "\r\n-------------------------------------------------------------------------\r\n" + Application.loadedLevelName + "\r\n-------------------------------------------------------------------------\r\n");
+        }
+        catch (System.Exception)
+        {
+        }
 
         audioQueue = new List<AudioEvent>();
 
@@ -540,7 +547,13 @@ public class CommentaryManager : MonoBehaviour {
     {
         string s = DateTime.Now.ToString() + ": " + AudioEvent.GetString(anEvent.type) + " - " + anEvent.key + ".ogg\r\n";
 
-        System.IO.File.AppendAllText(dumpFile, s);
+        try
+        {
+            System.IO.File.AppendAllText(dumpFile, s);
+        }
+        catch (System.Exception)
+        {
+        }
 
         if (Manager.Instance != null && Manager.Instance.Release == false)
         {

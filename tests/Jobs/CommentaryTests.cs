@@ -83,6 +83,18 @@ public class CommentaryTests : HostTest
 	}
 
 	[Fact]
+	public void AHistoryFolderThatCantBeWrittenLeavesTheCommentaryPlaying()
+	{
+		CommentaryManager cm = null;
+		Player.Build(() => { cm = StoryScenes.Commentary(); cm.dumpFile = "missing folder/CommentaryHistory.txt"; });
+		Player.Step();
+		cm.AddRandomEventOfType(AudioEvent.AudioEventType.BeforeRace);
+		Run(cm, 5f);
+		Assert.Equal(new[] { "blend_2", "before_1" }, played.Select(p => p.clip).Take(2));
+		Assert.Empty(Player.Exceptions);
+	}
+
+	[Fact]
 	public void TheSameClipTwiceInARowIsSwappedAndAOneClipListDoesNotBreakIt()
 	{
 		CommentaryManager cm = StoryScenes.Commentary();

@@ -57,10 +57,9 @@ public class FacebookUIManager : MonoBehaviour
 			ResultLogger.logObject (result);
 		}
 
-		// The type test runs even when an error came back, so result must be non-null here. Each
-		// entry of "data" adds one face under fbGrid; nothing is removed first, so a second reply
-		// adds a second set of faces.
-		if (result.GetType() == typeof(Hashtable)) {
+		// An error brings a null result, which adds no face. Each entry of "data" adds one face
+		// under fbGrid; nothing is removed first, so a second reply adds a second set of faces.
+		if (result != null && result.GetType() == typeof(Hashtable)) {
 			if (Manager.Instance != null && Manager.Instance.Release == false) Debug.Log("1");
 			ArrayList data = (ArrayList)((Hashtable)result)["data"];
 			if (data != null) {
@@ -308,8 +307,7 @@ public class FacebookUIManager : MonoBehaviour
 		hideMsgDialog();
 		hideCnfDialog();
 		msgInput.text = Language.Get("BragMsg");
-		// These handlers are removed in OnDisable and added only here, so after the object is
-		// re-enabled the SDK events are no longer handled.
+		// These handlers are added only here and removed in OnDestroy, so they outlive a disable.
 		FacebookManager.loginSucceededEvent += facebookLogin;
 		FacebookManager.loggedOutEvent += facebookDidLogoutEvent;
 		FacebookManager.loginFailedEvent += facebookLoginFailed;
@@ -319,7 +317,7 @@ public class FacebookUIManager : MonoBehaviour
         TwitterAndroid.init("YOUR_TWITTER_CONSUMER_KEY", "YOUR_TWITTER_CONSUMER_SECRET");
     }
 
-	void OnDisable()
+	void OnDestroy()
 	{
 		FacebookManager.loginSucceededEvent -= facebookLogin;
 		FacebookManager.loginFailedEvent -= facebookLoginFailed;

@@ -399,9 +399,9 @@ public class JoyStick : MonoBehaviour {
     void Update()
      {
          if (!joyEnabled) return;
-		 // Skips the frame while the touch count stays unchanged; touchCount is then set to -1, so
-		 // after the first change this check never passes again.
-		 if(touchCount == Input.touchCount)// if no touch occurred return
+		 // Skips the frame while the touch count stays unchanged and the mouse is up; touchCount is
+		 // then set to -1, so after the first touch or click this check never passes again.
+		 if(touchCount == Input.touchCount && !Input.GetMouseButton(0))// if no touch occurred return
 			 return;
 		touchCount = -1;
          bool active = false;

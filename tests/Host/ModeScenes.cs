@@ -271,7 +271,8 @@ public static class ModeScenes
 	}
 
 	// ---- on foot: World holding Player (layer 8: CharacterController, animationStateController, playerControllScript,
-	// child "model" with the clips), PlayerController (JoyStick), jumpLocater (two landing candidates), cameraMan (cameras
+	// child "model" with the clips), PlayerController (JoyStick: the phone's "mouseForce" stick over the lower left
+	// quarter), jumpLocater (two landing candidates), cameraMan (cameras
 	// "Cam0" behind and "FPS" at the head), a cameraTrigger box choosing camera 1 around (0, 0, 20), the main Camera,
 	// and a flat floor at y = 0 that the host's raycast finds below. ----
 	public const string OnFoot = "OnFoot";
@@ -293,7 +294,10 @@ public static class ModeScenes
 		foreach (AnimationClip c in new[] { pc.walkForward, pc.runForward, pc.idle, pc.jumpInPlace, pc.jumpWalk, pc.jumpRun }) model.AddClip(c, c.name);
 		foreach (string loop in new[] { "walk", "run", "idle" }) model[loop].wrapMode = WrapMode.Loop;
 		player.GetComponent<animationStateController>().target = model;
-		Add<JoyStick>("PlayerController", world);
+		var stick = Add<JoyStick>("PlayerController", world);
+		stick.commandName = "mouseForce";
+		stick.effectiveArea = new Rect(0, 0.5f, 0.5f, 0.5f);
+		stick.joyTexture = new Texture2D(64, 64);
 		var jl = Add<jumpLocater>("jumpLocater", world);
 		jl.source = player.transform;
 		for (int i = 0; i < 2; i++) Add<MeshRenderer>("spot" + i, jl.transform).transform.localPosition = new Vector3(0, 0, 1 + i);

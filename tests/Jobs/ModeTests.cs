@@ -283,6 +283,24 @@ public class ModeTests : HostTest
 	}
 
 	[Fact]
+	public void OnFootThePhoneStickTakesTheMouse()
+	{
+		ModeScenes.RegisterOnFoot();
+		Load(ModeScenes.OnFoot);
+		Transform player = GameObject.Find("World/Player").transform;
+		player.GetComponent<playerControllScript>().phoneController = true;   // as on a phone
+		Player.Step();
+		Input.SetMouse(new Vector2(Screen.width / 4f, Screen.height / 4f + 40));
+		Input.SetMouseButton(0, true);
+		Player.RunFrames(50);
+		Assert.True(player.position.z > 1f);
+		Input.SetMouseButton(0, false);
+		Player.Step();
+		Assert.Equal(Vector3.zero, JoyStick.getForceInput("mouseForce"));
+		Assert.Empty(Player.Exceptions);
+	}
+
+	[Fact]
 	public void OnFootACameraZoneTakesTheHeadCameraAndAClickWalksTheCharacterThere()
 	{
 		ModeScenes.RegisterOnFoot();

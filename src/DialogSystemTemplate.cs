@@ -47,8 +47,7 @@ public class DialogSystemTemplate : ScriptableObject
     {
          
            Dialog dialog=DialogsGroup.Dialogs[i];	
-           // Null group, so response starts null. The back-reference is set later, when the
-           // component calls Init.
+           // Null group, so response starts null. The back-reference is set by Reinitialize below.
            Dialog toDialog=new Dialog(null);
            
            toDialog.Name=dialog.Name;
@@ -72,6 +71,8 @@ public class DialogSystemTemplate : ScriptableObject
     }
 
     dialogsGroupComponent.DialogsGroup.Description	 =dialogsGroup.Description;
+    // Awake's Init ran on the default group, so the copies are sorted and linked to the group again.
+    dialogsGroupComponent.DialogsGroup.Reinitialize();
 
   }
   

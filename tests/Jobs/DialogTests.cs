@@ -55,6 +55,7 @@ public class DialogTests : HostTest
 		DialogSystemComponent dialogs = AddTemplate("Guard");
 		Assert.Equal("Guard", dialogs.DialogsGroupName);
 		Assert.Equal(new[] { "Greet", "Ask", "Bye" }, dialogs.Dialogs.Select(d => d.Name));
+		Assert.All(dialogs.Dialogs, d => Assert.Same(dialogs.DialogsGroup, d.DialogsGroup));
 
 		StoryScenes.Enter(guard, new EnableDialog { gameObject = StoryScenes.Owner(), dialogSystemId = new FsmInt(), dialogName = new FsmString { Value = "Bye" }, enable = false });
 		ShowDialogs show = Show();

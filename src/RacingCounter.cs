@@ -98,9 +98,8 @@ public class RacingCounter : MonoBehaviour {
 
     public void ShowFinalLap(float time)
     {
-        // Unlike Count, this does not check for an AudioSource; it needs one whenever
-        // finalLap_audio is set.
-        if (finalLap_audio != null)
+        // As in Count, the sound plays only if an AudioSource is attached.
+        if (finalLap_audio != null && audio)
         {
             audio.clip = finalLap_audio;
             audio.Play();

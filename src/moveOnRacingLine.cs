@@ -9,6 +9,7 @@ public class moveOnRacingLine : MonoBehaviour
 	
 	int currentLap;
 	float currentTime;
+	float lastTrackPercentage;
 	
 	public int lapsCount;
 	
@@ -62,6 +63,10 @@ public class moveOnRacingLine : MonoBehaviour
 		}
 		
 		float a = edyAi.proRacingAI.CalculateTrackPercentage( transform.position );
+		// Crossing from above 80% to below 20% of the loop counts a lap, as in CheckPointChecker.
+		if( lastTrackPercentage > 0.8f && a < 0.2f )
+			currentLap++;
+		lastTrackPercentage = a;
 		
 		Vector3 position = edyAi.proRacingAI.VehicleInfo.currentNodePosition;
 		position.y += height;

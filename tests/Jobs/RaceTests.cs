@@ -267,6 +267,20 @@ public class RaceTests : HostTest
 	}
 
 	[Fact]
+	public void ACarrierOnTheRacingLine_StopsAfterItsLaps()
+	{
+		PlayerPrefsWrapper.SetInt("gameAIPlayers", 1);
+		RacingSystem rs = Race("lap");
+		var carrier = Assert.Single(rs.aiCars).AddComponent<moveOnRacingLine>();
+		carrier.lapsCount = 1;
+		Player.RunSeconds(8f);
+		Assert.True(carrier.enabled);                  // into its lap
+		Player.RunSeconds(12f);
+		Assert.False(carrier.enabled);
+		NoErrors();
+	}
+
+	[Fact]
 	public void Driving_KeyboardAxes_DriveTheCarsControl()
 	{
 		RacingSystem rs = Race("lap");
